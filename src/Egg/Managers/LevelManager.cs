@@ -1,0 +1,20 @@
+using Egg.Managers;
+using Egg.Messages;
+using UnityEngine;
+using UnityEngine.UI;
+using SollaVik;
+using Fabric;
+using D = Egg.Logging.DebugLogger;
+using Egg.Characters.Player;
+using Egg.Gameplay.Props;
+
+namespace Egg.Managers
+{
+    /// <summary>
+    /// Has no members, so it only exists as a component to attach.
+    /// </summary>
+    public class LevelManager : MonoBehaviour
+	{
+
+	}
+}

@@ -1,0 +1,14 @@
+using Egg.Characters;
+using Egg.Messages;
+using SollaVik;
+using D = Egg.Logging.DebugLogger;
+
+namespace Egg.Managers
+{
+    /// <summary>
+    /// Has no members and adds no behaviour.
+    /// </summary>
+    public class LevelStateManager
+    {
+	}
+}

@@ -1,0 +1,8 @@
+using SollaVik;
+namespace Egg.Messages {
+	/// <summary>
+	/// No fields; the type alone is the cue.
+	/// </summary>
+	public class AMenuClickLockedLevel : Message { 
+	}
+}

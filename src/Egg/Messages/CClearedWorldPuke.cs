@@ -1,0 +1,9 @@
+using UnityEngine;
+using SollaVik;
+namespace Egg.Messages {
+	/// <summary>
+	/// Carries no data; receiving this type is the signal.
+	/// </summary>
+	public class CClearedWorldPuke : Message { 
+	}
+}

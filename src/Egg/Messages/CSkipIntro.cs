@@ -1,0 +1,9 @@
+using UnityEngine;
+using SollaVik;
+namespace Egg.Messages {
+	/// <summary>
+	/// Empty message; its type alone signals the request.
+	/// </summary>
+	public class CSkipIntro : Message { 
+	}
+}

@@ -1,0 +1,11 @@
+using SollaVik;
+
+namespace Egg.Messages
+{
+	/// <summary>
+	/// No fields; only the message type is sent.
+	/// </summary>
+	public class NGameManagerLoaded : Message 
+	{ 
+	}
+}

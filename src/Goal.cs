@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Goal : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

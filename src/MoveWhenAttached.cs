@@ -1,0 +1,83 @@
+using Egg.World;
+using UnityEngine;
+using DG.Tweening;
+
+public class MoveWhenAttached : MonoBehaviour
+{
+    public float duration = 2;
+
+    public PlayerAttachedChecker playerAttached;
+
+    public GameObject startPoint;
+    public GameObject endPoint;
+
+    bool _wasAttached = true;
+    Tween _tween;
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    void MoveUpdate(float percent, GameObject point)
+    {
+        var afterPos = point.transform.position;
+
+        var diff = afterPos - transform.position;
+
+        transform.position = transform.position + diff * percent;
+    }
+
+    void MoveComplete()
+    {
+        var legs = GetComponent<LegsController>();
+        if (legs != null)
+        {
+            legs.legsAnimator.SetTrigger("Land");
+            D.Log("Landed");
+        }
+        D.Log("MoveComplete");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (playerAttached.isPlayerAttached)
+        {
+            if (!_wasAttached)
+            {
+                var legs = GetComponent<LegsController>();
+                if (legs != null)
+                {
+                    legs.legsAnimator.SetTrigger("Jump");
+					D.Log("Jumped");
+                }
+                _tween.Kill();
+                _tween = DOTween.To(() => 0, (x) =>
+                {
+                    MoveUpdate(x, endPoint);
+                }, 1, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
+            }
+            _wasAttached = true;
+        }
+        else
+        {
+            if (_wasAttached)
+            {
+                var legs = GetComponent<LegsController>();
+                if (legs != null)
+                {
+                    legs.legsAnimator.SetTrigger("Jump");
+					D.Log("Jumped");
+                }
+                _tween.Kill();
+                _tween = DOTween.To(() => 0, (x) =>
+                {
+                    MoveUpdate(x, startPoint);
+                }, 1, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
+            }
+            _wasAttached = false;
+        }
+    }
+}

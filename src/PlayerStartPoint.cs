@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Checkpoint))]
+public class PlayerStartPoint : MonoBehaviour
+{
+    void Awake()
+    {
+        GetComponent<Checkpoint>().Activate(true);
+    }
+}
