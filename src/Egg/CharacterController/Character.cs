@@ -13,11 +13,11 @@ namespace Egg.CharacterController {
 		public float moveSpeed = 6f;
 		public float accelerationTimeGrounded = 0.1f;
 		public float maxJumpHeight = 4f;
-		[Utils.ShowIf("isJumpCapable")]
+		[global::Utils.ShowIf("isJumpCapable")]
 		public float minJumpHeight = 1f;
-		[Utils.ShowIf("isJumpCapable")]
+		[global::Utils.ShowIf("isJumpCapable")]
 		public float timeToJumpApex = .4f;
-		[Utils.ShowIf("isJumpCapable")]
+		[global::Utils.ShowIf("isJumpCapable")]
 		public float accelerationTimeAirborne = .2f;
 
 		[Space]

@@ -9,7 +9,6 @@ using SollaVik;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using D = Egg.Logging.DebugLogger;
 
 namespace Egg.Ghost
 {

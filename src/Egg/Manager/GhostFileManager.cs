@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ProtoBuf;
 using System.IO;
-using D = Egg.Logging.DebugLogger;
 using SimpleJSON;
 using Egg.Manager;
 using Egg.Ghost;

@@ -7,7 +7,6 @@ using Egg.Utils;
 using Egg.Utils.Collider;
 using SollaVik;
 using UnityEngine;
-using D = Egg.Logging.DebugLogger;
 
 namespace Egg.Managers
 {

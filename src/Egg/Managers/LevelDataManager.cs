@@ -4,7 +4,6 @@ using Egg.Messages;
 using SollaVik;
 using SimpleJSON;
 using UnityEngine;
-using D = Egg.Logging.DebugLogger;
 
 namespace Egg.Managers
 {

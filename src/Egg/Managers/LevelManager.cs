@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SollaVik;
 using Fabric;
-using D = Egg.Logging.DebugLogger;
 using Egg.Characters.Player;
 using Egg.Gameplay.Props;
 

@@ -1,7 +1,6 @@
 using Egg.Characters;
 using Egg.Messages;
 using SollaVik;
-using D = Egg.Logging.DebugLogger;
 
 namespace Egg.Managers
 {

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 namespace Egg.Utils {
-  public class StringUtils {
+  public static class StringUtils {
 
-    public static string FormatTimeToString(float time, bool isUsingFractions = false) {
+    public static string FormatTimeToString(this float time, bool isUsingFractions = false) {
       int minutes = Mathf.FloorToInt(time / 60);
       int seconds = Mathf.FloorToInt(time % 60);
 

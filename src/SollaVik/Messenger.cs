@@ -7,7 +7,7 @@ namespace SollaVik
     /// Static dispatcher keyed by the message's exact runtime type, so a listener for a base type
     /// never receives subclass messages.
     /// </summary>
-    public class Messenger2
+    public class Messenger
     {
         public delegate void MessageDelegate<T>(T msg) where T : Message;
 
@@ -133,6 +133,11 @@ namespace SollaVik
 
                 delegatePersistentLookup.Remove(del);
             }
+        }
+
+        public static void Dispatch<T>(T msg, object filter = null) where T : Message
+        {
+            Dispatch((Message)msg, filter);
         }
 
         public static void Dispatch(Message msg, object filter = null)

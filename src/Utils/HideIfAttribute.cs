@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Utils
+{
+    /// <summary>
+    /// Inspector hint: hides the field while the named bool is true.
+    /// </summary>
+    public class HideIfAttribute : PropertyAttribute
+    {
+        public readonly string condition;
+
+        public HideIfAttribute(string condition) { this.condition = condition; }
+    }
+}

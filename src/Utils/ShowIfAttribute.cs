@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Utils
+{
+    /// <summary>
+    /// Inspector hint: shows the field only while the named bool is true.
+    /// </summary>
+    public class ShowIfAttribute : PropertyAttribute
+    {
+        public readonly string condition;
+
+        public ShowIfAttribute(string condition) { this.condition = condition; }
+    }
+}

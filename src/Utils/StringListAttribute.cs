@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Utils
+{
+    /// <summary>
+    /// Inspector hint: picks the string from the list the named member gives.
+    /// </summary>
+    public class StringListAttribute : PropertyAttribute
+    {
+        public readonly string listName;
+
+        public StringListAttribute(string listName) { this.listName = listName; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the Unity engine: Random.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static System.Random rng = new System.Random();
+
+        public static void InitState(int seed) { rng = new System.Random(seed); }
+        public static float value => rng.Next(16777217) / 16777216f;
+        public static float Range(float min, float max) => min + (max - min) * value;
+        public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min > max ? rng.Next(max + 1, min + 1) : min;
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Egg.Tests
+{
+    /// <summary>Each test starts from a reset engine and a fresh save folder.</summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "egg-tests", Guid.NewGuid().ToString("N"));
+
+        protected EngineTest()
+        {
+            Directory.CreateDirectory(dataPath);
+            Engine.Reset();
+            Engine.DataPath = dataPath;
+        }
+
+        public virtual void Dispose()
+        {
+            Engine.Reset();
+            try { Directory.Delete(dataPath, true); } catch (IOException) { }
+        }
+    }
+}

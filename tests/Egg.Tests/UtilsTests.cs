@@ -1,0 +1,17 @@
+using Egg.Utils;
+using Xunit;
+
+namespace Egg.Tests
+{
+    public class UtilsTests
+    {
+        [Fact]
+        public void FormatTimeToStringWritesMinutesSecondsAndFractions()
+        {
+            Assert.Equal("01:15", 75.5f.FormatTimeToString());
+            Assert.Equal("01:15:500", 75.5f.FormatTimeToString(true));
+            Assert.Equal("00:00", StringUtils.FormatTimeToString(0f));
+            Assert.Equal(75.5f, StringUtils.StringTimeToFloat("01:15:500", ':', true), 3);
+        }
+    }
+}
