@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public static class Engine
+    public static partial class Engine
     {
         public const float FrameTime = 1f / 60f;
 
