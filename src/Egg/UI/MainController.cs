@@ -69,7 +69,7 @@ namespace Egg.UI {
                 // Init singletons
                 Egg.Managers.QualityManager.Init();
                 Egg.Managers.GameServerManager.Init();
-                CharacterPukeBucket.Init();
+                PukeBucketManager.Init();
                 
                 // NOTE: In order to disable the locking of the screen when the user doesn't do anything for a while, usually 30 sec.
                 // https://docs.unity3d.com/ScriptReference/Screen-sleepTimeout.html
@@ -78,7 +78,7 @@ namespace Egg.UI {
                 // Warm up push services
                 SA.Pattern.Singleton<GoogleCloudMessageService>.Instance.InitOneSignalNotifications();
                 Handheld.SetActivityIndicatorStyle(AndroidActivityIndicatorStyle.Large);
-                GoogleAnalytics.StartTracking();
+                GoogleAnalytics.Client.StartTracking();
                 SA.Pattern.Singleton<GoogleCloudMessageService>.Instance.Init();
 
                 // Init the custom level creator stuff
