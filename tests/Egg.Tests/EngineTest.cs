@@ -17,6 +17,7 @@ namespace Egg.Tests
             Directory.CreateDirectory(dataPath);
             Engine.Reset();
             Engine.DataPath = dataPath;
+            GameStatics.Reset();
         }
 
         public virtual void Dispose()

@@ -345,6 +345,7 @@ namespace Egg.Managers
             {
                 D.Log("PLAYER CONNECTED TO GAMECENTER");
                 HideLoadingIndicator();
+                StartAuth();
 
                 if (showAchievementsAfterInit)
                 {
@@ -465,10 +466,17 @@ namespace Egg.Managers
 
         public static void BackendCall(string page, WWWForm form, Action<JSONNode> response = null)
         {
+            BackendCall(page, form.headers, form.data, response);
         }
 
         public static void BackendCall(string page, Dictionary<string, string> headers, byte[] rawData, Action<JSONNode> response = null)
         {
+            CoroutineHelper.instance.StartCoroutine(BackendRoutine(page, headers, rawData, response));
+        }
+
+        private static void StartAuth()
+        {
+            CoroutineHelper.instance.StartCoroutine(AuthRoutine(new WWW(BACKEND, System.Text.Encoding.UTF8.GetBytes(UniqueID()), new Dictionary<string, string> { { "p", "auth" } })));
         }
 
         /// <summary>
@@ -549,6 +557,7 @@ namespace Egg.Managers
                 if (node["code"].AsInt == 401)
                 {
                     sessionID = string.Empty; // Forces a new session key before the next call
+                    StartAuth();
                 }
 
                 if (response != null)
