@@ -86,12 +86,6 @@ namespace UnityEngine
         /// <summary>Host input: a key goes down or up; seen from the next frame.</summary>
         public static void Key(KeyCode key, bool pressed) { Input.QueueKey(key, pressed); }
 
-        /// <summary>Host input: a click on an object, as the event system hands a tap on it to its handlers.</summary>
-        public static void Click(GameObject target)
-        {
-            foreach (Component c in target.GetComponents<Component>()) Call(c, "OnClick");
-        }
-
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
         public static void Run(float seconds) { Step((int)Math.Ceiling(seconds / FrameTime - 1e-3)); }
 
