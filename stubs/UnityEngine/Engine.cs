@@ -175,6 +175,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            if (c is MonoBehaviour) InitSerialized(c, 0);
             components.Add(c);
             if (buildDepth > 0) pendingAwake.Add(c);
             else if (c.gameObject.activeInHierarchy) Wake(c);
@@ -422,6 +423,28 @@ namespace UnityEngine
                 childCopy.transform.SetParent(go.transform, false);
             }
             return go;
+        }
+
+        /// <summary>As Unity's serializer does, serialized fields of a new script are never null: strings, lists, arrays and serializable classes are created.</summary>
+        private static void InitSerialized(object target, int depth)
+        {
+            if (depth > 7) return;
+            for (Type t = target.GetType(); t != null && !IsEngineType(t) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType) value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && (ft.IsSerializable || IsEngineType(ft)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(ft);
+                        InitSerialized(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(target, value);
+                }
         }
 
         private static bool IsEngineType(Type t) { return t.Assembly == typeof(Engine).Assembly; }
