@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: WWW and WWWForm, doing real HTTP through HttpClient (HTTP_PROXY is honoured) and reading file:// URLs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    /// <summary>The request runs on a background task; a coroutine that yields it waits until isDone. POST when there is post data.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static HttpClient client;
+        static readonly object gate = new object();
+
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        volatile bool done;
+        byte[] _bytes = new byte[0];
+        string _error;
+        Dictionary<string, string> _headers = new Dictionary<string, string>();
+
+        public WWW(string url) : this(url, (byte[])null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            var sent = headers == null ? null : new Dictionary<string, string>(headers);
+            Task.Run(() => Fetch(postData, sent));
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return done; } }
+        public override bool keepWaiting { get { return !done; } }
+        public string error { get { return done ? _error : null; } }
+        public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
+        public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
+        public Dictionary<string, string> responseHeaders { get { return done ? _headers : new Dictionary<string, string>(); } }
+
+        public void Dispose() { cancel.Cancel(); }
+
+        /// <summary>One client for every request; .NET's default proxy reads HTTP_PROXY (and NO_PROXY) when it is first used.</summary>
+        static HttpClient Client
+        {
+            get { lock (gate) return client ?? (client = new HttpClient(new HttpClientHandler { UseProxy = true, Proxy = HttpClient.DefaultProxy })); }
+        }
+
+        async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+        {
+            try
+            {
+                var uri = new Uri(url);
+                if (uri.IsFile) { _bytes = await File.ReadAllBytesAsync(uri.LocalPath, cancel.Token); return; }
+                var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
+                if (postData != null) request.Content = new ByteArrayContent(postData);
+                if (headers != null)
+                    foreach (var h in headers)
+                        if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+                        {
+                            request.Content.Headers.Remove(h.Key);
+                            request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        }
+                using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token))
+                {
+                    _bytes = await response.Content.ReadAsByteArrayAsync(cancel.Token);
+                    var received = new Dictionary<string, string>();
+                    received["STATUS"] = string.Format(CultureInfo.InvariantCulture, "HTTP/{0} {1} {2}", response.Version, (int)response.StatusCode, response.ReasonPhrase);
+                    foreach (var h in response.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    foreach (var h in response.Content.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    _headers = received;
+                    if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e) { _error = e.Message; }
+            finally { done = true; }
+        }
+    }
+
+    public class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
+
+        /// <summary>A new dictionary on every read, as in Unity; callers may add their own headers to it.</summary>
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+        }
+
+        public byte[] data
+        {
+            get
+            {
+                var parts = new List<string>();
+                foreach (var f in fields) parts.Add(Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value));
+                return Encoding.UTF8.GetBytes(string.Join("&", parts));
+            }
+        }
+    }
+}
