@@ -2,7 +2,6 @@ using Egg;
 using Egg.Messages;
 using Egg.Puke;
 using SollaVik;
-using SollaVik.Achievements;
 using System;
 
 public static class BucketShell

@@ -5,11 +5,9 @@ using UnityEngine.UI;
 using SollaVik;
 using DG.Tweening;
 using Egg.UI.Panels;
-using Egg.Audio;
 using Egg.UI;
 using Egg.Managers;
 using Egg.Messages;
-using Egg.ExtensionMethods;
 using Egg.UI.Buttons;
 
 /// <summary>

@@ -5,7 +5,6 @@ using Egg.Managers;
 using Egg.Characters;
 using Egg.Messages;
 using Egg.Puke;
-using Egg.Move;
 
 namespace Egg.CharacterController {
 	[RequireComponent(typeof(Controller2D))]

@@ -1,10 +1,8 @@
 using System.Collections;
 using UnityEngine;
 using Egg.CharacterController;
-using Egg.Events.Listener;
 using Egg.Managers;
 using Egg.Messages;
-using Egg.Utilities;
 using SollaVik;
 using Utils;
 using Egg.Characters.Player;

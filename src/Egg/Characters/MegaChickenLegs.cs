@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Egg.CharacterController;
 using Egg.Characters.MegaChicken;
 using Egg.Characters.Player;
-using Egg.Tweening.Behaviour;
 using SollaVik;
 using UnityEngine;
 using UnityEngine.Events;

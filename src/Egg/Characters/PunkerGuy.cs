@@ -6,7 +6,6 @@ using Utils;
 using SollaVik;
 using Egg.AnimatorUtilities;
 using Egg.Messages;
-using Egg.Features;
 using Egg.Characters.Punker;
 using Egg.Characters.Player;
 using Egg.Player;

@@ -2,7 +2,6 @@ using UnityEngine;
 using Utils;
 using SollaVik;
 using Egg.AnimatorUtilities;
-using Egg.Features;
 using Egg.Messages;
 #region Egg
 namespace Egg.Characters

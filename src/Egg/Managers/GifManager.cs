@@ -1,10 +1,8 @@
 using Egg.Characters;
 using Egg.Characters.Player;
-using Egg.Gameplay.Props;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Utils;
-using Egg.Utils.Collider;
 using SollaVik;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using SollaVik;
 using Fabric;
 using Egg.Characters.Player;
-using Egg.Gameplay.Props;
 
 namespace Egg.Managers
 {

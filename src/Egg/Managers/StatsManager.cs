@@ -1,4 +1,3 @@
-using Egg.Grid;
 using SollaVik;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Egg.Data;
-using Egg.Layouts;
 using UnityEngine;
 using TMPro;
 using DG.Tweening;

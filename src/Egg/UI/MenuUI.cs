@@ -1,7 +1,3 @@
-using Egg.UI.Animations;
-using Egg.UI.Animations.Move;
-using Egg.UI.Animations.Pop;
-using Egg.UI.Animations.Slide;
 using Egg.UI.Buttons;
 using UnityEngine;
 using Egg.UI.Panels;

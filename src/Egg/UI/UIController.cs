@@ -5,10 +5,8 @@ using System.Linq;
 using DG.Tweening;
 using Egg.Managers;
 using Egg.UI.Panels;
-using Facebook.MiniJSON;
 using SollaVik;
 using UnityEngine.UI;
-using GameDataEditor;
 
 namespace Egg.UI {
   public class UIController : MonoSingleton<UIController> {

@@ -3,9 +3,7 @@ using SollaVik;
 using UnityEngine;
 using Utils;
 using Egg.AnimatorUtilities;
-using Egg.SpawnerUtilities;
 using Egg.Messages;
-using Utilities;
 using Puke;
 
 namespace Egg.Characters.MegaChicken {

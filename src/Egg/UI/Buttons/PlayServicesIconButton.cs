@@ -1,5 +1,3 @@
-using Egg.UI.Animations;
-using Egg.UI.Animations.Slide;
 
 namespace Egg.UI.Buttons
 {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Egg.Messages;
-using Egg.UI.Animations;
 using Egg.UI.Buttons;
 using UnityEngine;
 

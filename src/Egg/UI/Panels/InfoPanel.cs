@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Egg.UI.Animations;
 using Egg.UI.Buttons;
 using UnityEngine;
 using UnityEngine.UI;
