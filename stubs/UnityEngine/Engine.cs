@@ -86,12 +86,6 @@ namespace UnityEngine
         /// <summary>Host input: a key goes down or up; seen from the next frame.</summary>
         public static void Key(KeyCode key, bool pressed) { Input.QueueKey(key, pressed); }
 
-        /// <summary>Host input: a click on an object, as the event system hands a tap on it to its handlers.</summary>
-        public static void Click(GameObject target)
-        {
-            foreach (Component c in target.GetComponents<Component>()) Call(c, "OnClick");
-        }
-
         public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
         public static void Run(float seconds) { Step((int)Math.Ceiling(seconds / FrameTime - 1e-3)); }
 
@@ -181,6 +175,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            if (c is MonoBehaviour) InitSerialized(c, 0);
             components.Add(c);
             if (buildDepth > 0) pendingAwake.Add(c);
             else if (c.gameObject.activeInHierarchy) Wake(c);
@@ -428,6 +423,28 @@ namespace UnityEngine
                 childCopy.transform.SetParent(go.transform, false);
             }
             return go;
+        }
+
+        /// <summary>As Unity's serializer does, serialized fields of a new script are never null: strings, lists, arrays and serializable classes are created.</summary>
+        private static void InitSerialized(object target, int depth)
+        {
+            if (depth > 7) return;
+            for (Type t = target.GetType(); t != null && !IsEngineType(t) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType) value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && (ft.IsSerializable || IsEngineType(ft)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(ft);
+                        InitSerialized(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(target, value);
+                }
         }
 
         private static bool IsEngineType(Type t) { return t.Assembly == typeof(Engine).Assembly; }
