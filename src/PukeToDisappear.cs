@@ -1,6 +1,7 @@
 using UnityEngine;
 using Egg.Puke;
 using Egg;
+using Messages = Egg.Messages;
 
 public class PukeToDisappear : PukeTrigger
 {

@@ -5,6 +5,7 @@ using Egg.Managers;
 using Egg.Puke;
 using UnityEngine;
 using Utils;
+using Messages = Egg.Messages;
 
 namespace Puke
 {
