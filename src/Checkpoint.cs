@@ -1,0 +1,50 @@
+using Egg.Characters.Player;
+using Egg.Puke;
+using UnityEngine;
+
+/// <summary>
+/// A place the player comes back to after dying. It activates when the player first reaches its
+/// trigger, keeping the puke type the player has then (a rocket is only borrowed, so the type
+/// before it is kept); the checkpoint activated last is where the player respawns.
+/// </summary>
+public class Checkpoint : MonoBehaviour
+{
+    public static Checkpoint LastCheckpoint;
+
+    public bool active;
+    public PukeType savedPukeType = PukeType.Normal;
+
+    /// <summary>
+    /// Activating makes this the respawn point; deactivating the current one leaves none.
+    /// </summary>
+    public void Activate(bool isActive)
+    {
+        active = isActive;
+
+        if (isActive)
+        {
+            LastCheckpoint = this;
+        }
+        else if (LastCheckpoint == this)
+        {
+            LastCheckpoint = null;
+        }
+    }
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        if (active || !other.CompareTag("Player") || PlayerController.instance == null) return;
+
+        savedPukeType = PlayerController.instance.currentPukeTypeIgnoreRocket;
+        Activate(true);
+
+        // The activation clip raises CheckPointExplode for its sound.
+        Animator animator = GetComponentInChildren<Animator>();
+        if (animator != null) animator.SetTrigger("Activate");
+    }
+
+    void OnDestroy()
+    {
+        if (LastCheckpoint == this) LastCheckpoint = null;
+    }
+}
