@@ -14,8 +14,7 @@ namespace Start
     {
         public static int Main(string[] args)
         {
-            Scenes.RegisterAll();
-            if (Scenes.FirstScene != null) SceneManager.LoadScene(Scenes.FirstScene);
+            Scenes.Boot();
             Engine.Step();
 
             string line;
