@@ -1,11 +1,15 @@
+using Egg;
 using Egg.Characters.Player;
+using Egg.Messages;
 using Egg.Puke;
+using SollaVik;
 using UnityEngine;
 
 /// <summary>
 /// A place the player comes back to after dying. It activates when the player first reaches its
 /// trigger, keeping the puke type the player has then (a rocket is only borrowed, so the type
-/// before it is kept); the checkpoint activated last is where the player respawns.
+/// before it is kept); the checkpoint activated last is where the player respawns, and with the
+/// player the level's objects go back to their start.
 /// </summary>
 public class Checkpoint : MonoBehaviour
 {
@@ -31,6 +35,24 @@ public class Checkpoint : MonoBehaviour
         }
     }
 
+    void Awake()
+    {
+        Messenger.AddListener<CRestoreStartPositions>(OnPlayerRespawn);
+    }
+
+    void OnPlayerRespawn(CRestoreStartPositions msg)
+    {
+        if (LastCheckpoint != this) return;
+
+        foreach (GameObject root in gameObject.scene.GetRootGameObjects())
+        {
+            foreach (IRespawnable respawnable in root.GetComponentsInChildren<IRespawnable>(true))
+            {
+                if (!(respawnable is PlayerController)) respawnable.Respawn();
+            }
+        }
+    }
+
     void OnTriggerEnter2D(Collider2D other)
     {
         if (active || !other.CompareTag("Player") || PlayerController.instance == null) return;
@@ -45,6 +67,7 @@ public class Checkpoint : MonoBehaviour
 
     void OnDestroy()
     {
+        Messenger.RemoveListener<CRestoreStartPositions>(OnPlayerRespawn);
         if (LastCheckpoint == this) LastCheckpoint = null;
     }
 }

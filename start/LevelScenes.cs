@@ -1,10 +1,142 @@
+using Egg;
+using Egg.AnimatorUtilities;
+using Egg.Characters;
+using Egg.Characters.Player;
+using Egg.Managers;
+using Egg.Puke;
+using UnityEngine;
+
 namespace Start
 {
-    /// <summary>One scene per level of LevelData.json, under Assets/Scenes/Levels/.</summary>
+    /// <summary>
+    /// One scene per level of LevelData.json, under Assets/Scenes/Levels/, all with the same
+    /// layout: a wall at the left, the start, ground, a checkpoint, a coin, a pit with a kill zone, more
+    /// ground and the goal, whose trigger completes the level.
+    /// </summary>
     public static class LevelScenes
     {
+        public const int GroundLayer = 8, PlayerLayer = 9;
+
+        public static readonly Vector2 Start = new Vector2(0f, 0f), CheckpointAt = new Vector2(6f, 0f), CoinAt = new Vector2(9f, 0.5f), GoalAt = new Vector2(24f, 0f);
+        /// <summary>The pit between the two grounds, from x 12 to 14.</summary>
+        public const float PitFrom = 12f, PitTo = 14f, WallAt = -4f;
+
         public static void RegisterAll()
         {
+            LayerMask.SetLayerName(GroundLayer, "Ground");
+            LayerMask.SetLayerName(PlayerLayer, "Player");
+            for (int i = 0; i < LevelDataManager.GetLevelCount(); i++)
+            {
+                string id = LevelDataManager.GetLevelData(i).sceneID;
+                Engine.RegisterScene(id, "Assets/Scenes/Levels/" + id + ".unity", Build);
+            }
+        }
+
+        public static void Build()
+        {
+            Make.Add<PlayerStartPoint>("PlayerStartPoint").transform.position = Start;
+
+            Box("Wall", new Vector2(WallAt - 1f, -2f), new Vector2(WallAt, 12f), GroundLayer);
+            Box("Ground", new Vector2(WallAt, -2f), new Vector2(PitFrom, 0f), GroundLayer);
+            Box("Ground 2", new Vector2(PitTo, -2f), new Vector2(40f, 0f), GroundLayer);
+
+            PlayerController player = Player();
+
+            Box("Checkpoint", CheckpointAt + new Vector2(-0.5f, 0f), CheckpointAt + new Vector2(0.5f, 4f), 0, true).gameObject.AddComponent<Checkpoint>();
+            Coin(CoinAt);
+            Box("KillZone", new Vector2(PitFrom - 4f, -6f), new Vector2(PitTo + 4f, -4f), 0, true).gameObject.AddComponent<KillZone>();
+
+            PlayerTrigger goal = Box("Goal", GoalAt + new Vector2(-0.5f, 0f), GoalAt + new Vector2(0.5f, 4f), 0, true).gameObject.AddComponent<PlayerTrigger>();
+            goal.OnPlayerEnter.AddPersistentListener(player, "SetLevelComplete");
+        }
+
+        /// <summary>
+        /// The player: feet at its position, a box for Controller2D's rays against the ground, a
+        /// kinematic body so triggers see it, the body collider (tagged Player) that triggers and
+        /// enemies react to, a grip collider at the hands, the puke, the death puke and the
+        /// animator with the states whose events the controller waits on.
+        /// </summary>
+        public static PlayerController Player()
+        {
+            PlayerController player = Make.Add<PlayerController>("Player");
+            player.gameObject.layer = PlayerLayer;
+            player.disableOnKill = false;
+            player.wallLeap = new Vector2(10f, 16f);
+            player.GetComponent<Controller2D>().collisionMask = 1 << GroundLayer;
+            BoxCollider2D box = player.GetComponent<BoxCollider2D>();
+            box.size = new Vector2(1f, 1.5f);
+            box.offset = new Vector2(0f, 0.75f);
+            player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+
+            GameObject graphics = Make.Object("Graphics", player.transform);
+            Animator animator = graphics.AddComponent<Animator>();
+            graphics.AddComponent<AnimatorEventSender>();
+            State(animator, "Warp_in", 1f, 1f, CharacterAnimatorEvent.WarpInComplete);
+            State(animator, "Warp_out", 1f, 1f, CharacterAnimatorEvent.WarpOutComplete);
+            State(animator, "Death", 1.5f, 0f, CharacterAnimatorEvent.DeathStart);
+            animator.AddEvent("Death", 1f, "CharacterEvent", CharacterAnimatorEvent.DeathRespawn);
+            animator.AddEvent("Death", 1.5f, "CharacterEvent", CharacterAnimatorEvent.DeathComplete);
+            State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
+            State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
+            State(animator, "WallSlide_end", 0.2f, 0.2f, CharacterAnimatorEvent.WallIdleStart);
+
+            player.bodyCollider = Trigger<BodyCollider>("Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.8f, 1.3f));
+            player.bulletStormBodyCollider = Trigger<BodyCollider>("Bullet Storm Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.6f, 0.6f));
+            player.bulletStormBodyCollider.gameObject.SetActive(false);
+            Trigger<GripCollider>("Grip", player.transform, new Vector2(0f, 1.45f), new Vector2(0.6f, 0.3f));
+
+            Make.Add<PukeController>("Puke", player.transform);
+            DeathPuke deathPuke = Make.Add<DeathPuke>("DeathPuke", player.transform);
+            GameObject splash = Make.Object("Splash", deathPuke.transform);
+            splash.AddComponent<Animator>();
+            splash.SetActive(false);
+
+            player.transform.position = Start;
+            return player;
+        }
+
+        /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given.</summary>
+        private static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent)
+        {
+            animator.AddState(name, length);
+            animator.AddEvent(name, time, "CharacterEvent", animEvent);
+        }
+
+        /// <summary>A coin: it spins until the player takes it, then its pickup clip counts it and it goes.</summary>
+        private static void Coin(Vector2 at)
+        {
+            Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true).gameObject.AddComponent<Pickup>();
+            coin.killDisableTimer = 0.5f;
+            Animation animation = coin.gameObject.AddComponent<Animation>();
+            animation.clip = new AnimationClip { name = "Spin", length = 1f, isLooping = true };
+            var taken = new AnimationClip { name = "Pickup", length = 0.3f };
+            taken.AddEvent(0.3f, "PickupAnimationComplete");
+            animation.AddClip(taken, "Pickup");
+            coin.OnEntityKill.AddPersistentListener(animation, "Play", "Pickup");
+        }
+
+        /// <summary>A box from min to max; a trigger stands on its bottom centre, a solid sits on its centre.</summary>
+        private static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false)
+        {
+            BoxCollider2D box = Make.Add<BoxCollider2D>(name);
+            box.gameObject.layer = layer;
+            box.size = max - min;
+            box.isTrigger = trigger;
+            box.transform.position = trigger ? new Vector2((min.x + max.x) * 0.5f, min.y) : (min + max) * 0.5f;
+            if (trigger) box.offset = new Vector2(0f, box.size.y * 0.5f);
+            return box;
+        }
+
+        private static T Trigger<T>(string name, Transform player, Vector2 offset, Vector2 size) where T : Component
+        {
+            T part = Make.Add<T>(name, player);
+            part.gameObject.layer = PlayerLayer;
+            if (typeof(T) == typeof(BodyCollider)) part.gameObject.tag = Enemy.PLAYER_TAG;
+            BoxCollider2D box = part.GetComponent<BoxCollider2D>() ?? part.gameObject.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.offset = offset;
+            box.size = size;
+            return part;
         }
     }
 }

@@ -367,8 +367,9 @@ namespace UnityEngine
         {
             if (!scenes.Remove(data)) return;
             data.isLoaded = false;
+            // As Unity's UnloadScene, the scene's objects are destroyed at once, not at the end of the frame.
             foreach (GameObject go in LiveObjects())
-                if (go.transform.parent == null && go.sceneData == data) Object.Destroy(go);
+                if (go.transform.parent == null && go.sceneData == data && !go.destroyed) DestroyNow(go);
             if (activeScene == data) activeScene = scenes.Count > 0 ? scenes[0] : new SceneData { name = "Untitled", isLoaded = true };
         }
 

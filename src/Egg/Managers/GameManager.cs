@@ -1,5 +1,6 @@
 namespace Egg.Managers
 {
+	using Egg.CharacterController;
 	using Egg.Characters;
 	using Egg.Helpers;
 	using Egg.Messages;
@@ -97,6 +98,9 @@ namespace Egg.Managers
 			{
 				InitListeners();
 			}
+
+			// The level's characters start once the level and the persistent scenes are in.
+			foreach (Character character in FindObjectsOfType<Character>()) character.Initialise();
 
 			Messenger.Dispatch(new NGameManagerLoaded());
 		}

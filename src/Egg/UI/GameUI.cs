@@ -170,6 +170,7 @@ namespace Egg.UI {
 			_scoreMsg.numGoldenEggs = n;
 
 			Messenger.Dispatch(_scoreMsg);
+			UIController.instance.Show<ScorePanel>();
 
 		}
 

@@ -256,6 +256,10 @@ namespace Egg.Characters.Player {
             var changeMsg = new CChangePukeType ();
             changeMsg.type = PukeType.Normal;
             OnChangePuke ( changeMsg );
+
+            // The player warps in; WarpInComplete hands over the input.
+            ForceNewState ( CharacterStates.GilbertWarpIn );
+            MonoSingleton<PlayerInputController>.instance.isAcceptingInput = false;
         }
 
 
