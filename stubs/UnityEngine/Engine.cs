@@ -27,7 +27,7 @@ namespace UnityEngine
         private static readonly List<Component> pendingAwake = new List<Component>();
         private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methodCache = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 
-        /// <summary>Exceptions thrown by scripts; logged as Unity logs them and kept here for tests.</summary>
+        /// <summary>Exceptions thrown by scripts and logged (Debug.LogException), kept here for tests.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>Plug-in stand-ins hook their per-frame work and their reset here.</summary>
         public static event Action OnFrame;
@@ -144,7 +144,6 @@ namespace UnityEngine
         internal static void LogException(Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            Exceptions.Add(e);
             Debug.LogException(e);
         }
 

@@ -214,7 +214,6 @@ namespace DG.Tweening
 
         internal static void Log(Exception e)
         {
-            Engine.Exceptions.Add(e);
             Debug.LogException(e);
         }
     }

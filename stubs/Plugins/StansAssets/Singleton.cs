@@ -46,7 +46,7 @@ namespace SA.Pattern
             foreach (var p in due)
             {
                 try { p.Value(); }
-                catch (Exception e) { Engine.Exceptions.Add(e); Debug.LogException(e); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
     }
