@@ -1,52 +1,83 @@
+using System.Collections.Generic;
+using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
 using Egg.Managers;
 using Egg.Messages;
+using Egg.Player;
+using Egg.Puke;
 using Egg.UI;
+using Egg.UI.Game;
 using Egg.UI.Panels;
+using Egg.UI.Panels.Score;
+using Egg.Utils;
 using SollaVik;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Egg.Tests
 {
     public class PlayTests : EngineTest
     {
-        private readonly ITestOutputHelper output;
+        private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
+        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
-        public PlayTests(ITestOutputHelper output) { this.output = output; }
-
+        /// <summary>The game UI until the UI scene is built: the panels a level uses.</summary>
         private static void TestUi()
         {
             RectTransform root = Make.Object("UI", null, true).GetComponent<RectTransform>();
             root.gameObject.AddComponent<Canvas>();
             root.gameObject.AddComponent<UIController>().shaderVariants = new ShaderVariantCollection();
             Make.Wire(Make.Ui<PreloaderPanel>("PreloaderPanel", root));
-            Make.Wire(Make.Ui<InputTutorialPanel>("InputTutorialPanel", root));
+            InputTutorialPanel tutorial = Make.Wire(Make.Ui<InputTutorialPanel>("InputTutorialPanel", root));
+            tutorial.isClosingOtherPanels = false;
+            tutorial.isIgnoringBackButton = true;
             Make.Wire(Make.Ui<SettingsPanel>("SettingsPanel", root));
-            LevelUi.ScorePanel(root);
-            LevelUi.PausePanel(root);
-            LevelUi.GameUi(root);
             Make.Wire(Make.Ui<MenuUI>("MenuUI", root));
+            ScorePanel score = Make.Wire(Make.Ui<ScorePanel>("ScorePanel", root));
+            score.starLevelComplete.type = Star.StarType.LevelComplete;
+            score.starEgg.type = Star.StarType.Egg;
+            score.starCoin.type = Star.StarType.Coin;
+            LevelUi.ScoreBalloons(score);
+            PauseGamePanel pause = Make.Wire(Make.Ui<PauseGamePanel>("PauseGamePanel", root));
+            GameUI game = Make.Wire(Make.Ui<GameUI>("GameUI", root));
+            for (int i = 0; i < 3; i++)
+            {
+                pause.eggs.Add(Make.Ui<GoldenEggUI>("Egg", pause.transform));
+                pause.eggs[i].gameObject.AddComponent<Animator>();
+                game.goldenEggs.Add(Make.Ui<GoldenEggUI>("Egg", game.transform));
+                game.goldenEggs[i].gameObject.AddComponent<Animator>();
+            }
         }
 
-        private PlayerController StartLevel(int index = 1)
+        /// <summary>Starts level 1 as the menu does and returns the player as its scene has loaded.</summary>
+        private static PlayerController StartLevel()
         {
             Scenes.RegisterAll();
             Engine.RegisterScene("UI", "Assets/Scenes/UI.unity", TestUi);
             Engine.RegisterScene("Audio", "Assets/Scenes/Audio.unity", () => Make.Add<Fabric.FabricManager>("Fabric"));
             SceneManager.LoadScene("Main");
             Engine.Step();
-            LoadManager.LoadPersistentScenes(new GameObject("host").AddComponent<Egg.Helpers.AudioListenerHelper>(), null);
+            LoadManager.LoadPersistentScenes(new GameObject("Boot").AddComponent<Egg.Helpers.AudioListenerHelper>());
             Engine.Run(1f);
-            LoadManager.LoadGame(LevelDataManager.GetLevelData(index));
-            Engine.Run(3f);
-            for (int i = 0; i < SceneManager.sceneCount; i++) output.WriteLine(SceneManager.GetSceneAt(i).name);
-            foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
+            LoadManager.LoadGame(LevelDataManager.GetLevelData(1));
+            return LevelLoaded();
+        }
+
+        private static PlayerController LevelLoaded()
+        {
+            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
             return PlayerController.instance;
+        }
+
+        /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
+        private static PlayerController Ready()
+        {
+            PlayerController player = StartLevel();
+            Engine.Run(1.1f);
+            return player;
         }
 
         private static void Tap(bool right, float seconds = 0.1f)
@@ -58,46 +89,273 @@ namespace Egg.Tests
             Engine.Step();
         }
 
-        private void Trace(PlayerController p, float seconds)
+        private static void RunTo(PlayerController player, float x)
         {
-            for (int i = 0; i < seconds * 10; i++)
-            {
-                Engine.Run(0.1f);
-                var c = p.controller.collisions;
-                output.WriteLine(Time.time.ToString("0.0") + " " + p.transform.position + " " + p.currentState.name + " v" + p.velocity + " b" + c.below + " l" + c.left + " r" + c.right);
-            }
+            for (int i = 0; i < 600 && player.transform.position.x < x; i++) Engine.Step();
         }
 
-        private static void RunTo(PlayerController p, float x)
+        /// <summary>Runs right, over the pit, to the goal.</summary>
+        private static void PlayToTheGoal(PlayerController player)
         {
-            for (int i = 0; i < 600 && p.transform.position.x < x; i++) Engine.Step();
-        }
-
-        [Fact]
-        public void Explore()
-        {
-            PlayerController p = StartLevel();
             Tap(true);
-            RunTo(p, 10.5f);
+            RunTo(player, 10.5f);
             Tap(true, 0.3f);
-            Trace(p, 2.5f);
-            var panel = UIController.instance.GetPanel<ScorePanel>();
-            for (int i = 0; i < 12; i++)
-            {
-                output.WriteLine(Time.time.ToString("0.0") + " active " + panel.gameObject.activeSelf + " time " + panel.txtScoreTime.text + " best " + panel.txtBestScoreTime.text + " coins " + panel.starCoin.counter.labelValue.text + " eggs " + panel.starEgg.counter.labelValue.text + " +" + panel.starEgg.lblAddedTime.text + " +" + panel.starCoin.lblAddedTime.text);
-                Engine.Run(0.5f);
-            }
-            output.WriteLine(PlayerPrefs.GetString("settingsData"));
-            foreach (var e in Engine.Exceptions) output.WriteLine(e.ToString());
+            RunTo(player, LevelScenes.GoalAt.x - 1f);
+            Engine.Step(10);
+        }
+
+        private static List<T> Heard<T>() where T : Message
+        {
+            var heard = new List<T>();
+            Messenger.AddListener<T>(m => heard.Add(m));
+            return heard;
         }
 
         [Fact]
-        public void StartALevel()
+        public void StartingALevelWarpsThePlayerInAndItsFirstTapStartsTheTimer()
         {
             PlayerController player = StartLevel();
-            Assert.NotNull(player);
-            output.WriteLine(player.transform.position + " " + player.currentState + " " + PlayerController.instance.controller.collisions.below);
+            Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
+            Assert.False(PlayerInputController.instance.isAcceptingInput);
+
+            Engine.Run(1.1f);
+            Assert.True(PlayerInputController.instance.isAcceptingInput);
+            Assert.Equal(CharacterStates.GilbertIdle, player.currentState);
+            Engine.Run(1f);
+            Assert.Equal(0f, UIController.instance.GetCurrentGameTime());
+
+            var started = Heard<NLevelStarted>();
+            Tap(true);
+            Engine.Run(1f);
+            Assert.Single(started);
+            Assert.InRange(UIController.instance.GetCurrentGameTime(), 1f, 1.2f);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TapsOnTheRightAndLeftHalvesRunAndTurnThePlayer()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Run(0.5f);
+            float x = player.transform.position.x;
+            Assert.True(x > 2f);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+
+            Tap(false);
+            Engine.Run(0.5f);
+            Assert.Equal(-1, player.WalkDirection);
+            Assert.True(player.transform.position.x < x - 1f);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+        }
+
+        [Fact]
+        public void ATapOnTheFacingSideJumpsAndThePlayerLandsOnTheGround()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Tap(true, 0.3f);
+            Engine.Run(0.2f);
+            Assert.True(player.transform.position.y > 2f);
+            Assert.False(player.controller.collisions.below);
+
+            Engine.Run(1f);
+            Assert.Equal(0f, player.transform.position.y, 2);
+            Assert.True(player.controller.collisions.below);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+        }
+
+        [Fact]
+        public void ThePlayerSlidesDownAWallAndJumpsOffIt()
+        {
+            PlayerController player = Ready();
+            Tap(false);
+            Engine.Run(0.8f);
+            Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
+            Assert.Equal(LevelScenes.WallAt + 0.5f, player.transform.position.x, 2);
+
+            Tap(false, 0.3f);
+            Engine.Run(0.5f);
+            Assert.Equal(CharacterStates.GilbertWallSlide, player.currentState);
+            Assert.True(player.controller.collisions.left);
+            float y = player.transform.position.y;
+            Assert.True(player.velocity.y < 0f);
+
+            Tap(true);
+            Assert.Equal(CharacterStates.GilbertWallSlideJump, player.currentState);
+            Engine.Run(0.1f);
+            Assert.True(player.transform.position.x > LevelScenes.WallAt + 1.5f);
+            Assert.True(player.transform.position.y > y);
+        }
+
+        [Fact]
+        public void FallingIntoThePitPlaysTheDeathAndRespawnsAtTheLastCheckpoint()
+        {
+            PlayerController player = Ready();
+            var kills = new List<KillType>();
+            Messenger.AddListener<CTriggerPlayerDeath>(m => kills.Add(m.killtype));
+            var events = new List<CharacterAnimatorEvent>();
+            Messenger.AddListener<NAnimatorEvent>(m => events.Add(m.animEvent), player.gameObject);
+
+            Tap(true);
+            Engine.Run(5.5f);
+            Assert.Equal(new[] { KillType.Offscreen }, kills);
+            Assert.Equal(new[] { CharacterAnimatorEvent.DeathStart, CharacterAnimatorEvent.DeathRespawn, CharacterAnimatorEvent.DeathComplete }, events.FindAll(e => e.ToString().StartsWith("Death")));
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.CheckpointAt, player.transform.position), 2);
+            Assert.Equal(CharacterStates.GilbertIdle, player.currentState);
+
+            Tap(true);
+            Engine.Run(0.3f);
+            Assert.True(player.transform.position.x > LevelScenes.CheckpointAt.x + 1f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheLevelsObjectsRespawnWithThePlayer()
+        {
+            PlayerController player = Ready();
+            GameObject coin = GameObject.Find("Coin");
+            var game = UIController.instance.GetComponentInChildren<GameUI>(true);
+            Tap(true);
+            RunTo(player, LevelScenes.PitFrom);
+            Engine.Run(0.2f);
+            Assert.False(coin.activeSelf);
+            Assert.Equal("1", game.coinCounterLabel.text);
+
+            Engine.Run(3f);
+            Assert.True(coin.activeSelf);
+            Assert.Equal("0", game.coinCounterLabel.text);
+        }
+
+        [Fact]
+        public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
+        {
+            PlayerController player = Ready();
+            var completed = Heard<NLevelCompleted>();
+            var scores = Heard<NNewScoreData>();
+            var posted = new List<float>();
+            Messenger.AddListener<NPostScore>(m => posted.Add(m.timeScore));
+
+            PlayToTheGoal(player);
+            Assert.Single(completed);
+            float duration = scores[0].duration;
+            Assert.Equal(1, scores[0].numCoins);
+            Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal("--:--", Score.txtBestScoreTime.text);
+
+            Engine.Run(6f);
+            // Three missing eggs cost 90 s, 49 missing coins 49 + 10 s.
+            float total = duration + 90 + 59;
+            Assert.Equal(total.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal(total.FormatTimeToString(), Score.txtBestScoreTime.text);
+            Assert.Equal("1", Score.starCoin.counter.labelValue.text);
+            Assert.Equal("0", Score.starEgg.counter.labelValue.text);
+            Assert.Equal(new[] { total }, posted);
+            Assert.Equal(total, SaveManager.GetHighscoreTimeCurrentLevel(), 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheScorePanelsRetryButtonReplaysTheLevel()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            Engine.Run(3f);
+
+            Engine.Click(Score.btnRetry.gameObject);
+            PlayerController replay = LevelLoaded();
+            Assert.NotSame(player, replay);
+            Assert.Equal((Vector3)LevelScenes.Start, replay.transform.position);
+            Engine.Run(1.1f);
+            Assert.False(Score.gameObject.activeSelf);
+            Assert.Equal(0f, UIController.instance.GetCurrentGameTime());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PauseStopsTimeShowsTheRunAndContinues()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Run(1.8f);
+            Engine.Key(KeyCode.Escape, true);
+            Engine.Step();
+            Engine.Key(KeyCode.Escape, false);
+            Engine.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Pause.gameObject.activeSelf);
+            Assert.Equal(UIController.instance.GetCurrentGameTime().FormatTimeToString(), Pause.txtCurrentTime.text);
+            Assert.Equal("--:--", Pause.txtBestTime.text);
+            Assert.Equal("1", Pause.txtCoins.text);
+            float x = player.transform.position.x;
+            Engine.Run(1f);
+            Assert.Equal(x, player.transform.position.x);
+
+            Engine.Click(Pause.btnContinue.gameObject);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Pause.gameObject.activeSelf);
+            Assert.True(player.transform.position.x > x);
+        }
+
+        [Fact]
+        public void PausesRestartButtonReplaysTheLevelAtFullSpeed()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+
+            Engine.Click(Pause.btnRestart.gameObject);
+            PlayerController replay = LevelLoaded();
+            Assert.NotSame(player, replay);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Pause.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheGameTimerShowsOnlyWithItsSetting()
+        {
+            PlayerController player = Ready();
+            GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
+            Tap(true);
+            Engine.Run(1f);
+            Assert.False(timer.gameObject.activeSelf);
+
+            var settings = UIController.instance.GetPanel<SettingsPanel>();
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+            Engine.Click(Pause.btnSettings.gameObject);
+            Engine.Run(1f);
+            Engine.Click(settings.chkGameTimer.gameObject);
+            Engine.Run(1f);
+            Assert.True(SaveManager.isSettingsGameTimer);
+            Assert.True(timer.gameObject.activeSelf);
+            Engine.Run(0.5f);
+            Assert.Equal(timer.currentTime.FormatTimeToString(), timer.label.text);
+        }
+
+        [Fact]
+        public void TheRocketsCountdownEndsItAndGivesThePukeBack()
+        {
+            PlayerController player = Ready();
+            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            var complete = Heard<NCountdownTimerComplete>();
+            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            Engine.Run(0.5f);
+            Assert.Equal(PukeType.Rocket, player.currentPukeType);
+            Assert.True(countdown.gameObject.activeSelf);
+            Assert.Equal("1", countdown.label.text);
+
+            Engine.Run(1.6f);
+            Assert.Single(complete);
+            Assert.Equal(PukeType.Normal, player.currentPukeType);
+            Engine.Run(2f);
+            Assert.False(countdown.gameObject.activeSelf);
         }
     }
 }
