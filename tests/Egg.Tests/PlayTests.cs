@@ -257,6 +257,27 @@ namespace Egg.Tests
         }
 
         [Fact]
+        public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
+        {
+            PlayerController player = Ready();
+            var stars = new List<int>();
+            var times = new List<float>();
+            Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
+            for (int egg = 0; egg < 3; egg++)
+                for (int piece = 0; piece < GoldenEggUI.MAX_PIECES; piece++) Messenger.Dispatch(new NGoldenEggPiecePickup { eggIndex = egg });
+            for (int coin = 0; coin < 49; coin++) Messenger.Dispatch(new NCoinPiecePickup { isFirstPiece = true });
+
+            PlayToTheGoal(player);
+            float duration = UIController.instance.GetCurrentGameTime();
+            Engine.Run(4f);
+            Assert.Equal(new[] { 3 }, stars);
+            Assert.Equal(new[] { duration }, times);
+            Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal("50", Score.starCoin.counter.labelValue.text);
+            Assert.Equal("3", Score.starEgg.counter.labelValue.text);
+        }
+
+        [Fact]
         public void TheScorePanelsRetryButtonReplaysTheLevel()
         {
             PlayerController player = Ready();
