@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class Application
     {
         internal static string dataPathOverride;
+        static Application() { Engine.OnReset += () => quitRequested = false; }
         public static string persistentDataPath { get { return Engine.DataPath; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }

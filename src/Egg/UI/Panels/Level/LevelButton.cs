@@ -438,16 +438,14 @@ namespace Egg.UI.Panels.Level
 		}
 		
 		/// <summary>
-		/// Stays disabled while locked, while not activated in the stored snapshot, or before this
-		/// level has a snapshot, whatever is passed in.
+		/// Stays disabled while not activated in the stored snapshot, or before this level has a
+		/// snapshot, whatever is passed in; a locked button takes the value, so a tap can say it is locked.
 		/// </summary>
 		public override void SetEnabled( bool isEnabled )
 		{
 			if( levelID != null && _tempSaveData.ContainsKey( levelID ) )
 			{
-				if( _isLocked )
-					isEnabled = false;
-				else
+				if( !_isLocked )
 				{
 					LevelSaveData tempSaveData = _tempSaveData[ levelID ];
 					if( !tempSaveData.isActivated )
