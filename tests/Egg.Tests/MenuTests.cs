@@ -31,9 +31,7 @@ namespace Egg.Tests
             bool reveal = false;
             SaveManager.CheckUnlockNewLevel(ref reveal);
             SaveManager.Save();
-            Engine.Reset();
-            Engine.DataPath = dataPath;
-            GameStatics.Reset();
+            ProgressTests.Restart(dataPath);
         }
 
         /// <summary>Starts the game and lets it run past the logo to the menu.</summary>
@@ -60,7 +58,7 @@ namespace Egg.Tests
 
         private static LevelButton Level(string levelID) { return Shown<LevelMenu>().levelButtons.First(b => b.levelID == levelID); }
 
-        private static JSONNode SavedSettings { get { return JSON.Parse(PlayerPrefs.GetString("settingsData"))["settings"]; } }
+        private static JSONNode SavedSettings { get { return ProgressTests.Saved["settings"]; } }
 
         [Fact]
         public void AColdStartWithNoSaveShowsTheLogoThenStartsTheTutorial()
@@ -205,7 +203,7 @@ namespace Egg.Tests
 
             foreach (LevelButton btn in Shown<LevelMenu>().levelButtons)
                 Assert.True(btn.gameObject.activeInHierarchy && !btn.isLocked, btn.levelID);
-            JSONArray saved = JSON.Parse(PlayerPrefs.GetString("settingsData"))["stats"]["levelStats"]["saveDataPerLevel"].AsArray;
+            JSONArray saved = ProgressTests.Saved["stats"]["levelStats"]["saveDataPerLevel"].AsArray;
             Assert.Equal(LevelDataManager.GetLevelCount(), saved.Count);
             for (int i = 0; i < saved.Count; i++) Assert.True(saved[i]["isActivated"].AsBool);
             Assert.Empty(Engine.Exceptions);

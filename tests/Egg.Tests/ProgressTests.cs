@@ -108,29 +108,29 @@ namespace Egg.Tests
             SaveManager.Init();
             SaveManager.CheckUnlockNewLevel(ref secrets);
             Assert.False(SaveManager.GetIsActivated(SaveManager.GetLevelData("level_01")));
-            Assert.False(SaveManager.CheckLevelRequiredComplete("level_01"));
 
             Enter("tutorial");
             Post(30f, stars: 3);
             SaveManager.CheckUnlockNewLevel(ref secrets);
-            Assert.True(secrets);
+            Assert.False(secrets);
             Assert.True(SaveManager.GetIsActivated(SaveManager.GetLevelData("level_01")));
-            Assert.False(SaveManager.CheckLevelRequiredComplete("level_02"));
+            Assert.False(SaveManager.CheckLevelRequiredComplete("supersecret_rocket"));
 
-            Enter("level_01");
-            Post(30f);
-            SaveManager.CheckUnlockNewLevel(ref secrets);
-            Enter("level_02");
-            Post(30f);
-            SaveManager.CheckUnlockNewLevel(ref secrets);
-            Assert.True(SaveManager.CheckLevelRequiredComplete("level_03"));
-            Assert.False(SaveManager.GetIsActivated(SaveManager.GetLevelData("level_03")), "4 stars needed, 3 won");
+            foreach (string id in new[] { "level_01", "level_02", "level_03", "aunt_boss" })
+            {
+                Enter(id);
+                Post(30f, stars: 1);
+                SaveManager.CheckUnlockNewLevel(ref secrets);
+            }
+            Assert.True(secrets);
+            Assert.True(SaveManager.CheckLevelRequiredComplete("supersecret_rocket"));
+            Assert.False(SaveManager.GetIsActivated(SaveManager.GetLevelData("supersecret_rocket")), "8 stars needed, 7 won");
 
-            Post(29f, stars: 1);
+            Post(29f, stars: 2);
             SaveManager.CheckUnlockNewLevel(ref secrets);
             Restart(dataPath);
-            Assert.True(SaveManager.GetIsActivated(SaveManager.GetLevelData("level_03")));
-            Assert.False(SaveManager.GetIsActivated(SaveManager.GetLevelData("aunt_boss")));
+            Assert.True(SaveManager.GetIsActivated(SaveManager.GetLevelData("supersecret_rocket")));
+            Assert.False(SaveManager.GetIsActivated(SaveManager.GetLevelData("supersecret_clouds")));
         }
 
         [Fact]
