@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using BitBenderGames;
 using Egg.Managers;
 using Egg.UI;

@@ -3,7 +3,6 @@ using System.Linq;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.UI;
-using Egg.UI.Buttons;
 using Egg.UI.Panels;
 using Egg.UI.Panels.Level;
 using SimpleJSON;
