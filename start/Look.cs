@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Egg.Characters.Player;
 using Egg.UI;
 using Egg.UI.Buttons;
 using Egg.UI.Panels.Level;
@@ -14,7 +15,7 @@ namespace Start
 {
     /// <summary>
     /// Prints what a player would see: the loaded scenes, each open panel with its texts and
-    /// buttons, the menu buttons and the level map.
+    /// buttons, the menu buttons, the player and the level map.
     /// </summary>
     public static class Look
     {
@@ -32,6 +33,8 @@ namespace Start
                 Console.WriteLine("menu" + Contents(menu.transform));
             foreach (GameUI game in UnityEngine.Object.FindObjectsOfType<GameUI>())
                 Console.WriteLine("game ui" + Contents(game.transform));
+            foreach (PlayerController player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
+                Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name);
             foreach (LevelMenu map in UnityEngine.Object.FindObjectsOfType<LevelMenu>())
             {
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);

@@ -48,14 +48,18 @@ namespace Start
             var pause = Panel<PauseGamePanel>(ui);
             Label(pause.transform, "Paused", "pausePanel.title");
             for (int i = 0; i < 3; i++) pause.eggs.Add(Make.Ui<GoldenEggUI>("Egg" + (i + 1), pause.transform));
+            foreach (GoldenEggUI egg in pause.eggs) egg.gameObject.AddComponent<Animator>();
 
             var score = Make.Ui<ScorePanel>("ScorePanel", ui, 640, 360, 1280, 720);
             score.starLevelComplete = ScoreStar(score.transform, "starLevelComplete", Star.StarType.LevelComplete);
             score.starEgg = ScoreStar(score.transform, "starEgg", Star.StarType.Egg);
             score.starCoin = ScoreStar(score.transform, "starCoin", Star.StarType.Coin);
             Make.Wire(score);
+            LevelUi.ScoreBalloons(score);
 
-            Panel<InputTutorialPanel>(ui);
+            var tutorial = Panel<InputTutorialPanel>(ui);
+            tutorial.isClosingOtherPanels = false;
+            tutorial.isIgnoringBackButton = true;
             Panel<StickyTutorialPanel>(ui);
             Panel<FramePanel>(ui);
 
@@ -70,6 +74,7 @@ namespace Start
                 game.goldenEggs.Add(egg);
             }
             Make.Wire(game);
+            game.gameCountdownTimer.gameObject.SetActive(false);
 
             var menu = Make.Ui<MenuUI>("MenuUI", ui, 640, 360, 1280, 720);
             menu.btnSettings = Button<BasicButton>("btnSettings", menu.transform, 580, -300);
@@ -81,7 +86,7 @@ namespace Start
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = LayerMask.NameToLayer("UI");
 
             // Added last, as in the scene file: its Init indexes the panels above.
-            root.AddComponent<UIController>();
+            root.AddComponent<UIController>().shaderVariants = new ShaderVariantCollection();
         }
 
         /// <summary>A panel over the whole screen, its buttons and labels wired as the inspector does.</summary>

@@ -9,8 +9,8 @@ using Egg.Puke;
 using Egg.UI;
 using Egg.UI.Game;
 using Egg.UI.Panels;
-using Egg.UI.Panels.Score;
 using Egg.Utils;
+using SimpleJSON;
 using SollaVik;
 using Start;
 using UnityEngine;
@@ -24,45 +24,22 @@ namespace Egg.Tests
         private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
-        /// <summary>The game UI until the UI scene is built: the panels a level uses.</summary>
-        private static void TestUi()
+        /// <summary>Starts the game with the tutorial played, and level 1 from the map and its start panel.</summary>
+        private PlayerController StartLevel()
         {
-            RectTransform root = Make.Object("UI", null, true).GetComponent<RectTransform>();
-            root.gameObject.AddComponent<Canvas>();
-            root.gameObject.AddComponent<UIController>().shaderVariants = new ShaderVariantCollection();
-            Make.Wire(Make.Ui<PreloaderPanel>("PreloaderPanel", root));
-            InputTutorialPanel tutorial = Make.Wire(Make.Ui<InputTutorialPanel>("InputTutorialPanel", root));
-            tutorial.isClosingOtherPanels = false;
-            tutorial.isIgnoringBackButton = true;
-            Make.Wire(Make.Ui<SettingsPanel>("SettingsPanel", root));
-            Make.Wire(Make.Ui<MenuUI>("MenuUI", root));
-            ScorePanel score = Make.Wire(Make.Ui<ScorePanel>("ScorePanel", root));
-            score.starLevelComplete.type = Star.StarType.LevelComplete;
-            score.starEgg.type = Star.StarType.Egg;
-            score.starCoin.type = Star.StarType.Coin;
-            LevelUi.ScoreBalloons(score);
-            PauseGamePanel pause = Make.Wire(Make.Ui<PauseGamePanel>("PauseGamePanel", root));
-            GameUI game = Make.Wire(Make.Ui<GameUI>("GameUI", root));
-            for (int i = 0; i < 3; i++)
-            {
-                pause.eggs.Add(Make.Ui<GoldenEggUI>("Egg", pause.transform));
-                pause.eggs[i].gameObject.AddComponent<Animator>();
-                game.goldenEggs.Add(Make.Ui<GoldenEggUI>("Egg", game.transform));
-                game.goldenEggs[i].gameObject.AddComponent<Animator>();
-            }
-        }
+            JSONNode tutorial = SaveManager.GetLevelData("tutorial");
+            SaveManager.SetIsActivated(tutorial, true);
+            tutorial["highscoreTime"].AsFloat = 40f;
+            bool reveal = false;
+            SaveManager.CheckUnlockNewLevel(ref reveal);
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
 
-        /// <summary>Starts level 1 as the menu does and returns the player as its scene has loaded.</summary>
-        private static PlayerController StartLevel()
-        {
-            Scenes.RegisterAll();
-            Engine.RegisterScene("UI", "Assets/Scenes/UI.unity", TestUi);
-            Engine.RegisterScene("Audio", "Assets/Scenes/Audio.unity", () => Make.Add<Fabric.FabricManager>("Fabric"));
-            SceneManager.LoadScene("Main");
-            Engine.Step();
-            LoadManager.LoadPersistentScenes(new GameObject("Boot").AddComponent<Egg.Helpers.AudioListenerHelper>());
-            Engine.Run(1f);
-            LoadManager.LoadGame(LevelDataManager.GetLevelData(1));
+            Scenes.Boot();
+            Engine.Run(3f);
+            Engine.Click(GameObject.Find("level_01"));
+            Engine.Run(1.5f);
+            Engine.Click(GameObject.Find("btnPlay"));
             return LevelLoaded();
         }
 
@@ -73,7 +50,7 @@ namespace Egg.Tests
         }
 
         /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
-        private static PlayerController Ready()
+        private PlayerController Ready()
         {
             PlayerController player = StartLevel();
             Engine.Run(1.1f);
