@@ -10,8 +10,8 @@ namespace Start
 {
     /// <summary>
     /// One scene per level of LevelData.json, under Assets/Scenes/Levels/, all with the same
-    /// layout: a wall at the left, the start, ground, a checkpoint, a coin, a pit with a kill zone, more
-    /// ground and the goal, whose trigger completes the level.
+    /// layout: a wall at the left, the start, ground, a checkpoint, a coin, a pit with a kill
+    /// zone, more ground and the goal, whose trigger completes the level.
     /// </summary>
     public static class LevelScenes
     {
@@ -56,7 +56,7 @@ namespace Start
         /// enemies react to, a grip collider at the hands, the puke, the death puke and the
         /// animator with the states whose events the controller waits on.
         /// </summary>
-        public static PlayerController Player()
+        private static PlayerController Player()
         {
             PlayerController player = Make.Add<PlayerController>("Player");
             player.gameObject.layer = PlayerLayer;

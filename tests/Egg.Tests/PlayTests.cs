@@ -272,6 +272,22 @@ namespace Egg.Tests
         }
 
         [Fact]
+        public void TheScorePanelsNextButtonGoesBackToTheMapWithTheNextLevelChosen()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            Engine.Run(3f);
+
+            Engine.Click(Score.btnNext.gameObject);
+            Engine.Run(5f);
+            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Game").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Equal("3: STICKY SITUATION", Object.FindObjectOfType<StartLevelPanel>().lblTitle.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void PauseStopsTimeShowsTheRunAndContinues()
         {
             PlayerController player = Ready();
@@ -312,6 +328,22 @@ namespace Egg.Tests
             Engine.Run(1.5f);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Pause.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PausesMenuButtonGoesBackToTheMap()
+        {
+            Ready();
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+
+            Engine.Click(Pause.btnMainMenu.gameObject);
+            Engine.Run(3f);
+            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Null(Object.FindObjectOfType<StartLevelPanel>());
+            Assert.Equal(1f, Time.timeScale);
             Assert.Empty(Engine.Exceptions);
         }
 
