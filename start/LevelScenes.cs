@@ -21,6 +21,16 @@ namespace Start
         /// <summary>The pit between the two grounds, from x 12 to 14.</summary>
         public const float PitFrom = 12f, PitTo = 14f, WallAt = -4f;
 
+        /// <summary>What a level holds besides the shared layout, by sceneID.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, System.Action> extras = new System.Collections.Generic.Dictionary<string, System.Action>
+        {
+            { "Tutorial", IntroLevel.Build },
+            { "Level01", PukeLevel.Build },
+            { "Level02", EnemyLevel.Build },
+            { "Level03", PropsLevel.Build },
+            { "AuntBoss", AuntBossLevel.Build },
+        };
+
         public static void RegisterAll()
         {
             LayerMask.SetLayerName(GroundLayer, "Ground");
@@ -28,7 +38,9 @@ namespace Start
             for (int i = 0; i < LevelDataManager.GetLevelCount(); i++)
             {
                 string id = LevelDataManager.GetLevelData(i).sceneID;
-                Engine.RegisterScene(id, "Assets/Scenes/Levels/" + id + ".unity", Build);
+                System.Action extra;
+                extras.TryGetValue(id, out extra);
+                Engine.RegisterScene(id, "Assets/Scenes/Levels/" + id + ".unity", () => { Build(); if (extra != null) extra(); });
             }
         }
 
