@@ -18,10 +18,16 @@ namespace Start
         {
             GameManager game = Make.Add<GameManager>("GameManager");
             game.pukeDatabase = ScriptableObject.CreateInstance<PukeDatabase>();
+            // One stain for the floor, the walls and the ceiling, each within 45 degrees of its surface.
+            WorldPuke stain = Make.Prefab("World puke").AddComponent<WorldPuke>();
+            stain.gameObject.AddComponent<SpriteRenderer>();
+            var stains = ScriptableObject.CreateInstance<WorldPukeData>();
+            foreach (float angle in new[] { 90f, 0f, 180f, -90f })
+                stains.graphics.Add(new WorldPukeData.WorldPukeGraphics { surfaceAngle = angle, angleRange = 45f, graphics = stain });
             foreach (PukeType type in Enum.GetValues(typeof(PukeType)))
             {
                 if (type == PukeType.None) continue;
-                game.pukeDatabase.pukeData.Add(new PukeDatabase.PukeData { type = type, groundMaterial = new Material { name = type + " puke" }, poolMaterial = new Material { name = type + " pool" } });
+                game.pukeDatabase.pukeData.Add(new PukeDatabase.PukeData { type = type, groundMaterial = new Material { name = type + " puke" }, poolMaterial = new Material { name = type + " pool" }, worldPukeData = stains });
             }
 
             Make.Add<PlayerInputController>("PlayerInputController");

@@ -91,13 +91,16 @@ namespace Start
             State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
             State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
             State(animator, "WallSlide_end", 0.2f, 0.2f, CharacterAnimatorEvent.WallIdleStart);
+            animator.AddState("Run", 0.4f, true);
+            animator.AddEvent("Run", 0.1f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
+            animator.AddEvent("Run", 0.3f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
 
             player.bodyCollider = Trigger<BodyCollider>("Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.8f, 1.3f));
             player.bulletStormBodyCollider = Trigger<BodyCollider>("Bullet Storm Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.6f, 0.6f));
             player.bulletStormBodyCollider.gameObject.SetActive(false);
             Trigger<GripCollider>("Grip", player.transform, new Vector2(0f, 1.45f), new Vector2(0.6f, 0.3f));
 
-            Make.Add<PukeController>("Puke", player.transform);
+            Puke(Make.Add<PukeController>("Puke", player.transform).GetComponent<ParticleSystem>());
             DeathPuke deathPuke = Make.Add<DeathPuke>("DeathPuke", player.transform);
             GameObject splash = Make.Object("Splash", deathPuke.transform);
             splash.AddComponent<Animator>();
@@ -105,6 +108,23 @@ namespace Start
 
             player.transform.position = Start;
             return player;
+        }
+
+        /// <summary>The puke leaves the mouth forward and down (the player's x scale is -1 facing right), falls and stains what it hits.</summary>
+        private static void Puke(ParticleSystem puke)
+        {
+            puke.transform.localPosition = new Vector3(0f, 1.2f, 0f);
+            puke.transform.localRotation = Quaternion.Euler(0f, 0f, -135f);
+            ParticleSystem.MainModule main = puke.main;
+            main.startSpeed = 8.5f;
+            main.startLifetime = 2f;
+            main.gravityModifier = 1f;
+            main.simulationSpace = ParticleSystemSimulationSpace.World;
+            ParticleSystem.EmissionModule emission = puke.emission;
+            emission.rateOverTime = 60f;
+            ParticleSystem.CollisionModule collision = puke.collision;
+            collision.enabled = true;
+            collision.collidesWith = ~(1 << PlayerLayer);
         }
 
         /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given.</summary>

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Egg.Characters.Player;
+using Egg.Puke;
 using Egg.UI;
 using Egg.UI.Buttons;
 using Egg.UI.Panels.Level;
+using Egg.World;
+using Puke;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,7 +18,7 @@ namespace Start
 {
     /// <summary>
     /// Prints what a player would see: the loaded scenes, each open panel with its texts and
-    /// buttons, the menu buttons, the player and the level map.
+    /// buttons, the menu buttons, the player, the puke and the level map.
     /// </summary>
     public static class Look
     {
@@ -34,7 +37,11 @@ namespace Start
             foreach (GameUI game in UnityEngine.Object.FindObjectsOfType<GameUI>())
                 Console.WriteLine("game ui" + Contents(game.transform));
             foreach (PlayerController player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
-                Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name);
+                Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name + ", puke " + player.currentPukeType);
+            foreach (WorldPukeParent world in UnityEngine.Object.FindObjectsOfType<WorldPukeParent>())
+                Console.WriteLine("puke stains:" + string.Concat(world.GetComponentsInChildren<WorldPuke>().GroupBy(w => w.pukeType).Select(g => " " + g.Count() + " " + g.Key)));
+            foreach (DynamicPukePool pool in UnityEngine.Object.FindObjectsOfType<DynamicPukePool>())
+                Console.WriteLine("puke pool: " + pool.pukeType + ", " + (pool.FillValue * 100).ToString("0") + "% full");
             foreach (LevelMenu map in UnityEngine.Object.FindObjectsOfType<LevelMenu>())
             {
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);

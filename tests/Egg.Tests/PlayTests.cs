@@ -25,7 +25,7 @@ namespace Egg.Tests
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
         /// <summary>Starts the game with the tutorial played, and level 1 from the map and its start panel.</summary>
-        private PlayerController StartLevel()
+        internal static PlayerController StartLevel(string dataPath)
         {
             JSONNode tutorial = SaveManager.GetLevelData("tutorial");
             SaveManager.SetIsActivated(tutorial, true);
@@ -43,21 +43,21 @@ namespace Egg.Tests
             return LevelLoaded();
         }
 
-        private static PlayerController LevelLoaded()
+        internal static PlayerController LevelLoaded()
         {
             for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
             return PlayerController.instance;
         }
 
         /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
-        private PlayerController Ready()
+        internal static PlayerController Ready(string dataPath)
         {
-            PlayerController player = StartLevel();
+            PlayerController player = StartLevel(dataPath);
             Engine.Run(1.1f);
             return player;
         }
 
-        private static void Tap(bool right, float seconds = 0.1f)
+        internal static void Tap(bool right, float seconds = 0.1f)
         {
             Vector2 at = new Vector2(right ? 960f : 320f, 360f);
             Engine.Touch(0, at, true);
@@ -66,7 +66,7 @@ namespace Egg.Tests
             Engine.Step();
         }
 
-        private static void RunTo(PlayerController player, float x)
+        internal static void RunTo(PlayerController player, float x)
         {
             for (int i = 0; i < 600 && player.transform.position.x < x; i++) Engine.Step();
         }
@@ -81,7 +81,7 @@ namespace Egg.Tests
             Engine.Step(10);
         }
 
-        private static List<T> Heard<T>() where T : Message
+        internal static List<T> Heard<T>() where T : Message
         {
             var heard = new List<T>();
             Messenger.AddListener<T>(m => heard.Add(m));
@@ -91,7 +91,7 @@ namespace Egg.Tests
         [Fact]
         public void StartingALevelWarpsThePlayerInAndItsFirstTapStartsTheTimer()
         {
-            PlayerController player = StartLevel();
+            PlayerController player = StartLevel(dataPath);
             Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
             Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
             Assert.False(PlayerInputController.instance.isAcceptingInput);
@@ -113,7 +113,7 @@ namespace Egg.Tests
         [Fact]
         public void TapsOnTheRightAndLeftHalvesRunAndTurnThePlayer()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Run(0.5f);
             float x = player.transform.position.x;
@@ -130,7 +130,7 @@ namespace Egg.Tests
         [Fact]
         public void ATapOnTheFacingSideJumpsAndThePlayerLandsOnTheGround()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Tap(true, 0.3f);
             Engine.Run(0.2f);
@@ -146,7 +146,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerSlidesDownAWallAndJumpsOffIt()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(false);
             Engine.Run(0.8f);
             Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
@@ -169,7 +169,7 @@ namespace Egg.Tests
         [Fact]
         public void FallingIntoThePitPlaysTheDeathAndRespawnsAtTheLastCheckpoint()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var kills = new List<KillType>();
             Messenger.AddListener<CTriggerPlayerDeath>(m => kills.Add(m.killtype));
             var events = new List<CharacterAnimatorEvent>();
@@ -191,7 +191,7 @@ namespace Egg.Tests
         [Fact]
         public void TheLevelsObjectsRespawnWithThePlayer()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             GameObject coin = GameObject.Find("Coin");
             var game = UIController.instance.GetComponentInChildren<GameUI>(true);
             Tap(true);
@@ -208,7 +208,7 @@ namespace Egg.Tests
         [Fact]
         public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var completed = Heard<NLevelCompleted>();
             var scores = Heard<NNewScoreData>();
             var posted = new List<float>();
@@ -236,7 +236,7 @@ namespace Egg.Tests
         [Fact]
         public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var stars = new List<int>();
             var times = new List<float>();
             Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
@@ -257,7 +257,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsRetryButtonReplaysTheLevel()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -274,7 +274,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsNextButtonGoesBackToTheMapWithTheNextLevelChosen()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -290,7 +290,7 @@ namespace Egg.Tests
         [Fact]
         public void PauseStopsTimeShowsTheRunAndContinues()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Run(1.8f);
             Engine.Key(KeyCode.Escape, true);
@@ -316,7 +316,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesRestartButtonReplaysTheLevelAtFullSpeed()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
@@ -334,7 +334,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesMenuButtonGoesBackToTheMap()
         {
-            Ready();
+            Ready(dataPath);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
 
@@ -350,7 +350,7 @@ namespace Egg.Tests
         [Fact]
         public void TheGameTimerShowsOnlyWithItsSetting()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
             Tap(true);
             Engine.Run(1f);
@@ -372,7 +372,7 @@ namespace Egg.Tests
         [Fact]
         public void TheRocketsCountdownEndsItAndGivesThePukeBack()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
             var complete = Heard<NCountdownTimerComplete>();
             Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });

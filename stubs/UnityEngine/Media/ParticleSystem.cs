@@ -30,7 +30,7 @@ namespace UnityEngine
     }
 
     /// <summary>Starts stopped. Emits at the transform along its local +X (scale sign included), gravity (0,-9.81) x gravityModifier;
-    /// with collision on, each particle step is a Physics2D ray: the hit is recorded, OnParticleCollision goes to both objects, the particle dies.</summary>
+    /// with collision on, each particle step is a Physics2D ray (triggers left out): the hit is recorded, OnParticleCollision goes to both objects, the particle dies.</summary>
     public sealed class ParticleSystem : Component
     {
         static readonly List<ParticleSystem> live = new List<ParticleSystem>();
@@ -170,7 +170,8 @@ namespace UnityEngine
                 float distance = step.magnitude;
                 if (m_CollisionEnabled && distance > 1e-6f)
                 {
-                    RaycastHit2D hit = Physics2D.Raycast(p.position, step / distance, distance, m_CollidesWith);
+                    // Trigger colliders are not collided with, as in Unity's collision module.
+                    RaycastHit2D hit = Array.Find(Physics2D.RaycastAll(p.position, step / distance, distance, m_CollidesWith), h => !h.collider.isTrigger);
                     if (hit && hit.collider != null)
                     {
                         GameObject other = hit.collider.gameObject;

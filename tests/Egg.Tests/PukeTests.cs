@@ -1,0 +1,230 @@
+using System.Collections.Generic;
+using System.Linq;
+using Egg.Characters;
+using Egg.Characters.Player;
+using Egg.Messages;
+using Egg.Puke;
+using Egg.UI;
+using Egg.UI.Game;
+using Egg.World;
+using Puke;
+using SollaVik;
+using Start;
+using UnityEngine;
+using Xunit;
+using static Egg.Tests.PlayTests;
+
+namespace Egg.Tests
+{
+    public class PukeTests : EngineTest
+    {
+        private static readonly Vector2 Right = new Vector2(960f, 360f), Left = new Vector2(320f, 360f);
+
+        private static WorldPuke[] Stains() { return Object.FindObjectOfType<WorldPukeParent>().GetComponentsInChildren<WorldPuke>(); }
+        private static DynamicPukePool Pool() { return Object.FindObjectOfType<DynamicPukePool>(); }
+        private static void ChangePuke(PukeType type) { Messenger.Dispatch(new CChangePukeType { type = type }); }
+
+        /// <summary>Runs left to the wall and jumps up along it, the finger held while the player rises.</summary>
+        private static void JumpAtTheWall()
+        {
+            Tap(false);
+            Engine.Run(0.8f);
+            Tap(false, 0.5f);
+            Engine.Run(2f);
+        }
+
+        [Fact]
+        public void JumpingPukesStainsTheWallAndGroundOnePerCellAndANewTypeRestainsThem()
+        {
+            PlayerController player = Ready(dataPath);
+            var puking = new List<bool>();
+            Messenger.AddListener<NTogglePlayerPuke>(m => puking.Add(m.isStarting));
+            JumpAtTheWall();
+            Tap(true);
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { true, false, true, false }, puking);
+            WorldPuke[] stains = Stains();
+            Assert.Contains(stains, s => s.transform.position.x == LevelScenes.WallAt && s.transform.position.y > 1f);
+            Assert.Contains(stains, s => s.transform.position.y == 0f);
+            Assert.All(stains, s => Assert.Equal(PukeType.Normal, s.pukeType));
+            var parent = Object.FindObjectOfType<WorldPukeParent>();
+
+            var hair = new List<CharacterStates>();
+            Messenger.AddListener<NAnimationStateTrigger>(m => hair.Add(m.state), player.gameObject);
+            ChangePuke(PukeType.Fire);
+            Assert.Equal(PukeType.Fire, player.currentPukeType);
+            Assert.Equal(new[] { CharacterStates.GilbertHairFire }, hair);
+            JumpAtTheWall();
+            stains = Stains();
+            Assert.Equal(stains.Length, stains.Select(s => parent.GetLoockupPosition(s.transform.position, WorldPukeController.pukeGridSize)).Distinct().Count());
+            WorldPuke[] wall = stains.Where(s => s.transform.position.x == LevelScenes.WallAt).ToArray();
+            Assert.True(wall.Count(s => s.pukeType == PukeType.Fire) > 3 * wall.Count(s => s.pukeType == PukeType.Normal));
+            Assert.All(stains.Where(s => s.pukeType == PukeType.Fire), s => Assert.Equal("Fire puke", s.GetComponent<SpriteRenderer>().sharedMaterial.name));
+
+            Messenger.Dispatch(new CClearedWorldPuke());
+            Engine.Step();
+            Assert.Empty(Stains());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void FootstepsReportThePukeOnTheGround()
+        {
+            PlayerController player = Ready(dataPath);
+            Tap(false);
+            Engine.Run(0.8f);
+            var steps = new List<PukeType>();
+            Messenger.AddListener<AFootstep>(m => steps.Add(m.groundPuke));
+            Tap(true);
+            Engine.Run(1f);
+            Assert.Equal(PukeType.Normal, steps[1]);
+            Assert.Equal(PukeType.None, steps.Last());
+        }
+
+        [Fact]
+        public void StickyPukeHoldsThePlayerOnTheWallAndUnderTheLedge()
+        {
+            PlayerController player = Ready(dataPath);
+            ChangePuke(PukeType.Sticky);
+            Tap(false);
+            Engine.Run(0.8f);
+            Engine.Touch(0, Left, true);
+            Engine.Run(0.6f);
+            Assert.Equal(CharacterStates.GilbertStickyWallStart, player.currentState);
+            float y = player.transform.position.y;
+            Engine.Run(1f);
+            Assert.Equal(y, player.transform.position.y);
+            Assert.Contains(Stains(), s => s.pukeType == PukeType.Sticky && s.transform.position.x == LevelScenes.WallAt);
+
+            Engine.Touch(0, Left, false);
+            Engine.Run(1.5f);
+            Tap(true);
+            RunTo(player, 10.5f);
+            Tap(true, 0.3f);
+            RunTo(player, PukeLevel.LedgeFrom.x + 1f);
+            Engine.Touch(0, Right, true);
+            Engine.Run(0.6f);
+            Assert.Equal(CharacterStates.GilbertStickyRoofStart, player.currentState);
+            y = player.transform.position.y;
+            Engine.Run(1f);
+            Assert.Equal(y, player.transform.position.y);
+            Assert.Equal(PukeLevel.LedgeFrom.y - 1.5f, y, 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheCheckpointGivesBackThePukeThePlayerHadThere()
+        {
+            PlayerController player = Ready(dataPath);
+            ChangePuke(PukeType.Sticky);
+            Tap(true);
+            RunTo(player, LevelScenes.CheckpointAt.x + 1f);
+            ChangePuke(PukeType.Fire);
+            Engine.Run(5f);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.CheckpointAt, player.transform.position), 2);
+            Assert.Equal(PukeType.Sticky, player.currentPukeType);
+        }
+
+        [Fact]
+        public void PukeFillsThePitsPoolThePlayerSwimsInItAndItEmptiesOnRespawn()
+        {
+            PlayerController player = Ready(dataPath);
+            DynamicPukePool pool = Pool();
+            var full = Heard<NPoolFull>();
+            var swimming = Heard<ASwimming>();
+            Tap(true);
+            RunTo(player, 10.8f);
+            Tap(true, 0.4f);
+            Engine.Run(0.6f);
+            Assert.InRange(pool.FillValue, 0.5f, 0.99f);
+
+            Tap(false);
+            Engine.Run(1f);
+            Assert.Equal(CharacterStates.GilbertSwimmingStart, player.currentState);
+            Assert.NotEmpty(swimming);
+            Assert.True(player.transform.position.y < 0f);
+            Engine.Touch(0, Right, true);
+            Engine.Run(0.5f);
+            Engine.Touch(0, Right, false);
+            Assert.Equal(1f, pool.FillValue);
+            Assert.Single(full);
+
+            Messenger.Dispatch(new CTriggerPlayerDeath { killtype = KillType.Normal });
+            Engine.Run(3f);
+            Assert.Equal(0f, pool.FillValue);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AStickyPoolBouncesThePlayerOut()
+        {
+            PlayerController player = Ready(dataPath);
+            var bounces = Heard<CTriggerPlayerPoolBounce>();
+            ChangePuke(PukeType.Sticky);
+            Tap(true);
+            RunTo(player, 10.8f);
+            Tap(true, 0.4f);
+            Engine.Run(0.6f);
+            Assert.Equal(PukeType.Sticky, Pool().pukeType);
+
+            Tap(false);
+            for (int i = 0; i < 90 && bounces.Count == 0; i++) Engine.Step();
+            Assert.Single(bounces);
+            Assert.Equal(Pool().FillValue, bounces[0].fillValue);
+            Assert.True(player.velocity.y > 0f);
+            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
+        }
+
+        [Fact]
+        public void PukeFillsTheBucketDissolvesTheBlobAndFlipsTheSwitch()
+        {
+            PlayerController player = Ready(dataPath);
+            var bucket = Object.FindObjectOfType<PukeToActivate>();
+            GameObject blob = GameObject.Find("Puke blob");
+            Animator lamp = GameObject.Find("Puke switch").GetComponent<Animator>();
+            Tap(true);
+            RunTo(player, 6.5f);
+            Tap(true, 0.4f);
+            Engine.Run(0.6f);
+            Assert.InRange(bucket.currentPuke, 1, 5);
+            Assert.False(blob.activeSelf);
+            Assert.True(lamp.GetCurrentAnimatorStateInfo(0).IsName("On"));
+        }
+
+        [Fact]
+        public void LandingOnTheAbilityEggGivesThePlayerTheRocketForItsDuration()
+        {
+            PlayerController player = Ready(dataPath);
+            var egg = Object.FindObjectOfType<AbilityEnemy>();
+            var ability = Heard<CTriggerNewPlayerAbility>();
+            var cracks = Heard<CTriggerAbilityEggCrack>();
+            var complete = Heard<NCountdownTimerComplete>();
+            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            Tap(true);
+            RunTo(player, 10.5f);
+            Tap(true, 0.3f);
+            RunTo(player, 18f);
+            Tap(true, 0.4f);
+            Engine.Run(0.3f);
+            Tap(false);
+            Tap(false, 0.4f);
+            Engine.Run(1f);
+            Assert.Same(egg, ability.Single().abilityEnemy);
+            Assert.True(egg.IsDead);
+            for (int i = 0; i < 180 && player.currentPukeType != PukeType.Rocket; i++) Engine.Step();
+            Assert.Single(cracks);
+            Assert.True(egg.animator.GetCurrentAnimatorStateInfo(0).IsName("Crack"));
+            Assert.Equal(PukeType.Rocket, player.currentPukeType);
+            Assert.Equal("3", countdown.label.text);
+            float y = player.transform.position.y;
+            Engine.Run(1f);
+            Assert.True(player.transform.position.y > y + 10f);
+            Assert.Equal(CharacterStates.GilbertJetpackStart, player.currentState);
+
+            Engine.Run(2.5f);
+            Assert.Single(complete);
+            Assert.Equal(PukeType.Normal, player.currentPukeType);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
