@@ -74,6 +74,7 @@ namespace Start
             player.gameObject.layer = PlayerLayer;
             player.disableOnKill = false;
             player.wallLeap = new Vector2(10f, 16f);
+            player.gripLeap = new Vector2(8f, 16f);
             player.GetComponent<Controller2D>().collisionMask = 1 << GroundLayer;
             BoxCollider2D box = player.GetComponent<BoxCollider2D>();
             box.size = new Vector2(1f, 1.5f);
@@ -115,7 +116,7 @@ namespace Start
         }
 
         /// <summary>A coin: it spins until the player takes it, then its pickup clip counts it and it goes.</summary>
-        private static void Coin(Vector2 at)
+        public static void Coin(Vector2 at)
         {
             Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true).gameObject.AddComponent<Pickup>();
             coin.killDisableTimer = 0.5f;
@@ -128,7 +129,7 @@ namespace Start
         }
 
         /// <summary>A box from min to max; a trigger stands on its bottom centre, a solid sits on its centre.</summary>
-        private static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false)
+        public static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false)
         {
             BoxCollider2D box = Make.Add<BoxCollider2D>(name);
             box.gameObject.layer = layer;

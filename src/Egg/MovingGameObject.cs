@@ -32,9 +32,13 @@ namespace Egg
             _lastPosition = transform.position;
             if (moved == Vector3.zero || moved.sqrMagnitude > teleportDistance * teleportDistance || platformCollider == null) return;
 
+            // Only characters within this frame's move of the collider can ride, hold or be pushed;
+            // MoveByPlatform would carry any other one whose input runs along the move.
+            Bounds bounds = platformCollider.bounds;
+            Bounds reach = new Bounds(bounds.center, bounds.size + Vector3.one * (2f * moved.magnitude + 0.1f));
             foreach (Controller2D rider in _riders)
             {
-                if (rider != null) rider.MoveByPlatform(moved, platformCollider);
+                if (rider != null && reach.Intersects(rider.collider.bounds)) rider.MoveByPlatform(moved, platformCollider);
             }
         }
     }

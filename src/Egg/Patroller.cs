@@ -223,7 +223,7 @@ public class Patroller : MovingGameObject, IRespawnable, ITriggerable
         // position.
         if (oneshot && (!oneshotstarted || oneshotDone))
         {
-            oneshotDone = path.GetNextPositionOneshot(ref pathPosition, 0, out position);
+            oneshotDone |= path.GetNextPositionOneshot(ref pathPosition, 0, out position);
         }
         else if (oneshot)
         {

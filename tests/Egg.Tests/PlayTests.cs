@@ -43,7 +43,7 @@ namespace Egg.Tests
             return LevelLoaded();
         }
 
-        private static PlayerController LevelLoaded()
+        internal static PlayerController LevelLoaded()
         {
             for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
             return PlayerController.instance;
@@ -57,7 +57,7 @@ namespace Egg.Tests
             return player;
         }
 
-        private static void Tap(bool right, float seconds = 0.1f)
+        internal static void Tap(bool right, float seconds = 0.1f)
         {
             Vector2 at = new Vector2(right ? 960f : 320f, 360f);
             Engine.Touch(0, at, true);
@@ -66,13 +66,13 @@ namespace Egg.Tests
             Engine.Step();
         }
 
-        private static void RunTo(PlayerController player, float x)
+        internal static void RunTo(PlayerController player, float x)
         {
             for (int i = 0; i < 600 && player.transform.position.x < x; i++) Engine.Step();
         }
 
         /// <summary>Runs right, over the pit, to the goal.</summary>
-        private static void PlayToTheGoal(PlayerController player)
+        internal static void PlayToTheGoal(PlayerController player)
         {
             Tap(true);
             RunTo(player, 10.5f);
@@ -81,7 +81,7 @@ namespace Egg.Tests
             Engine.Step(10);
         }
 
-        private static List<T> Heard<T>() where T : Message
+        internal static List<T> Heard<T>() where T : Message
         {
             var heard = new List<T>();
             Messenger.AddListener<T>(m => heard.Add(m));

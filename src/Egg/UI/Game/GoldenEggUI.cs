@@ -20,10 +20,7 @@ namespace Egg.UI.Game
 		{
 			_rectTransform = GetComponent<RectTransform>();
 			_anim = GetComponent<Animator>();
-		}
-
-		private void Start()
-		{
+			// In Awake, not Start: a panel shown for the first time sets its count before Start runs.
 			ResetPieceCount(); //Defensive: Ensures Egg will start in empty state
 		}
 

@@ -1,0 +1,326 @@
+using System.Collections.Generic;
+using System.Linq;
+using Egg.Characters;
+using Egg.Characters.Player;
+using Egg.Managers;
+using Egg.Messages;
+using Egg.Puke;
+using Egg.UI;
+using Egg.UI.Game;
+using Egg.UI.Panels;
+using SollaVik;
+using Start;
+using UnityEngine;
+using Xunit;
+using static Egg.Tests.PlayTests;
+
+namespace Egg.Tests
+{
+    /// <summary>Level03's pickups, props and puzzles.</summary>
+    public class PropsTests : EngineTest
+    {
+        private static GameUI Game { get { return UIController.instance.GetComponentInChildren<GameUI>(true); } }
+        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+        private static Transform Find(string name) { return GameObject.Find(name).transform; }
+
+        /// <summary>Level 3 started from the map (the tutorial played, level 3 open) and the player warped in.</summary>
+        private PlayerController Ready()
+        {
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("tutorial"), true);
+            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
+
+            Scenes.Boot();
+            Engine.Run(3f);
+            Engine.Click(GameObject.Find("level_03"));
+            Engine.Run(1.5f);
+            Engine.Click(GameObject.Find("btnPlay"));
+            PlayerController player = LevelLoaded();
+            Engine.Run(1.1f);
+            return player;
+        }
+
+        /// <summary>The player put at a place of the level, feet first.</summary>
+        private static void Put(PlayerController player, Vector2 at, int frames = 3)
+        {
+            player.transform.position = at;
+            Engine.Step(frames);
+        }
+
+        private static void AssertAt(Vector2 expected, Transform t, float tolerance = 0.05f)
+        {
+            Assert.True(Vector2.Distance(expected, t.position) <= tolerance, t.name + " at " + t.position + ", not " + expected);
+        }
+
+        [Fact]
+        public void CoinsAndEggPiecesAreCountedInTheGameAndPausePanelsAndGoWithARespawn()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            RunTo(player, LevelScenes.PitFrom - 2f);
+            Engine.Run(0.2f);
+            Assert.Equal("2", Game.coinCounterLabel.text);
+            Assert.Equal(new[] { true, true, false }, Game.goldenEggs.Select(e => e.isFull));
+
+            Engine.Key(KeyCode.Escape, true);
+            Engine.Step();
+            Engine.Key(KeyCode.Escape, false);
+            Engine.Run(1f);
+            Assert.Equal("2", Pause.txtCoins.text);
+            Assert.Equal(new[] { true, true, false }, Pause.eggs.Select(e => e.isFull));
+            Engine.Click(Pause.btnContinue.gameObject);
+            // On into the pit, and back at the checkpoint.
+            Engine.Run(6.5f);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.CheckpointAt, player.transform.position), 2);
+            Assert.Equal("0", Game.coinCounterLabel.text);
+            Assert.DoesNotContain(Game.goldenEggs, e => e.isFull);
+            Assert.True(GameObject.Find("Golden Egg 0").activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheCoinsAndFullEggsOfARunReachTheScore()
+        {
+            PlayerController player = Ready();
+            var scores = Heard<NNewScoreData>();
+            var stars = new List<int>();
+            Messenger.AddListener<NPostScore>(m => stars.Add(m.numStars));
+
+            PlayToTheGoal(player);
+            Engine.Run(6f);
+            Assert.Equal(3, scores[0].numCoins);
+            Assert.Equal(3, scores[0].numGoldenEggs);
+            // One star for the level, one for every egg; fifty coins would give the third.
+            Assert.Equal(new[] { 2 }, stars);
+            Assert.Equal("3", UIController.instance.GetPanel<ScorePanel>().starEgg.counter.labelValue.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheSuperSecretMarksTheLevelsSecretInTheSave()
+        {
+            Ready();
+            GameObject secret = GameObject.Find("SuperSecret");
+            Assert.False(ProgressTests.SavedLevel("level_03")["hasFoundSecret"].AsBool);
+            Tap(false);
+            Engine.Run(1f);
+            Assert.False(secret.activeSelf);
+            Assert.True(ProgressTests.SavedLevel("level_03")["hasFoundSecret"].AsBool);
+            Assert.Contains("level_03", ProgressTests.Saved["stats"]["secretFoundLevels"].ToString());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TrampolinesAndStickyPoolsBounceTriggersLaunchThePlayer()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Put(player, new Vector2(30f, 0f), 2);
+            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
+            float top = 0f;
+            for (int i = 0; i < 60; i++) { Engine.Step(); top = Mathf.Max(top, player.transform.position.y); }
+            // Launched from its launch point (0.5 up) to the height it is set to (5).
+            Assert.InRange(top, 5f, 5.5f);
+            Assert.True(player.transform.position.x > 31f);
+
+            Put(player, new Vector2(35f, 3f), 1);
+            float fall = 0f;
+            for (int i = 0; i < 60 && player.velocity.y <= 0f; i++) { fall = player.velocity.y; Engine.Step(); }
+            // Half full: the bounce keeps 0.95 of the fall's speed times the fill (less a frame's gravity).
+            Assert.InRange(player.velocity.y, -fall * 0.95f * 0.5f - 1f, -fall * 0.95f * 0.5f);
+            Assert.True(player.transform.position.y > 0.5f);
+            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AGripPointCatchesThePlayerWhoLeapsOnOrTurnsBack()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Vector2 grip = Find("GripPos").position, hang = grip + new Vector2(0.8f, -1.45f);
+            Put(player, grip + new Vector2(0f, -1.4f));
+            Engine.Run(0.5f);
+            Assert.Equal(CharacterStates.GilbertArmHangStart, player.currentState);
+            AssertAt(hang, player.transform);
+
+            Tap(true);
+            Assert.Equal(CharacterStates.GilbertArmHangJump, player.currentState);
+            Engine.Run(0.2f);
+            Assert.True(player.transform.position.x > hang.x + 1f && player.transform.position.y > hang.y + 1f);
+
+            Put(player, grip + new Vector2(0f, -1.4f));
+            Engine.Run(0.5f);
+            AssertAt(hang, player.transform);
+            Tap(false);
+            Assert.Equal(-1, player.WalkDirection);
+            Engine.Run(0.2f);
+            Assert.True(player.transform.position.x < grip.x - 1f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PatrolPlatformsLoopPingPongOrRunOnceAsSet()
+        {
+            PlayerController player = Ready();
+            Transform loop = Find("Loop Platform"), pingPong = Find("Moving Platform"), once = Find("Oneshot Platform");
+            // Both started with the level; set them back to their first points.
+            loop.GetComponent<Patroller>().Respawn();
+            pingPong.GetComponent<Patroller>().Respawn();
+            Engine.Run(1f);
+            AssertAt(new Vector2(54f, 3f), loop);
+            AssertAt(new Vector2(61f, 2f), pingPong);
+            Engine.Run(1f);
+            // The loop goes on from its last point to its first; the other turns back.
+            Assert.True(loop.position.x < 52f && loop.position.y > 3.5f, "loop at " + loop.position);
+            AssertAt(new Vector2(57f, 2f), pingPong);
+            Engine.Run(0.8f);
+            AssertAt(new Vector2(50f, 3f), loop);
+            AssertAt(new Vector2(65f, 2f), once);
+
+            int completed = 0;
+            once.GetComponent<Patroller>().OnOneshotComplete.AddListener(() => completed++);
+            Put(player, new Vector2(65f, 0f));
+            Engine.Run(2f);
+            AssertAt(new Vector2(69f, 2f), once);
+            Assert.Equal(1, completed);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AMovingPlatformCarriesThePlayerStandingOnIt()
+        {
+            PlayerController player = Ready();
+            Transform platform = Find("Moving Platform");
+            Put(player, platform.position + new Vector3(0.5f, 0.01f), 1);
+            for (int i = 0; i < 150; i++)
+            {
+                Engine.Step();
+                Assert.Equal(platform.position.x + 0.5f, player.transform.position.x, 1);
+            }
+            Assert.Equal(platform.position.y, player.transform.position.y, 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AnElevatorCalledRisesToItsStopAndReportsItsMovement()
+        {
+            PlayerController player = Ready();
+            Transform elevator = Find("Elevator");
+            var moving = new List<string>();
+            Messenger.AddListener<AElevatorMovement>(m => moving.Add(m.target.name + (m.moving ? " moving" : " stopped")));
+            Engine.Run(0.5f);
+            Assert.Empty(moving);
+
+            Put(player, Find("Elevator Call").position);
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "Elevator moving" }, moving);
+            Engine.Run(1f);
+            Assert.Equal(new[] { "Elevator moving", "Elevator stopped" }, moving);
+            AssertAt(new Vector2(74f, 6f), elevator);
+        }
+
+        [Fact]
+        public void NumberedButtonsOpenTheDoorOnlyWhenPressedInOrder()
+        {
+            PlayerController player = Ready();
+            GameObject door = GameObject.Find("Button Door");
+            void Press(int n) => Put(player, Find("Button " + n).position);
+
+            Press(2);
+            Press(1);
+            Press(3);
+            Assert.True(door.activeSelf);
+            Press(2);
+            Assert.True(door.activeSelf);
+            Assert.False(Find("Button 1").GetComponent<NumberedButton>().activated);
+
+            Press(1);
+            Press(2);
+            Press(3);
+            Assert.False(door.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void NearingTheDimensionGroupSwitchesItsPlatformsInTurnAndStartsTheGroup()
+        {
+            PlayerController player = Ready();
+            var updates = new List<string>();
+            Messenger.AddListener<ADimensionPlatformUpdate>(m => updates.Add(m.target.name.Last() + (m.status ? "+" : "-")));
+            Transform groupPlatform = Find("Group Platform");
+            Engine.Run(1f);
+            Assert.Empty(updates);
+            AssertAt(new Vector2(98f, 4f), groupPlatform);
+
+            Put(player, new Vector2(89f, 0f), 1);
+            Engine.Run(0.5f);
+            Assert.True(GameObject.Find("Dimension Platform 0").activeSelf);
+            Assert.True(groupPlatform.position.x > 99f);
+
+            // Each shows for a second, and for half a second with the next; after the last a second with none.
+            Engine.Run(3.9f);
+            Assert.Equal(new[] { "0+", "1+", "0-", "2+", "1-", "2-", "0+" }, updates);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void APlayerTriggerSetsTheBridgeDisappearingBitByBit()
+        {
+            PlayerController player = Ready();
+            Transform bridge = Find("Disappearing Bridge");
+            Engine.Run(1f);
+            Assert.Equal(4, bridge.GetComponentsInChildren<BoxCollider2D>().Length);
+
+            Put(player, Find("Bridge Trigger").position);
+            Engine.Run(0.35f);
+            Assert.Equal(3, bridge.GetComponentsInChildren<BoxCollider2D>().Length);
+            Engine.Run(1f);
+            Assert.Empty(bridge.GetComponentsInChildren<BoxCollider2D>());
+        }
+
+        [Fact]
+        public void AGravityFloatLiftsItsTargetWhileThePlayerStandsOnTheSwitchAndTheFloatTriggerOpensTheGateAtTheTop()
+        {
+            PlayerController player = Ready();
+            Transform lift = Find("Float Lift");
+            GameObject gate = GameObject.Find("Float Gate");
+            Put(player, Find("Float Switch").position);
+            Engine.Run(0.5f);
+            Assert.True(lift.position.y > 0.6f && lift.position.y < 4f);
+            Assert.True(gate.activeSelf);
+            Engine.Run(1.5f);
+            AssertAt(new Vector2(116f, 4.5f), lift);
+            Assert.False(gate.activeSelf);
+
+            Put(player, new Vector2(110f, 0f));
+            Engine.Run(0.3f);
+            Assert.True(gate.activeSelf);
+            Engine.Run(3f);
+            AssertAt(new Vector2(116f, 0.5f), lift);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ABlockMovesToItsEndWhileAStickyPlayerHoldsItAndBackWhenHeLetsGo()
+        {
+            PlayerController player = Ready();
+            Transform block = Find("Sticky Block");
+            Vector2 start = block.position;
+            Messenger.Dispatch(new CChangePukeType { type = PukeType.Sticky });
+            Put(player, new Vector2(122.5f, 0f));
+
+            Vector2 right = new Vector2(960f, 360f);
+            Engine.Touch(0, right, true);
+            Engine.Run(1.5f);
+            AssertAt(start + Vector2.up, block);
+
+            Engine.Touch(0, right, false);
+            Engine.Run(1.5f);
+            AssertAt(start, block);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
