@@ -10,6 +10,7 @@ public static class PukeBucketManager
 {
     public static void Init()
     {
+        BucketShell.CheckIfBucketIsFilled();
         SollaVik.Messenger.AddPersistentListener<NLevelLoaded>(OnLevelLoaded);
         SollaVik.Messenger.AddPersistentListener<CRestoreStartPositions>(OnPlayerDeath);
     }
