@@ -1,3 +1,6 @@
+using Egg.Managers;
+using Egg.Messages;
+using SollaVik;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,6 +41,21 @@ namespace Egg.Tests
                 Assert.False(check.invalid.activeSelf || check.valid.activeSelf || check.validating.activeSelf);
             }
             finally { Backend.Proxy.Start(); }
+        }
+    
+
+        [Fact]
+        public void TheLicenceIsRefusedAndTheNagShowsOnRespawn()
+        {
+            GameServerManager.Init();
+            PukeBucketManager.Init();
+            Engine.Step(2);
+            Assert.False(GameServerManager.IsLisenced);
+            Assert.Null(GameObject.Find("SplashScreen"));
+
+            Messenger.Dispatch(new CRestoreStartPositions());
+            Assert.NotNull(GameObject.Find("SplashScreen"));
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }
