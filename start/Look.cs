@@ -37,6 +37,7 @@ namespace Start
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);
                 Console.WriteLine("level map: " + string.Join(", ", levels));
             }
+            Checks.Print();
         }
 
         /// <summary>The texts shown (with the checked boxes and radio buttons) and the buttons that take a tap.</summary>

@@ -51,6 +51,8 @@ namespace Start
             var controller = main.AddComponent<MainController>();
             controller.levelMenu = menu;
             controller.menuCamera = camera;
+
+            Checks.AddExpireBuild(null);
         }
 
         private static LevelMenu LevelMap()

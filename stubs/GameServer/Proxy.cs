@@ -1,6 +1,5 @@
 // Stand-in for the game's servers: a minimal HTTP/1.1 proxy on 127.0.0.1 that answers itself for the hosts it serves.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -38,8 +37,6 @@ namespace Servers
         readonly Dictionary<string, Func<Request, Response>> sites = new Dictionary<string, Func<Request, Response>>(StringComparer.OrdinalIgnoreCase);
         TcpListener listener;
 
-        /// <summary>"host method path status" of each request answered, oldest first.</summary>
-        public readonly ConcurrentQueue<string> Log = new ConcurrentQueue<string>();
         public int Port { get; private set; }
 
         public Proxy Serve(string host, Func<Request, Response> site) { sites[host] = site; return this; }
@@ -73,22 +70,20 @@ namespace Servers
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
-                Request request;
                 Response response;
                 try
                 {
-                    request = Read(stream);
+                    Request request = Read(stream);
                     Func<Request, Response> site;
                     response = sites.TryGetValue(request.Host, out site) ? site(request) : new Response { Status = 502, ContentType = "text/plain" };
                 }
-                catch (Exception e) { request = null; response = new Response { Status = 400, ContentType = "text/plain", Body = Encoding.UTF8.GetBytes(e.Message) }; }
+                catch (Exception e) { response = new Response { Status = 400, ContentType = "text/plain", Body = Encoding.UTF8.GetBytes(e.Message) }; }
 
                 string head = "HTTP/1.1 " + response.Status + " " + (response.Status == 200 ? "OK" : response.Status == 404 ? "Not Found" : response.Status == 401 ? "Unauthorized" : "Error") + "\r\n"
                     + "Content-Type: " + response.ContentType + "\r\nContent-Length: " + response.Body.Length + "\r\nConnection: close\r\n\r\n";
                 byte[] bytes = Encoding.ASCII.GetBytes(head);
                 stream.Write(bytes, 0, bytes.Length);
                 stream.Write(response.Body, 0, response.Body.Length);
-                if (request != null) Log.Enqueue(request.Host + " " + request.Method + " " + request.Path + " " + response.Status);
             }
         }
 

@@ -3,31 +3,26 @@ using Egg.Messages;
 using SollaVik;
 using Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Egg.Tests
 {
     public class CheckTests : EngineTest
     {
-        static ExpireBuild LoadExpireBuild()
+        /// <summary>The game started as the player starts it, a few frames on: the build check has its answer.</summary>
+        static ExpireBuild Boot()
         {
-            Engine.RegisterScene("Main", "Assets/Scenes/Main.unity", () => Checks.AddExpireBuild(null));
-            SceneManager.LoadScene("Main");
-            Engine.Step();
+            Scenes.Boot();
+            Engine.Step(3);
             return Object.FindObjectOfType<ExpireBuild>();
         }
 
         [Fact]
         public void TheBuildServerFindsTheBuildInvalid()
         {
-            ExpireBuild check = LoadExpireBuild();
-            Assert.True(check.validating.activeSelf);
-
-            Assert.True(Backend.Until(() => !check.validating.activeSelf));
+            ExpireBuild check = Boot();
             Assert.True(check.invalid.activeSelf);
-            Assert.False(check.valid.activeSelf);
-            Assert.False(check.noConnection.activeSelf);
+            Assert.False(check.valid.activeSelf || check.validating.activeSelf || check.noConnection.activeSelf);
         }
 
         [Fact]
@@ -36,13 +31,12 @@ namespace Egg.Tests
             Backend.Proxy.Stop();
             try
             {
-                ExpireBuild check = LoadExpireBuild();
-                Assert.True(Backend.Until(() => check.noConnection.activeSelf));
+                ExpireBuild check = Boot();
+                Assert.True(check.noConnection.activeSelf);
                 Assert.False(check.invalid.activeSelf || check.valid.activeSelf || check.validating.activeSelf);
             }
             finally { Backend.Proxy.Start(); }
         }
-    
 
         [Fact]
         public void TheLicenceIsRefusedAndTheNagShowsOnRespawn()

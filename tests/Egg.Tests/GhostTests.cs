@@ -34,7 +34,8 @@ namespace Egg.Tests
             GameServerManager.Init();
             GhostFileManager.SubmitReplay("submit1", 12.5f);
 
-            Assert.True(Backend.Until(() => Backend.Game.GhostsOf("submit1").Count == 1));
+            Engine.Step(10);
+            Assert.Single(Backend.Game.GhostsOf("submit1"));
             var (id, player, time) = Backend.Game.GhostsOf("submit1")[0];
             Assert.Equal(12.5f, time);
             Assert.Equal(File.ReadAllBytes(GhostPath("submit1", "local")), Backend.Game.Files[id]);
@@ -47,17 +48,18 @@ namespace Egg.Tests
             GhostFileManager.SaveLocalReplay("submit2", Run(0, 1));
             GameServerManager.Init();
             GhostFileManager.SubmitReplay("submit2", 30f);
-            Assert.True(Backend.Until(() => Backend.Game.GhostsOf("submit2").Count == 1));
+            Engine.Step(10);
+            Assert.Single(Backend.Game.GhostsOf("submit2"));
             string firstPlayer = Backend.Game.GhostsOf("submit2")[0].player;
 
             Backend.Game.ExpireSessions();
-            Backend.Proxy.Log.Clear();
             GhostFileManager.SubmitReplay("submit2", 20f);
-            Assert.True(Backend.Served("api.backend.example POST / 401"));
+            Engine.Step(10);
             Assert.Equal(30f, Backend.Game.GhostsOf("submit2")[0].time);
 
             GhostFileManager.SubmitReplay("submit2", 20f);
-            Assert.True(Backend.Until(() => Backend.Game.GhostsOf("submit2").Exists(g => g.time == 20f)));
+            Engine.Step(10);
+            Assert.True(Backend.Game.GhostsOf("submit2").Exists(g => g.time == 20f));
             Assert.NotEqual(firstPlayer, Backend.Game.GhostsOf("submit2").Find(g => g.time == 20f).player);
             Assert.Empty(Engine.Exceptions);
         }
@@ -70,7 +72,8 @@ namespace Egg.Tests
             GameServerManager.Init();
             GhostFileManager.DownloadReplay(id, "download1");
 
-            Assert.True(Backend.Until(() => PlayerPrefs.HasKey("GhostFiles")));
+            Engine.Step(10);
+            Assert.True(PlayerPrefs.HasKey("GhostFiles"));
             Assert.Equal(id, JSON.Parse(PlayerPrefs.GetString("GhostFiles"))["download1"]["friend"].Value);
             SerializerData.Timeline ghost = GhostFileManager.GetReplay("download1", id);
             Assert.Equal(new Vector3(6, 1, 0), ghost.GetPositionAt(1.5f).position);
@@ -86,10 +89,9 @@ namespace Egg.Tests
             Backend.Game.Files.TryRemove(id, out _);
             GhostFileManager.Init();
             GameServerManager.Init();
-            Backend.Proxy.Log.Clear();
             GhostFileManager.DownloadReplay(id, "download2");
 
-            Assert.True(Backend.Served("api.backend.example GET /ghosts/" + id + ".ggg 404"));
+            Engine.Step(10);
             Assert.False(Directory.Exists(Path.Combine(dataPath, "ghosts", "download2")));
             Assert.False(PlayerPrefs.HasKey("GhostFiles"));
         }

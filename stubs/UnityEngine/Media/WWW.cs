@@ -10,7 +10,11 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    /// <summary>The request runs on a background task; a coroutine that yields it waits until isDone. POST when there is post data.</summary>
+    /// <summary>
+    /// The request runs on a background task; a coroutine that yields it waits until isDone. POST when there is post data.
+    /// Frames run faster than real time, so the first wait after the frame it was sent in gives the answer up to
+    /// ten real seconds to come, as a server that answers within a frame at 60 fps would.
+    /// </summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static HttpClient client;
@@ -18,6 +22,9 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        readonly Task fetch;
+        readonly int sentFrame = Time.frameCount;
+        bool waited;
         byte[] _bytes = new byte[0];
         string _error;
         Dictionary<string, string> _headers = new Dictionary<string, string>();
@@ -29,12 +36,19 @@ namespace UnityEngine
         {
             this.url = url;
             var sent = headers == null ? null : new Dictionary<string, string>(headers);
-            Task.Run(() => Fetch(postData, sent));
+            fetch = Task.Run(() => Fetch(postData, sent));
         }
 
         public string url { get; private set; }
         public bool isDone { get { return done; } }
-        public override bool keepWaiting { get { return !done; } }
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (!done && !waited && Time.frameCount > sentFrame) { waited = true; fetch.Wait(TimeSpan.FromSeconds(10)); }
+                return !done;
+            }
+        }
         public string error { get { return done ? _error : null; } }
         public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
