@@ -23,6 +23,7 @@ namespace Start
                 if (type == PukeType.None) continue;
                 game.pukeDatabase.pukeData.Add(new PukeDatabase.PukeData { type = type, groundMaterial = new Material { name = type + " puke" }, poolMaterial = new Material { name = type + " pool" } });
             }
+            Ghosts.AddTo(game);
 
             Make.Add<PlayerInputController>("PlayerInputController");
 

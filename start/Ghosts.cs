@@ -18,5 +18,14 @@ namespace Start
             game.prefabsToLoad.Add(ghosts.gameObject);
             return ghosts;
         }
+    
+
+        /// <summary>For look: where each shown ghost is.</summary>
+        public static void Print()
+        {
+            if (!GhostManager.HasInstance) return;
+            foreach (GhostManager.Replay replay in GhostManager.instance.replays)
+                if (replay.tracker.gameObject.activeInHierarchy) System.Console.WriteLine("ghost at " + replay.tracker.position);
+        }
     }
 }

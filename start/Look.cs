@@ -35,6 +35,7 @@ namespace Start
                 Console.WriteLine("game ui" + Contents(game.transform));
             foreach (PlayerController player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
                 Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name);
+            Ghosts.Print();
             foreach (LevelMenu map in UnityEngine.Object.FindObjectsOfType<LevelMenu>())
             {
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);

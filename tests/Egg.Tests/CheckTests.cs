@@ -1,8 +1,7 @@
 using Egg.Managers;
-using Egg.Messages;
-using SollaVik;
 using Start;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Egg.Tests
@@ -39,15 +38,15 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheLicenceIsRefusedAndTheNagShowsOnRespawn()
+        public void TheLicenceIsRefusedAndTheNagShowsOnALevelLoad()
         {
-            GameServerManager.Init();
-            PukeBucketManager.Init();
-            Engine.Step(2);
+            GhostTests.BootAfterTheTutorial(dataPath);
             Assert.False(GameServerManager.IsLisenced);
             Assert.Null(GameObject.Find("SplashScreen"));
 
-            Messenger.Dispatch(new CRestoreStartPositions());
+            LoadManager.LoadGame(LevelDataManager.GetLevelData(1));
+            Engine.Run(2f);
+            Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
             Assert.NotNull(GameObject.Find("SplashScreen"));
             Assert.Empty(Engine.Exceptions);
         }

@@ -1,8 +1,19 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Egg.Characters;
+using Egg.Characters.Player;
 using Egg.Ghost;
 using Egg.Manager;
 using Egg.Managers;
+using Egg.Messages;
+using Egg.UI;
+using Egg.UI.Game;
+using Egg.UI.Panels;
 using SimpleJSON;
+using SollaVik;
+using Start;
 using UnityEngine;
 using Xunit;
 
@@ -27,19 +38,156 @@ namespace Egg.Tests
 
         string GhostPath(string level, string ghost) { return Path.Combine(dataPath, "ghosts", level, ghost + ".ggg"); }
 
-        [Fact]
-        public void ALocalGhostIsSubmittedOnceSignedIn()
-        {
-            GhostFileManager.SaveLocalReplay("submit1", Run(0, 2, 4));
-            GameServerManager.Init();
-            GhostFileManager.SubmitReplay("submit1", 12.5f);
+        static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
 
+        /// <summary>The game started with the tutorial played and the ghost setting as given, showing the map.</summary>
+        internal static void BootAfterTheTutorial(string dataPath, bool showGhost = false)
+        {
+            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
+            SaveManager.isSettingsGhost = showGhost;
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
+            Scenes.Boot();
+            Engine.Run(3f);
+        }
+
+        /// <summary>Level 1 loaded after the tutorial, the player warped in.</summary>
+        PlayerController Ready(bool showGhost = false)
+        {
+            BootAfterTheTutorial(dataPath, showGhost);
+            LoadManager.LoadGame(LevelDataManager.GetLevelData(1));
+            return WarpedIn();
+        }
+
+        static PlayerController WarpedIn()
+        {
+            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            Engine.Run(1.1f);
+            return PlayerController.instance;
+        }
+
+        static void Tap(bool right, float seconds = 0.1f)
+        {
+            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
+            Engine.Touch(0, at, true);
+            Engine.Run(seconds);
+            Engine.Touch(0, at, false);
+            Engine.Step();
+        }
+
+        /// <summary>Runs right, over the pit, to the goal; then the score panel's retry posts the score and plays again.</summary>
+        static void PlayToTheGoal(PlayerController player)
+        {
+            Tap(true);
+            for (int i = 0; i < 600 && player.transform.position.x < 10.5f; i++) Engine.Step();
+            Tap(true, 0.3f);
+            for (int i = 0; i < 600 && player.transform.position.x < LevelScenes.GoalAt.x - 1f; i++) Engine.Step();
+            Engine.Run(3f);
+            Engine.Click(Score.btnRetry.gameObject);
+        }
+
+        /// <summary>Moves the game timer on, as minutes of play would (its clock has no setter).</summary>
+        static void SetGameTime(float seconds)
+        {
+            typeof(GameTimer).GetField("_time", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Object.FindObjectOfType<GameUI>().gameTimer, seconds);
+        }
+
+        [Fact]
+        public void TheRunIsRecordedFromTheFirstTapUntilFiveMinutesAndDroppedPastTen()
+        {
+            PlayerController player = Ready();
+            GhostManager ghosts = GhostManager.instance;
+            Transform body = player.animator.transform;
+            Engine.Run(0.5f);
+            Assert.Null(ghosts.recording);
+
+            Tap(true);
+            bool flipped = false;
+            for (int i = 0; i < 90; i++)
+            {
+                if (i == 30) Tap(false);
+                int count = ghosts.recording.Count;
+                Engine.Step();
+                if (ghosts.recording.Count == count) continue;
+                SerializerData.GhostData sample = ghosts.recording.samples[ghosts.recording.Count - 1];
+                Assert.Equal(UIController.instance.GetCurrentGameTime(), ghosts.recording.times[ghosts.recording.Count - 1]);
+                Assert.Equal(body.position, sample.position);
+                Assert.Equal(body.rotation.eulerAngles.z, sample.rotation);
+                Assert.Equal(body.lossyScale.x < 0, sample.flipped);
+                Assert.Equal(player.currentState.value, sample.animationState);
+                flipped |= sample.flipped;
+            }
+            Assert.True(flipped);
+            Assert.True(ghosts.recording.Count > 20);
+            Engine.Run(2f);
+            Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
+
+            SetGameTime(299.9f);
             Engine.Step(10);
-            Assert.Single(Backend.Game.GhostsOf("submit1"));
-            var (id, player, time) = Backend.Game.GhostsOf("submit1")[0];
-            Assert.Equal(12.5f, time);
-            Assert.Equal(File.ReadAllBytes(GhostPath("submit1", "local")), Backend.Game.Files[id]);
+            int atFiveMinutes = ghosts.recording.Count;
+            Engine.Step(30);
+            Assert.Equal(atFiveMinutes, ghosts.recording.Count);
+
+            SetGameTime(600.1f);
+            Engine.Step();
+            Assert.Null(ghosts.recording);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ANewBestSavesTheLocalGhostAndSubmitsItAndASlowerRunKeepsIt()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            byte[] best = File.ReadAllBytes(GhostPath("level_01", "local"));
+            SerializerData.Timeline run = GhostFileManager.GetLocalReplay("level_01");
+            Assert.Equal(LevelScenes.Start.x, run.samples[0].x, 1);
+            Assert.True(run.samples[run.Count - 1].x > LevelScenes.GoalAt.x - 1.5f);
+            Assert.Contains(Backend.Game.GhostsOf("level_01"), g => Backend.Game.Files[g.id].SequenceEqual(best));
+
+            player = WarpedIn();
+            var posted = new List<NPostScore>();
+            Messenger.AddListener<NPostScore>(posted.Add);
+            Tap(true);
+            Engine.Run(0.5f);
+            Tap(false);
+            Engine.Run(0.5f);
+            PlayToTheGoal(player);
+            Assert.False(Assert.Single(posted).newBest);
+            Assert.Equal(best, File.ReadAllBytes(GhostPath("level_01", "local")));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void WithTheGhostSettingOnTheNextPlayShowsTheSavedRunInStepWithTheTimer()
+        {
+            SerializerData.Timeline saved = Run(0, 2, 4, 6);
+            GhostFileManager.SaveLocalReplay("level_01", saved);
+            Ready(showGhost: true);
+            Transform ghost = GhostManager.instance.transform.Find("GhostTracker");
+            Assert.False(ghost.gameObject.activeSelf);
+
+            Tap(true);
+            Assert.True(ghost.gameObject.activeSelf);
+            for (int i = 0; i < 200; i++)
+            {
+                Engine.Step();
+                SerializerData.GhostData at = saved.GetPositionAt(UIController.instance.GetCurrentGameTime());
+                Assert.Equal(at.position, ghost.position);
+                Assert.Equal(at.flipped ? -1 : 1, ghost.localScale.x);
+            }
+            Assert.Equal(new Vector3(6, 1, 0), ghost.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void WithTheGhostSettingOffNoGhostShows()
+        {
+            GhostFileManager.SaveLocalReplay("level_01", Run(0, 2, 4, 6));
+            Ready(showGhost: false);
+            Tap(true);
+            Engine.Run(1f);
+            Assert.False(GhostManager.instance.transform.Find("GhostTracker").gameObject.activeSelf);
         }
 
         [Fact]
