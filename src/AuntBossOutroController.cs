@@ -26,6 +26,7 @@ public class AuntBossOutroController : MonoBehaviour
 
     IEnumerator OutroRoutine ()
     {
+        Messenger.Dispatch(new AOutroStart());
         PlayerInputController.instance.isAcceptingInput = false;
         PlayerController player = PlayerController.instance;
         player.enabled = false;

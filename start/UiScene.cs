@@ -60,6 +60,9 @@ namespace Start
             var tutorial = Panel<InputTutorialPanel>(ui);
             tutorial.isClosingOtherPanels = false;
             tutorial.isIgnoringBackButton = true;
+            // The arrows point outwards to turn and up (0) to jump.
+            tutorial.arrowLeft.turnStateArrowRotation = 90f;
+            tutorial.arrowRight.turnStateArrowRotation = 270f;
             Panel<StickyTutorialPanel>(ui);
             Panel<FramePanel>(ui);
 

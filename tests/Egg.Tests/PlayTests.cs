@@ -24,8 +24,10 @@ namespace Egg.Tests
         private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
-        /// <summary>Starts the game with the tutorial played, and level 1 from the map and its start panel.</summary>
-        private PlayerController StartLevel()
+        private PlayerController StartLevel() { return StartLevel(dataPath); }
+
+        /// <summary>Starts the game with the tutorial played, and a level (level 1) from the map and its start panel.</summary>
+        internal static PlayerController StartLevel(string dataPath, string level = "level_01")
         {
             JSONNode tutorial = SaveManager.GetLevelData("tutorial");
             SaveManager.SetIsActivated(tutorial, true);
@@ -37,7 +39,7 @@ namespace Egg.Tests
 
             Scenes.Boot();
             Engine.Run(3f);
-            Engine.Click(GameObject.Find("level_01"));
+            Engine.Click(GameObject.Find(level));
             Engine.Run(1.5f);
             Engine.Click(GameObject.Find("btnPlay"));
             return LevelLoaded();
@@ -57,7 +59,7 @@ namespace Egg.Tests
             return player;
         }
 
-        private static void Tap(bool right, float seconds = 0.1f)
+        internal static void Tap(bool right, float seconds = 0.1f)
         {
             Vector2 at = new Vector2(right ? 960f : 320f, 360f);
             Engine.Touch(0, at, true);
@@ -81,7 +83,7 @@ namespace Egg.Tests
             Engine.Step(10);
         }
 
-        private static List<T> Heard<T>() where T : Message
+        internal static List<T> Heard<T>() where T : Message
         {
             var heard = new List<T>();
             Messenger.AddListener<T>(m => heard.Add(m));
