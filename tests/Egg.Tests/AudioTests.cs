@@ -4,11 +4,11 @@ using Egg.Characters.Player;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
+using Egg.UI;
 using Egg.UI.Buttons;
 using Fabric;
 using SollaVik;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Egg.Tests
@@ -58,7 +58,6 @@ namespace Egg.Tests
         public void AButtonClickPlaysItsAudioEvent()
         {
             var go = new GameObject("btnPlay");
-            go.AddComponent<Button>();
             go.AddComponent<BasicButton>().audioEvent = "GUI/ButtonClick";
 
             Engine.Click(go);
@@ -147,6 +146,33 @@ namespace Egg.Tests
             var player = go.AddComponent<PlayerController>();
             body.AddComponent<AnimatorEventSender>();
             return player;
+        }
+
+        [Fact]
+        public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
+        {
+            MenuUI menu = Start.Make.Wire(new GameObject("MenuUI").AddComponent<MenuUI>());
+            menu.Init();
+            menu.gameObject.SetActive(true);
+
+            Engine.Click(menu.btnTrailer.gameObject);
+            Engine.Run(0.5f);
+            Assert.Equal("Muted", Fabric.Snapshot);
+
+            Tap();
+            Assert.Equal("Muted", Fabric.Snapshot);
+            Engine.Run(2f);
+            Tap();
+            Assert.Equal("Unpaused", Fabric.Snapshot);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        private static void Tap()
+        {
+            Engine.Touch(0, new Vector2(640, 360), true);
+            Engine.Step();
+            Engine.Touch(0, new Vector2(640, 360), false);
+            Engine.Step();
         }
 
         [Fact]
