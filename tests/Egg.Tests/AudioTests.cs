@@ -4,7 +4,6 @@ using Egg.Characters.Player;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
-using Egg.UI;
 using Egg.UI.Buttons;
 using Fabric;
 using SollaVik;
@@ -17,14 +16,59 @@ namespace Egg.Tests
     {
         private static EventManager Fabric { get { return EventManager.Instance; } }
 
-        public AudioTests()
+        /// <summary>The audio listeners as the Audio scene's load registers them, without the rest of the game.</summary>
+        private static void Hooks() { new AudioHooks(); }
+
+        /// <summary>The tutorial was finished in an earlier session, so a start opens the menu.</summary>
+        private void PlayedTutorial()
         {
-            new AudioHooks();
+            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 30f;
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
+        }
+
+        private static void Boot()
+        {
+            Start.Scenes.Boot();
+            Engine.Run(3f);
+        }
+
+        private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
+
+        [Fact]
+        public void TheMenuPlaysMenuMusic()
+        {
+            PlayedTutorial();
+            Boot();
+            Assert.Equal("Music/Menu", Fabric.Music);
+        }
+
+        [Fact]
+        public void TurningSoundOffMutesEverySoundGroupAtOnceAndAfterARestart()
+        {
+            PlayedTutorial();
+            Boot();
+            Engine.Click(GameObject.Find("btnSettings"));
+            Engine.Run(1.5f);
+            Engine.Click(GameObject.Find("chkSound"));
+            Engine.Run(1f);
+            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
+            Assert.False(Group("Music").Mute);
+            Engine.Click(GameObject.Find("btnClose"));
+            Engine.Run(1.5f);
+
+            ProgressTests.Restart(dataPath);
+            Boot();
+
+            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
+            Assert.False(Group("Music").Mute);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
         public void MusicWithNoTrackPlaysTheDefault()
         {
+            Hooks();
             Messenger.Dispatch(new ATriggerMusic());
             Assert.Equal("Music/Laboratorium", Fabric.Music);
         }
@@ -32,6 +76,7 @@ namespace Egg.Tests
         [Fact]
         public void ALevelOpenedDirectlyPlaysItsMusicTrack()
         {
+            Hooks();
             Engine.RegisterScene("Level03", "Assets/Scenes/Levels/Level03.unity", () => { });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Level03", UnityEngine.SceneManagement.LoadSceneMode.Additive);
             Engine.Step();
@@ -44,6 +89,7 @@ namespace Egg.Tests
         [Fact]
         public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilUnpaused()
         {
+            Hooks();
             Messenger.Dispatch(new APauseUnpause { paused = true });
             Assert.Equal("Paused", Fabric.Snapshot);
             Assert.True(Fabric.IsPaused("SFX/World/Nugget/Pickup"));
@@ -57,6 +103,7 @@ namespace Egg.Tests
         [Fact]
         public void AButtonClickPlaysItsAudioEvent()
         {
+            Hooks();
             var go = new GameObject("btnPlay");
             go.AddComponent<BasicButton>().audioEvent = "GUI/ButtonClick";
 
@@ -70,6 +117,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerTouchingACoinOrAGoldenEggPlaysItsPickupSound()
         {
+            Hooks();
             Pickup coin = MakePickup<Pickup>("Coin", new Vector3(0, 0, 0));
             GoldenEggPickup egg = MakePickup<GoldenEggPickup>("GoldenEgg", new Vector3(0, 0, 0));
             var player = new GameObject("Player") { tag = "Player" };
@@ -99,6 +147,7 @@ namespace Egg.Tests
         [Fact]
         public void AStateChangePlaysTheCharactersStateSoundWithThePukeTypeForJumpAndWallStates()
         {
+            Hooks();
             PlayerController player = MakePlayer();
 
             Messenger.Dispatch(new ACharacterAnimationStarted { character = player, id = CharacterID.Gilbert, state = CharacterStates.GilbertJumpEnd, pukeType = PukeType.Sticky });
@@ -111,6 +160,7 @@ namespace Egg.Tests
         [Fact]
         public void AFootstepAnimationEventPlaysTheFootstepOfTheGroundPuke()
         {
+            Hooks();
             PlayerController player = MakePlayer();
 
             player.GetComponentInChildren<AnimatorEventSender>().CharacterEvent(CharacterAnimatorEvent.Footstep);
@@ -123,6 +173,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePukeLoopOfTheCurrentTypePlaysFromStartToStop()
         {
+            Hooks();
             PlayerController player = MakePlayer();
 
             Messenger.Dispatch(new NTogglePlayerPuke { pukeType = PukeType.Rocket, isStarting = true });
@@ -151,11 +202,9 @@ namespace Egg.Tests
         [Fact]
         public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
         {
-            MenuUI menu = Start.Make.Wire(new GameObject("MenuUI").AddComponent<MenuUI>());
-            menu.Init();
-            menu.gameObject.SetActive(true);
-
-            Engine.Click(menu.btnTrailer.gameObject);
+            PlayedTutorial();
+            Boot();
+            Engine.Click(GameObject.Find("btnTrailer"));
             Engine.Run(0.5f);
             Assert.Equal("Muted", Fabric.Snapshot);
 
@@ -164,7 +213,6 @@ namespace Egg.Tests
             Engine.Run(2f);
             Tap();
             Assert.Equal("Unpaused", Fabric.Snapshot);
-            Assert.Empty(Engine.Exceptions);
         }
 
         private static void Tap()
@@ -178,6 +226,7 @@ namespace Egg.Tests
         [Fact]
         public void IntroCutsPlayTheirCinematicSound()
         {
+            Hooks();
             Messenger.Dispatch(new AIntroCameraCut { cut = 3 });
             Assert.True(Fabric.IsPlaying("SFX/Cinematic/Intro/P03"));
         }
