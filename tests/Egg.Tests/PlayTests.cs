@@ -1,0 +1,391 @@
+using System.Collections.Generic;
+using Egg.AnimatorUtilities;
+using Egg.Characters;
+using Egg.Characters.Player;
+using Egg.Managers;
+using Egg.Messages;
+using Egg.Player;
+using Egg.Puke;
+using Egg.UI;
+using Egg.UI.Game;
+using Egg.UI.Panels;
+using Egg.Utils;
+using SimpleJSON;
+using SollaVik;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Egg.Tests
+{
+    public class PlayTests : EngineTest
+    {
+        private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
+        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+
+        /// <summary>Starts the game with the tutorial played, and level 1 from the map and its start panel.</summary>
+        private PlayerController StartLevel()
+        {
+            JSONNode tutorial = SaveManager.GetLevelData("tutorial");
+            SaveManager.SetIsActivated(tutorial, true);
+            tutorial["highscoreTime"].AsFloat = 40f;
+            bool reveal = false;
+            SaveManager.CheckUnlockNewLevel(ref reveal);
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
+
+            Scenes.Boot();
+            Engine.Run(3f);
+            Engine.Click(GameObject.Find("level_01"));
+            Engine.Run(1.5f);
+            Engine.Click(GameObject.Find("btnPlay"));
+            return LevelLoaded();
+        }
+
+        private static PlayerController LevelLoaded()
+        {
+            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            return PlayerController.instance;
+        }
+
+        /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
+        private PlayerController Ready()
+        {
+            PlayerController player = StartLevel();
+            Engine.Run(1.1f);
+            return player;
+        }
+
+        private static void Tap(bool right, float seconds = 0.1f)
+        {
+            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
+            Engine.Touch(0, at, true);
+            Engine.Run(seconds);
+            Engine.Touch(0, at, false);
+            Engine.Step();
+        }
+
+        private static void RunTo(PlayerController player, float x)
+        {
+            for (int i = 0; i < 600 && player.transform.position.x < x; i++) Engine.Step();
+        }
+
+        /// <summary>Runs right, over the pit, to the goal.</summary>
+        private static void PlayToTheGoal(PlayerController player)
+        {
+            Tap(true);
+            RunTo(player, 10.5f);
+            Tap(true, 0.3f);
+            RunTo(player, LevelScenes.GoalAt.x - 1f);
+            Engine.Step(10);
+        }
+
+        private static List<T> Heard<T>() where T : Message
+        {
+            var heard = new List<T>();
+            Messenger.AddListener<T>(m => heard.Add(m));
+            return heard;
+        }
+
+        [Fact]
+        public void StartingALevelWarpsThePlayerInAndItsFirstTapStartsTheTimer()
+        {
+            PlayerController player = StartLevel();
+            Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
+            Assert.False(PlayerInputController.instance.isAcceptingInput);
+
+            Engine.Run(1.1f);
+            Assert.True(PlayerInputController.instance.isAcceptingInput);
+            Assert.Equal(CharacterStates.GilbertIdle, player.currentState);
+            Engine.Run(1f);
+            Assert.Equal(0f, UIController.instance.GetCurrentGameTime());
+
+            var started = Heard<NLevelStarted>();
+            Tap(true);
+            Engine.Run(1f);
+            Assert.Single(started);
+            Assert.InRange(UIController.instance.GetCurrentGameTime(), 1f, 1.2f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TapsOnTheRightAndLeftHalvesRunAndTurnThePlayer()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Run(0.5f);
+            float x = player.transform.position.x;
+            Assert.True(x > 2f);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+
+            Tap(false);
+            Engine.Run(0.5f);
+            Assert.Equal(-1, player.WalkDirection);
+            Assert.True(player.transform.position.x < x - 1f);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+        }
+
+        [Fact]
+        public void ATapOnTheFacingSideJumpsAndThePlayerLandsOnTheGround()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Tap(true, 0.3f);
+            Engine.Run(0.2f);
+            Assert.True(player.transform.position.y > 2f);
+            Assert.False(player.controller.collisions.below);
+
+            Engine.Run(1f);
+            Assert.Equal(0f, player.transform.position.y, 2);
+            Assert.True(player.controller.collisions.below);
+            Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+        }
+
+        [Fact]
+        public void ThePlayerSlidesDownAWallAndJumpsOffIt()
+        {
+            PlayerController player = Ready();
+            Tap(false);
+            Engine.Run(0.8f);
+            Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
+            Assert.Equal(LevelScenes.WallAt + 0.5f, player.transform.position.x, 2);
+
+            Tap(false, 0.3f);
+            Engine.Run(0.5f);
+            Assert.Equal(CharacterStates.GilbertWallSlide, player.currentState);
+            Assert.True(player.controller.collisions.left);
+            float y = player.transform.position.y;
+            Assert.True(player.velocity.y < 0f);
+
+            Tap(true);
+            Assert.Equal(CharacterStates.GilbertWallSlideJump, player.currentState);
+            Engine.Run(0.1f);
+            Assert.True(player.transform.position.x > LevelScenes.WallAt + 1.5f);
+            Assert.True(player.transform.position.y > y);
+        }
+
+        [Fact]
+        public void FallingIntoThePitPlaysTheDeathAndRespawnsAtTheLastCheckpoint()
+        {
+            PlayerController player = Ready();
+            var kills = new List<KillType>();
+            Messenger.AddListener<CTriggerPlayerDeath>(m => kills.Add(m.killtype));
+            var events = new List<CharacterAnimatorEvent>();
+            Messenger.AddListener<NAnimatorEvent>(m => events.Add(m.animEvent), player.gameObject);
+
+            Tap(true);
+            Engine.Run(5.5f);
+            Assert.Equal(new[] { KillType.Offscreen }, kills);
+            Assert.Equal(new[] { CharacterAnimatorEvent.DeathStart, CharacterAnimatorEvent.DeathRespawn, CharacterAnimatorEvent.DeathComplete }, events.FindAll(e => e.ToString().StartsWith("Death")));
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.CheckpointAt, player.transform.position), 2);
+            Assert.Equal(CharacterStates.GilbertIdle, player.currentState);
+
+            Tap(true);
+            Engine.Run(0.3f);
+            Assert.True(player.transform.position.x > LevelScenes.CheckpointAt.x + 1f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheLevelsObjectsRespawnWithThePlayer()
+        {
+            PlayerController player = Ready();
+            GameObject coin = GameObject.Find("Coin");
+            var game = UIController.instance.GetComponentInChildren<GameUI>(true);
+            Tap(true);
+            RunTo(player, LevelScenes.PitFrom);
+            Engine.Run(0.2f);
+            Assert.False(coin.activeSelf);
+            Assert.Equal("1", game.coinCounterLabel.text);
+
+            Engine.Run(3f);
+            Assert.True(coin.activeSelf);
+            Assert.Equal("0", game.coinCounterLabel.text);
+        }
+
+        [Fact]
+        public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
+        {
+            PlayerController player = Ready();
+            var completed = Heard<NLevelCompleted>();
+            var scores = Heard<NNewScoreData>();
+            var posted = new List<float>();
+            Messenger.AddListener<NPostScore>(m => posted.Add(m.timeScore));
+
+            PlayToTheGoal(player);
+            Assert.Single(completed);
+            float duration = scores[0].duration;
+            Assert.Equal(1, scores[0].numCoins);
+            Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal("--:--", Score.txtBestScoreTime.text);
+
+            Engine.Run(6f);
+            // Three missing eggs cost 90 s, 49 missing coins 49 + 10 s.
+            float total = duration + 90 + 59;
+            Assert.Equal(total.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal(total.FormatTimeToString(), Score.txtBestScoreTime.text);
+            Assert.Equal("1", Score.starCoin.counter.labelValue.text);
+            Assert.Equal("0", Score.starEgg.counter.labelValue.text);
+            Assert.Equal(new[] { total }, posted);
+            Assert.Equal(total, SaveManager.GetHighscoreTimeCurrentLevel(), 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
+        {
+            PlayerController player = Ready();
+            var stars = new List<int>();
+            var times = new List<float>();
+            Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
+            for (int egg = 0; egg < 3; egg++)
+                for (int piece = 0; piece < GoldenEggUI.MAX_PIECES; piece++) Messenger.Dispatch(new NGoldenEggPiecePickup { eggIndex = egg });
+            for (int coin = 0; coin < 49; coin++) Messenger.Dispatch(new NCoinPiecePickup { isFirstPiece = true });
+
+            PlayToTheGoal(player);
+            float duration = UIController.instance.GetCurrentGameTime();
+            Engine.Run(4f);
+            Assert.Equal(new[] { 3 }, stars);
+            Assert.Equal(new[] { duration }, times);
+            Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
+            Assert.Equal("50", Score.starCoin.counter.labelValue.text);
+            Assert.Equal("3", Score.starEgg.counter.labelValue.text);
+        }
+
+        [Fact]
+        public void TheScorePanelsRetryButtonReplaysTheLevel()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            Engine.Run(3f);
+
+            Engine.Click(Score.btnRetry.gameObject);
+            PlayerController replay = LevelLoaded();
+            Assert.NotSame(player, replay);
+            Assert.Equal((Vector3)LevelScenes.Start, replay.transform.position);
+            Engine.Run(1.1f);
+            Assert.False(Score.gameObject.activeSelf);
+            Assert.Equal(0f, UIController.instance.GetCurrentGameTime());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheScorePanelsNextButtonGoesBackToTheMapWithTheNextLevelChosen()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            Engine.Run(3f);
+
+            Engine.Click(Score.btnNext.gameObject);
+            Engine.Run(5f);
+            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Game").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Equal("3: STICKY SITUATION", Object.FindObjectOfType<StartLevelPanel>().lblTitle.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PauseStopsTimeShowsTheRunAndContinues()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Run(1.8f);
+            Engine.Key(KeyCode.Escape, true);
+            Engine.Step();
+            Engine.Key(KeyCode.Escape, false);
+            Engine.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Pause.gameObject.activeSelf);
+            Assert.Equal(UIController.instance.GetCurrentGameTime().FormatTimeToString(), Pause.txtCurrentTime.text);
+            Assert.Equal("--:--", Pause.txtBestTime.text);
+            Assert.Equal("1", Pause.txtCoins.text);
+            float x = player.transform.position.x;
+            Engine.Run(1f);
+            Assert.Equal(x, player.transform.position.x);
+
+            Engine.Click(Pause.btnContinue.gameObject);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Pause.gameObject.activeSelf);
+            Assert.True(player.transform.position.x > x);
+        }
+
+        [Fact]
+        public void PausesRestartButtonReplaysTheLevelAtFullSpeed()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+
+            Engine.Click(Pause.btnRestart.gameObject);
+            PlayerController replay = LevelLoaded();
+            Assert.NotSame(player, replay);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Pause.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void PausesMenuButtonGoesBackToTheMap()
+        {
+            Ready();
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+
+            Engine.Click(Pause.btnMainMenu.gameObject);
+            Engine.Run(3f);
+            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Level01").isLoaded);
+            Assert.Null(Object.FindObjectOfType<StartLevelPanel>());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheGameTimerShowsOnlyWithItsSetting()
+        {
+            PlayerController player = Ready();
+            GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
+            Tap(true);
+            Engine.Run(1f);
+            Assert.False(timer.gameObject.activeSelf);
+
+            var settings = UIController.instance.GetPanel<SettingsPanel>();
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+            Engine.Click(Pause.btnSettings.gameObject);
+            Engine.Run(1f);
+            Engine.Click(settings.chkGameTimer.gameObject);
+            Engine.Run(1f);
+            Assert.True(SaveManager.isSettingsGameTimer);
+            Assert.True(timer.gameObject.activeSelf);
+            Engine.Run(0.5f);
+            Assert.Equal(timer.currentTime.FormatTimeToString(), timer.label.text);
+        }
+
+        [Fact]
+        public void TheRocketsCountdownEndsItAndGivesThePukeBack()
+        {
+            PlayerController player = Ready();
+            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            var complete = Heard<NCountdownTimerComplete>();
+            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            Engine.Run(0.5f);
+            Assert.Equal(PukeType.Rocket, player.currentPukeType);
+            Assert.True(countdown.gameObject.activeSelf);
+            Assert.Equal("1", countdown.label.text);
+
+            Engine.Run(1.6f);
+            Assert.Single(complete);
+            Assert.Equal(PukeType.Normal, player.currentPukeType);
+            Engine.Run(2f);
+            Assert.False(countdown.gameObject.activeSelf);
+        }
+    }
+}
