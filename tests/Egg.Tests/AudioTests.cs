@@ -1,10 +1,13 @@
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
+using Egg.Ghost;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
+using Egg.UI;
 using Egg.UI.Buttons;
+using Egg.UI.Panels;
 using Fabric;
 using SollaVik;
 using UnityEngine;
@@ -12,6 +15,7 @@ using Xunit;
 
 namespace Egg.Tests
 {
+    /// <summary>Music, sound events, mix snapshots and the sound settings, as the audio middleware is told them.</summary>
     public class AudioTests : EngineTest
     {
         private static EventManager Fabric { get { return EventManager.Instance; } }
@@ -33,35 +37,69 @@ namespace Egg.Tests
             Engine.Run(3f);
         }
 
-        private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
+        private static void Click(GameObject target, float wait = 1.5f)
+        {
+            Engine.Click(target);
+            Engine.Run(wait);
+        }
 
-        [Fact]
-        public void TheMenuPlaysMenuMusic()
+        private static void Click(string name, float wait = 1.5f) { Click(GameObject.Find(name), wait); }
+
+        /// <summary>Level 1 started from the map; the player has warped in and waits for a tap.</summary>
+        private PlayerController InLevel()
         {
             PlayedTutorial();
             Boot();
+            Click("level_01");
+            Engine.Click(GameObject.Find("btnPlay"));
+            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            Engine.Run(1.1f);
+            return PlayerController.instance;
+        }
+
+        private static void Tap(bool right, float seconds = 0.1f)
+        {
+            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
+            Engine.Touch(0, at, true);
+            Engine.Run(seconds);
+            Engine.Touch(0, at, false);
+            Engine.Step();
+        }
+
+        private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
+
+        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+
+        private static GameObject PauseButton { get { return UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject; } }
+
+        [Fact]
+        public void TheMenuPlaysMenuMusicAndEachLevelItsTrack()
+        {
+            InLevel();
+            Assert.Equal("Music/Forest", Fabric.Music);
+
+            Click(PauseButton, 1f);
+            Click(Pause.btnMainMenu.gameObject, 3f);
             Assert.Equal("Music/Menu", Fabric.Music);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void TurningSoundOffMutesEverySoundGroupAtOnceAndAfterARestart()
+        public void TheBossIntroStartsTheBossMusic()
         {
-            PlayedTutorial();
-            Boot();
-            Engine.Click(GameObject.Find("btnSettings"));
-            Engine.Run(1.5f);
-            Engine.Click(GameObject.Find("chkSound"));
-            Engine.Run(1f);
-            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
-            Assert.False(Group("Music").Mute);
-            Engine.Click(GameObject.Find("btnClose"));
-            Engine.Run(1.5f);
+            InLevel();
+            new GameObject("GhostManager").AddComponent<GhostManager>();
+            var aunt = Start.Make.Add<AuntBoss>("Aunt");
+            Start.Make.Add<Animator>("Graphics", aunt.transform);
+            var intro = Start.Make.Add<AuntBossIntroController>("Boss Intro");
+            intro.auntBoss = aunt;
+            Start.Make.Wire(intro);
+            Engine.Step();
 
-            ProgressTests.Restart(dataPath);
-            Boot();
+            intro.StartIntro();
+            Engine.Run(3.1f);
 
-            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
-            Assert.False(Group("Music").Mute);
+            Assert.Equal("Music/AuntBoss", Fabric.Music);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -74,43 +112,47 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void ALevelOpenedDirectlyPlaysItsMusicTrack()
+        public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumpsAndInstantForAStompDeath()
         {
-            Hooks();
-            Engine.RegisterScene("Level03", "Assets/Scenes/Levels/Level03.unity", () => { });
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Level03", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-            Engine.Step();
+            PlayerController player = InLevel();
+            Tap(true);
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
-            LoadManager.SaveCurrentlyLoadedLevel();
+            Tap(true, 0.3f);
+            Engine.Run(1.2f);
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/None", player.gameObject));
 
-            Assert.Equal("Music/Caves", Fabric.Music);
-        }
-
-        [Fact]
-        public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilUnpaused()
-        {
-            Hooks();
-            Messenger.Dispatch(new APauseUnpause { paused = true });
-            Assert.Equal("Paused", Fabric.Snapshot);
-            Assert.True(Fabric.IsPaused("SFX/World/Nugget/Pickup"));
-            Assert.False(Fabric.IsPaused("Music/Forest"));
-
-            Messenger.Dispatch(new APauseUnpause { paused = false });
-            Assert.Equal("Unpaused", Fabric.Snapshot);
-            Assert.False(Fabric.IsPaused("SFX/World/Nugget/Pickup"));
-        }
-
-        [Fact]
-        public void AButtonClickPlaysItsAudioEvent()
-        {
-            Hooks();
-            var go = new GameObject("btnPlay");
-            go.AddComponent<BasicButton>().audioEvent = "GUI/ButtonClick";
-
-            Engine.Click(go);
+            var foot = Start.Make.Add<FootCollider>("Foot");
+            foot.transform.position = player.transform.position;
+            foot.GetComponent<BoxCollider2D>().isTrigger = true;
             Engine.Step(2);
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Death_instant", player.gameObject));
+            Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Death"));
+        }
 
-            Assert.True(Fabric.IsPlaying("GUI/ButtonClick"));
+        [Fact]
+        public void AFootstepPlaysTheFootstepOfTheGroundPuke()
+        {
+            PlayerController player = InLevel();
+
+            player.GetComponentInChildren<AnimatorEventSender>().CharacterEvent(CharacterAnimatorEvent.Footstep);
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/None", player.gameObject));
+
+            // As the character sends it when the puke around its feet is mostly sticky.
+            Messenger.Dispatch(new AFootstep { character = player, characterID = CharacterID.Gilbert, groundPuke = PukeType.Sticky });
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/Sticky", player.gameObject));
+        }
+
+        [Fact]
+        public void TheRocketsPukeLoopPlaysUntilItsCountdownEnds()
+        {
+            PlayerController player = InLevel();
+            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            Engine.Run(0.5f);
+            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket", player.gameObject));
+
+            Engine.Run(2f);
+            Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -118,8 +160,8 @@ namespace Egg.Tests
         public void ThePlayerTouchingACoinOrAGoldenEggPlaysItsPickupSound()
         {
             Hooks();
-            Pickup coin = MakePickup<Pickup>("Coin", new Vector3(0, 0, 0));
-            GoldenEggPickup egg = MakePickup<GoldenEggPickup>("GoldenEgg", new Vector3(0, 0, 0));
+            MakePickup<Pickup>("Coin");
+            GoldenEggPickup egg = MakePickup<GoldenEggPickup>("GoldenEgg");
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<BoxCollider2D>();
             player.AddComponent<Rigidbody2D>().isKinematic = true;
@@ -131,10 +173,9 @@ namespace Egg.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        private static T MakePickup<T>(string name, Vector3 position) where T : Pickup
+        private static T MakePickup<T>(string name) where T : Pickup
         {
             var go = new GameObject(name);
-            go.transform.position = position;
             go.AddComponent<BoxCollider2D>().isTrigger = true;
             go.AddComponent<Animation>().clip = new AnimationClip { name = "Spin", length = 1f, isLooping = true };
             T pickup = go.AddComponent<T>();
@@ -145,82 +186,16 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AStateChangePlaysTheCharactersStateSoundWithThePukeTypeForJumpAndWallStates()
+        public void AButtonClickPlaysItsAudioEvent()
         {
             Hooks();
-            PlayerController player = MakePlayer();
+            var button = new GameObject("btnPlay").AddComponent<BasicButton>();
+            button.audioEvent = "GUI/ButtonClick";
 
-            Messenger.Dispatch(new ACharacterAnimationStarted { character = player, id = CharacterID.Gilbert, state = CharacterStates.GilbertJumpEnd, pukeType = PukeType.Sticky });
-            Messenger.Dispatch(new ACharacterAnimationStarted { character = player, id = CharacterID.Gilbert, state = CharacterStates.GilbertRun, pukeType = PukeType.Sticky });
+            Click(button.gameObject, 0.1f);
 
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/Sticky", player.gameObject));
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
-        }
-
-        [Fact]
-        public void AFootstepAnimationEventPlaysTheFootstepOfTheGroundPuke()
-        {
-            Hooks();
-            PlayerController player = MakePlayer();
-
-            player.GetComponentInChildren<AnimatorEventSender>().CharacterEvent(CharacterAnimatorEvent.Footstep);
-            Messenger.Dispatch(new AFootstep { character = player, characterID = CharacterID.Gilbert, groundPuke = PukeType.Fire });
-
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/None", player.gameObject));
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/Fire", player.gameObject));
-        }
-
-        [Fact]
-        public void ThePukeLoopOfTheCurrentTypePlaysFromStartToStop()
-        {
-            Hooks();
-            PlayerController player = MakePlayer();
-
-            Messenger.Dispatch(new NTogglePlayerPuke { pukeType = PukeType.Rocket, isStarting = true });
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket", player.gameObject));
-
-            Messenger.Dispatch(new NTogglePlayerPuke { pukeType = PukeType.Rocket, isStarting = false });
-            Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket"));
-        }
-
-        private static PlayerController MakePlayer()
-        {
-            var go = new GameObject("Gilbert");
-            go.AddComponent<BoxCollider2D>();
-            go.AddComponent<Controller2D>();
-            var body = new GameObject("Body");
-            body.transform.SetParent(go.transform);
-            body.AddComponent<Animator>();
-            var puke = new GameObject("Puke");
-            puke.transform.SetParent(go.transform);
-            puke.AddComponent<PukeController>();
-            var player = go.AddComponent<PlayerController>();
-            body.AddComponent<AnimatorEventSender>();
-            return player;
-        }
-
-        [Fact]
-        public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
-        {
-            PlayedTutorial();
-            Boot();
-            Engine.Click(GameObject.Find("btnTrailer"));
-            Engine.Run(0.5f);
-            Assert.Equal("Muted", Fabric.Snapshot);
-
-            Tap();
-            Assert.Equal("Muted", Fabric.Snapshot);
-            Engine.Run(2f);
-            Tap();
-            Assert.Equal("Unpaused", Fabric.Snapshot);
-        }
-
-        private static void Tap()
-        {
-            Engine.Touch(0, new Vector2(640, 360), true);
-            Engine.Step();
-            Engine.Touch(0, new Vector2(640, 360), false);
-            Engine.Step();
+            Assert.True(Fabric.IsPlaying("GUI/ButtonClick"));
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
@@ -229,6 +204,54 @@ namespace Egg.Tests
             Hooks();
             Messenger.Dispatch(new AIntroCameraCut { cut = 3 });
             Assert.True(Fabric.IsPlaying("SFX/Cinematic/Intro/P03"));
+        }
+
+        [Fact]
+        public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilContinued()
+        {
+            InLevel();
+            Click(PauseButton, 1f);
+            Assert.Equal("Paused", Fabric.Snapshot);
+            Assert.True(Fabric.IsPaused("SFX/Characters/Gilbert/Run"));
+            Assert.False(Fabric.IsPaused("Music/Forest"));
+
+            Click(Pause.btnContinue.gameObject);
+            Assert.Equal("Unpaused", Fabric.Snapshot);
+            Assert.False(Fabric.IsPaused("SFX/Characters/Gilbert/Run"));
+        }
+
+        [Fact]
+        public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
+        {
+            PlayedTutorial();
+            Boot();
+            Click("btnTrailer", 0.5f);
+            Assert.Equal("Muted", Fabric.Snapshot);
+
+            Tap(true);
+            Assert.Equal("Muted", Fabric.Snapshot);
+            Engine.Run(2f);
+            Tap(true);
+            Assert.Equal("Unpaused", Fabric.Snapshot);
+        }
+
+        [Fact]
+        public void TurningSoundOffMutesEverySoundGroupAtOnceAndAfterARestart()
+        {
+            PlayedTutorial();
+            Boot();
+            Click("btnSettings");
+            Click("chkSound", 1f);
+            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
+            Assert.False(Group("Music").Mute);
+            Click("btnClose");
+
+            ProgressTests.Restart(dataPath);
+            Boot();
+
+            Assert.True(Group("SFX").Mute && Group("GUI").Mute);
+            Assert.False(Group("Music").Mute);
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }
