@@ -6,7 +6,6 @@ using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
 using Egg.UI;
-using Egg.UI.Game;
 using Egg.UI.Panels;
 using SollaVik;
 using Start;
@@ -23,21 +22,11 @@ namespace Egg.Tests
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
         private static Transform Find(string name) { return GameObject.Find(name).transform; }
 
-        /// <summary>Level 3 started from the map (the tutorial played, level 3 open) and the player warped in.</summary>
+        /// <summary>Level 3, opened in the save, started from the map; the player warped in.</summary>
         private PlayerController Ready()
         {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData("tutorial"), true);
-            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
             SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
-            SaveManager.Save();
-            ProgressTests.Restart(dataPath);
-
-            Scenes.Boot();
-            Engine.Run(3f);
-            Engine.Click(GameObject.Find("level_03"));
-            Engine.Run(1.5f);
-            Engine.Click(GameObject.Find("btnPlay"));
-            PlayerController player = LevelLoaded();
+            PlayerController player = StartLevel(dataPath, "level_03");
             Engine.Run(1.1f);
             return player;
         }
