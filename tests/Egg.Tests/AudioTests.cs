@@ -57,15 +57,6 @@ namespace Egg.Tests
             return PlayerController.instance;
         }
 
-        private static void Tap(bool right, float seconds = 0.1f)
-        {
-            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
-            Engine.Touch(0, at, true);
-            Engine.Run(seconds);
-            Engine.Touch(0, at, false);
-            Engine.Step();
-        }
-
         private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
 
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
@@ -115,10 +106,10 @@ namespace Egg.Tests
         public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumpsAndInstantForAStompDeath()
         {
             PlayerController player = InLevel();
-            Tap(true);
+            PlayTests.Tap(true);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
-            Tap(true, 0.3f);
+            PlayTests.Tap(true, 0.3f);
             Engine.Run(1.2f);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/None", player.gameObject));
 
@@ -228,10 +219,10 @@ namespace Egg.Tests
             Click("btnTrailer", 0.5f);
             Assert.Equal("Muted", Fabric.Snapshot);
 
-            Tap(true);
+            PlayTests.Tap(true);
             Assert.Equal("Muted", Fabric.Snapshot);
             Engine.Run(2f);
-            Tap(true);
+            PlayTests.Tap(true);
             Assert.Equal("Unpaused", Fabric.Snapshot);
         }
 
