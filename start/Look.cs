@@ -42,11 +42,13 @@ namespace Start
                 Console.WriteLine("puke stains:" + string.Concat(world.GetComponentsInChildren<WorldPuke>().GroupBy(w => w.pukeType).Select(g => " " + g.Count() + " " + g.Key)));
             foreach (DynamicPukePool pool in UnityEngine.Object.FindObjectsOfType<DynamicPukePool>())
                 Console.WriteLine("puke pool: " + pool.pukeType + ", " + (pool.FillValue * 100).ToString("0") + "% full");
+            Ghosts.Print();
             foreach (LevelMenu map in UnityEngine.Object.FindObjectsOfType<LevelMenu>())
             {
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);
                 Console.WriteLine("level map: " + string.Join(", ", levels));
             }
+            Checks.Print();
         }
 
         /// <summary>The texts shown (with the checked boxes and radio buttons) and the buttons that take a tap.</summary>

@@ -24,8 +24,10 @@ namespace Egg.Tests
         private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
-        /// <summary>Starts the game with the tutorial played, and level 1 from the map and its start panel.</summary>
-        internal static PlayerController StartLevel(string dataPath)
+        private PlayerController StartLevel() { return StartLevel(dataPath); }
+
+        /// <summary>Starts the game with the tutorial played, and a level (level 1) from the map and its start panel.</summary>
+        internal static PlayerController StartLevel(string dataPath, string level = "level_01")
         {
             JSONNode tutorial = SaveManager.GetLevelData("tutorial");
             SaveManager.SetIsActivated(tutorial, true);
@@ -37,7 +39,7 @@ namespace Egg.Tests
 
             Scenes.Boot();
             Engine.Run(3f);
-            Engine.Click(GameObject.Find("level_01"));
+            Engine.Click(GameObject.Find(level));
             Engine.Run(1.5f);
             Engine.Click(GameObject.Find("btnPlay"));
             return LevelLoaded();
@@ -50,9 +52,9 @@ namespace Egg.Tests
         }
 
         /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
-        internal static PlayerController Ready(string dataPath)
+        private PlayerController Ready()
         {
-            PlayerController player = StartLevel(dataPath);
+            PlayerController player = StartLevel();
             Engine.Run(1.1f);
             return player;
         }
@@ -72,7 +74,7 @@ namespace Egg.Tests
         }
 
         /// <summary>Runs right, over the pit, to the goal.</summary>
-        private static void PlayToTheGoal(PlayerController player)
+        internal static void PlayToTheGoal(PlayerController player)
         {
             Tap(true);
             RunTo(player, 10.5f);
@@ -91,7 +93,7 @@ namespace Egg.Tests
         [Fact]
         public void StartingALevelWarpsThePlayerInAndItsFirstTapStartsTheTimer()
         {
-            PlayerController player = StartLevel(dataPath);
+            PlayerController player = StartLevel();
             Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
             Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
             Assert.False(PlayerInputController.instance.isAcceptingInput);
@@ -113,7 +115,7 @@ namespace Egg.Tests
         [Fact]
         public void TapsOnTheRightAndLeftHalvesRunAndTurnThePlayer()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(true);
             Engine.Run(0.5f);
             float x = player.transform.position.x;
@@ -130,7 +132,7 @@ namespace Egg.Tests
         [Fact]
         public void ATapOnTheFacingSideJumpsAndThePlayerLandsOnTheGround()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(true);
             Tap(true, 0.3f);
             Engine.Run(0.2f);
@@ -146,7 +148,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerSlidesDownAWallAndJumpsOffIt()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(false);
             Engine.Run(0.8f);
             Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
@@ -169,7 +171,7 @@ namespace Egg.Tests
         [Fact]
         public void FallingIntoThePitPlaysTheDeathAndRespawnsAtTheLastCheckpoint()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var kills = new List<KillType>();
             Messenger.AddListener<CTriggerPlayerDeath>(m => kills.Add(m.killtype));
             var events = new List<CharacterAnimatorEvent>();
@@ -191,7 +193,7 @@ namespace Egg.Tests
         [Fact]
         public void TheLevelsObjectsRespawnWithThePlayer()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             GameObject coin = GameObject.Find("Coin");
             var game = UIController.instance.GetComponentInChildren<GameUI>(true);
             Tap(true);
@@ -208,7 +210,7 @@ namespace Egg.Tests
         [Fact]
         public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var completed = Heard<NLevelCompleted>();
             var scores = Heard<NNewScoreData>();
             var posted = new List<float>();
@@ -236,7 +238,7 @@ namespace Egg.Tests
         [Fact]
         public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var stars = new List<int>();
             var times = new List<float>();
             Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
@@ -257,7 +259,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsRetryButtonReplaysTheLevel()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -274,7 +276,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsNextButtonGoesBackToTheMapWithTheNextLevelChosen()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -290,7 +292,7 @@ namespace Egg.Tests
         [Fact]
         public void PauseStopsTimeShowsTheRunAndContinues()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(true);
             Engine.Run(1.8f);
             Engine.Key(KeyCode.Escape, true);
@@ -316,7 +318,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesRestartButtonReplaysTheLevelAtFullSpeed()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(true);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
@@ -334,7 +336,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesMenuButtonGoesBackToTheMap()
         {
-            Ready(dataPath);
+            Ready();
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
 
@@ -350,7 +352,7 @@ namespace Egg.Tests
         [Fact]
         public void TheGameTimerShowsOnlyWithItsSetting()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
             Tap(true);
             Engine.Run(1f);
@@ -372,7 +374,7 @@ namespace Egg.Tests
         [Fact]
         public void TheRocketsCountdownEndsItAndGivesThePukeBack()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
             var complete = Heard<NCountdownTimerComplete>();
             Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });

@@ -22,6 +22,14 @@ namespace Egg.Tests
 
         private static WorldPuke[] Stains() { return Object.FindObjectOfType<WorldPukeParent>().GetComponentsInChildren<WorldPuke>(); }
         private static DynamicPukePool Pool() { return Object.FindObjectOfType<DynamicPukePool>(); }
+        /// <summary>Level 1 started and the player warped in, waiting for the first tap.</summary>
+        private PlayerController Ready()
+        {
+            PlayerController player = StartLevel(dataPath);
+            Engine.Run(1.1f);
+            return player;
+        }
+
         private static void ChangePuke(PukeType type) { Messenger.Dispatch(new CChangePukeType { type = type }); }
 
         /// <summary>Runs left to the wall and jumps up along it, the finger held while the player rises.</summary>
@@ -36,7 +44,7 @@ namespace Egg.Tests
         [Fact]
         public void JumpingPukesStainsTheWallAndGroundOnePerCellAndANewTypeRestainsThem()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var puking = new List<bool>();
             Messenger.AddListener<NTogglePlayerPuke>(m => puking.Add(m.isStarting));
             JumpAtTheWall();
@@ -70,7 +78,7 @@ namespace Egg.Tests
         [Fact]
         public void FootstepsReportThePukeOnTheGround()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             Tap(false);
             Engine.Run(0.8f);
             var steps = new List<PukeType>();
@@ -84,7 +92,7 @@ namespace Egg.Tests
         [Fact]
         public void StickyPukeHoldsThePlayerOnTheWallAndUnderTheLedge()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             ChangePuke(PukeType.Sticky);
             Tap(false);
             Engine.Run(0.8f);
@@ -115,7 +123,7 @@ namespace Egg.Tests
         [Fact]
         public void TheCheckpointGivesBackThePukeThePlayerHadThere()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             ChangePuke(PukeType.Sticky);
             Tap(true);
             RunTo(player, LevelScenes.CheckpointAt.x + 1f);
@@ -128,7 +136,7 @@ namespace Egg.Tests
         [Fact]
         public void PukeFillsThePitsPoolThePlayerSwimsInItAndItEmptiesOnRespawn()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             DynamicPukePool pool = Pool();
             var full = Heard<NPoolFull>();
             var swimming = Heard<ASwimming>();
@@ -158,7 +166,7 @@ namespace Egg.Tests
         [Fact]
         public void AStickyPoolBouncesThePlayerOut()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var bounces = Heard<CTriggerPlayerPoolBounce>();
             ChangePuke(PukeType.Sticky);
             Tap(true);
@@ -178,7 +186,7 @@ namespace Egg.Tests
         [Fact]
         public void PukeFillsTheBucketDissolvesTheBlobAndFlipsTheSwitch()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var bucket = Object.FindObjectOfType<PukeToActivate>();
             GameObject blob = GameObject.Find("Puke blob");
             Animator lamp = GameObject.Find("Puke switch").GetComponent<Animator>();
@@ -194,7 +202,7 @@ namespace Egg.Tests
         [Fact]
         public void LandingOnTheAbilityEggGivesThePlayerTheRocketForItsDuration()
         {
-            PlayerController player = Ready(dataPath);
+            PlayerController player = Ready();
             var egg = Object.FindObjectOfType<AbilityEnemy>();
             var ability = Heard<CTriggerNewPlayerAbility>();
             var cracks = Heard<CTriggerAbilityEggCrack>();

@@ -1,0 +1,247 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Egg.Characters;
+using Egg.Characters.Player;
+using Egg.Ghost;
+using Egg.Manager;
+using Egg.Managers;
+using Egg.Messages;
+using Egg.UI;
+using Egg.UI.Game;
+using Egg.UI.Panels;
+using SimpleJSON;
+using SollaVik;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Egg.Tests
+{
+    public class GhostTests : EngineTest
+    {
+        static SerializerData.Timeline Run(params float[] xs)
+        {
+            var timeline = new SerializerData.Timeline(xs.Length);
+            for (int i = 0; i < xs.Length; i++)
+                timeline.Add(i, new SerializerData.GhostData { position = new Vector3(xs[i], 1, 0), rotation = 90, flipped = i % 2 == 1, animationState = i });
+            return timeline;
+        }
+
+        static byte[] Bytes(SerializerData.Timeline timeline)
+        {
+            var stream = new MemoryStream();
+            new GameDataSerializer().Serialize(stream, timeline);
+            return stream.ToArray();
+        }
+
+        string GhostPath(string level, string ghost) { return Path.Combine(dataPath, "ghosts", level, ghost + ".ggg"); }
+
+        static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
+
+        /// <summary>The game started with the tutorial played and the ghost setting as given, showing the map.</summary>
+        internal static void BootAfterTheTutorial(string dataPath, bool showGhost = false)
+        {
+            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
+            SaveManager.isSettingsGhost = showGhost;
+            SaveManager.Save();
+            ProgressTests.Restart(dataPath);
+            Scenes.Boot();
+            Engine.Run(3f);
+        }
+
+        /// <summary>Level 1 loaded after the tutorial, the player warped in.</summary>
+        PlayerController Ready(bool showGhost = false)
+        {
+            BootAfterTheTutorial(dataPath, showGhost);
+            LoadManager.LoadGame(LevelDataManager.GetLevelData(1));
+            return WarpedIn();
+        }
+
+        static PlayerController WarpedIn()
+        {
+            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            Engine.Run(1.1f);
+            return PlayerController.instance;
+        }
+
+        static void Tap(bool right, float seconds = 0.1f)
+        {
+            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
+            Engine.Touch(0, at, true);
+            Engine.Run(seconds);
+            Engine.Touch(0, at, false);
+            Engine.Step();
+        }
+
+        /// <summary>Runs right, over the pit, to the goal; then the score panel's retry posts the score and plays again.</summary>
+        static void PlayToTheGoal(PlayerController player)
+        {
+            Tap(true);
+            for (int i = 0; i < 600 && player.transform.position.x < 10.5f; i++) Engine.Step();
+            Tap(true, 0.3f);
+            for (int i = 0; i < 600 && player.transform.position.x < LevelScenes.GoalAt.x - 1f; i++) Engine.Step();
+            Engine.Run(3f);
+            Engine.Click(Score.btnRetry.gameObject);
+        }
+
+        /// <summary>Moves the game timer on, as minutes of play would (its clock has no setter).</summary>
+        static void SetGameTime(float seconds)
+        {
+            typeof(GameTimer).GetField("_time", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Object.FindObjectOfType<GameUI>().gameTimer, seconds);
+        }
+
+        [Fact]
+        public void TheRunIsRecordedFromTheFirstTapUntilFiveMinutesAndDroppedPastTen()
+        {
+            PlayerController player = Ready();
+            GhostManager ghosts = GhostManager.instance;
+            Transform body = player.animator.transform;
+            Engine.Run(0.5f);
+            Assert.Null(ghosts.recording);
+
+            Tap(true);
+            bool flipped = false;
+            for (int i = 0; i < 90; i++)
+            {
+                if (i == 30) Tap(false);
+                int count = ghosts.recording.Count;
+                Engine.Step();
+                if (ghosts.recording.Count == count) continue;
+                SerializerData.GhostData sample = ghosts.recording.samples[ghosts.recording.Count - 1];
+                Assert.Equal(UIController.instance.GetCurrentGameTime(), ghosts.recording.times[ghosts.recording.Count - 1]);
+                Assert.Equal(body.position, sample.position);
+                Assert.Equal(body.rotation.eulerAngles.z, sample.rotation);
+                Assert.Equal(body.lossyScale.x < 0, sample.flipped);
+                Assert.Equal(player.currentState.value, sample.animationState);
+                flipped |= sample.flipped;
+            }
+            Assert.True(flipped);
+            Assert.True(ghosts.recording.Count > 20);
+            Engine.Run(2f);
+            Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
+
+            SetGameTime(299.9f);
+            Engine.Step(10);
+            int atFiveMinutes = ghosts.recording.Count;
+            Engine.Step(30);
+            Assert.Equal(atFiveMinutes, ghosts.recording.Count);
+
+            SetGameTime(600.1f);
+            Engine.Step();
+            Assert.Null(ghosts.recording);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ANewBestSavesTheLocalGhostAndSubmitsItAndASlowerRunKeepsIt()
+        {
+            PlayerController player = Ready();
+            PlayToTheGoal(player);
+            byte[] best = File.ReadAllBytes(GhostPath("level_01", "local"));
+            SerializerData.Timeline run = GhostFileManager.GetLocalReplay("level_01");
+            Assert.Equal(LevelScenes.Start.x, run.samples[0].x, 1);
+            Assert.True(run.samples[run.Count - 1].x > LevelScenes.GoalAt.x - 1.5f);
+            Assert.Contains(Backend.Game.GhostsOf("level_01"), g => Backend.Game.Files[g.id].SequenceEqual(best));
+
+            player = WarpedIn();
+            var posted = new List<NPostScore>();
+            Messenger.AddListener<NPostScore>(posted.Add);
+            Tap(true);
+            Engine.Run(0.5f);
+            Tap(false);
+            Engine.Run(0.5f);
+            PlayToTheGoal(player);
+            Assert.False(Assert.Single(posted).newBest);
+            Assert.Equal(best, File.ReadAllBytes(GhostPath("level_01", "local")));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void WithTheGhostSettingOnTheNextPlayShowsTheSavedRunInStepWithTheTimer()
+        {
+            SerializerData.Timeline saved = Run(0, 2, 4, 6);
+            GhostFileManager.SaveLocalReplay("level_01", saved);
+            Ready(showGhost: true);
+            Transform ghost = GhostManager.instance.transform.Find("GhostTracker");
+            Assert.False(ghost.gameObject.activeSelf);
+
+            Tap(true);
+            Assert.True(ghost.gameObject.activeSelf);
+            for (int i = 0; i < 200; i++)
+            {
+                Engine.Step();
+                SerializerData.GhostData at = saved.GetPositionAt(UIController.instance.GetCurrentGameTime());
+                Assert.Equal(at.position, ghost.position);
+                Assert.Equal(at.flipped ? -1 : 1, ghost.localScale.x);
+            }
+            Assert.Equal(new Vector3(6, 1, 0), ghost.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void WithTheGhostSettingOffNoGhostShows()
+        {
+            GhostFileManager.SaveLocalReplay("level_01", Run(0, 2, 4, 6));
+            Ready(showGhost: false);
+            Tap(true);
+            Engine.Run(1f);
+            Assert.False(GhostManager.instance.transform.Find("GhostTracker").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void A401ClearsTheSessionAndTheNextCallSignsInAgain()
+        {
+            GhostFileManager.SaveLocalReplay("submit2", Run(0, 1));
+            GameServerManager.Init();
+            GhostFileManager.SubmitReplay("submit2", 30f);
+            Engine.Step(10);
+            Assert.Single(Backend.Game.GhostsOf("submit2"));
+            string firstPlayer = Backend.Game.GhostsOf("submit2")[0].player;
+
+            Backend.Game.ExpireSessions();
+            GhostFileManager.SubmitReplay("submit2", 20f);
+            Engine.Step(10);
+            Assert.Equal(30f, Backend.Game.GhostsOf("submit2")[0].time);
+
+            GhostFileManager.SubmitReplay("submit2", 20f);
+            Engine.Step(10);
+            Assert.True(Backend.Game.GhostsOf("submit2").Exists(g => g.time == 20f));
+            Assert.NotEqual(firstPlayer, Backend.Game.GhostsOf("submit2").Find(g => g.time == 20f).player);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ADownloadedGhostIsStoredAndRecordedInTheGhostFilesMap()
+        {
+            string id = Backend.Game.Keep("download1", "friend", 40f, Bytes(Run(3, 5, 7)));
+            GhostFileManager.Init();
+            GameServerManager.Init();
+            GhostFileManager.DownloadReplay(id, "download1");
+
+            Engine.Step(10);
+            Assert.True(PlayerPrefs.HasKey("GhostFiles"));
+            Assert.Equal(id, JSON.Parse(PlayerPrefs.GetString("GhostFiles"))["download1"]["friend"].Value);
+            SerializerData.Timeline ghost = GhostFileManager.GetReplay("download1", id);
+            Assert.Equal(new Vector3(6, 1, 0), ghost.GetPositionAt(1.5f).position);
+            Assert.Equal(1, ghost.GetPositionAt(1.5f).animationState);
+            Assert.True(ghost.GetPositionAt(1.5f).flipped);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AFailedDownloadWritesNothing()
+        {
+            string id = Backend.Game.Keep("download2", "friend", 40f, Bytes(Run(3, 5)));
+            Backend.Game.Files.TryRemove(id, out _);
+            GhostFileManager.Init();
+            GameServerManager.Init();
+            GhostFileManager.DownloadReplay(id, "download2");
+
+            Engine.Step(10);
+            Assert.False(Directory.Exists(Path.Combine(dataPath, "ghosts", "download2")));
+            Assert.False(PlayerPrefs.HasKey("GhostFiles"));
+        }
+    }
+}
