@@ -15,7 +15,7 @@ namespace Start
     /// </summary>
     public static class LevelScenes
     {
-        public const int GroundLayer = 8, PlayerLayer = 9;
+        public const int GroundLayer = 8, PlayerLayer = 9, PlayerBodyLayer = 10;
 
         public static readonly Vector2 Start = new Vector2(0f, 0f), CheckpointAt = new Vector2(6f, 0f), CoinAt = new Vector2(9f, 0.5f), GoalAt = new Vector2(24f, 0f);
         /// <summary>The pit between the two grounds, from x 12 to 14.</summary>
@@ -35,6 +35,7 @@ namespace Start
         {
             LayerMask.SetLayerName(GroundLayer, "Ground");
             LayerMask.SetLayerName(PlayerLayer, "Player");
+            LayerMask.SetLayerName(PlayerBodyLayer, "PlayerBody");
             for (int i = 0; i < LevelDataManager.GetLevelCount(); i++)
             {
                 string id = LevelDataManager.GetLevelData(i).sceneID;
@@ -143,7 +144,8 @@ namespace Start
         {
             T part = Make.Add<T>(name, player);
             part.gameObject.layer = PlayerLayer;
-            if (typeof(T) == typeof(BodyCollider)) part.gameObject.tag = Enemy.PLAYER_TAG;
+            // The body is what bullets and enemies hit: a layer of its own, tagged Player.
+            if (typeof(T) == typeof(BodyCollider)) { part.gameObject.layer = PlayerBodyLayer; part.gameObject.tag = Enemy.PLAYER_TAG; }
             BoxCollider2D box = part.GetComponent<BoxCollider2D>() ?? part.gameObject.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
             box.offset = offset;
