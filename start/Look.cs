@@ -35,11 +35,13 @@ namespace Start
                 Console.WriteLine("game ui" + Contents(game.transform));
             foreach (PlayerController player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
                 Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name);
+            Ghosts.Print();
             foreach (LevelMenu map in UnityEngine.Object.FindObjectsOfType<LevelMenu>())
             {
                 var levels = map.levelButtons.Where(b => b.gameObject.activeInHierarchy).Select(Level);
                 Console.WriteLine("level map: " + string.Join(", ", levels));
             }
+            Checks.Print();
         }
 
         /// <summary>The texts shown (with the checked boxes and radio buttons) and the buttons that take a tap.</summary>
