@@ -2,7 +2,6 @@ using Egg;
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Objects;
-using Egg.Ghost;
 using UnityEngine;
 
 namespace Start
@@ -23,7 +22,6 @@ namespace Start
         {
             LayerMask.SetLayerName(AuntLayer, "Aunt");
             LayerMask.SetLayerName(ShieldLayer, "Shield");
-            Make.Add<GhostManager>("GhostManager");
 
             AuntBossIntroController intro = Make.Add<AuntBossIntroController>("AuntBossIntro");
             intro.playerTargetPosition = Make.Add<Checkpoint>("BossCheckpoint");

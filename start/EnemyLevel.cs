@@ -27,7 +27,7 @@ namespace Start
 
         public static void Build()
         {
-            Solid("Ground 3", new Vector2(40f, -2f), new Vector2(160f, 0f));
+            LevelScenes.Box("Ground 3", new Vector2(40f, -2f), new Vector2(160f, 0f), LevelScenes.GroundLayer);
             GameObject.Find("Goal").transform.position = GoalAt;
 
             Enemy enemy = Enemy<Enemy>("Enemy", EnemyAt);
@@ -166,7 +166,7 @@ namespace Start
             legs.cameraZone.transform.position = LegsAt + new Vector2(0f, 5f);
             legs.cameraZone.size = new Vector2(36f, 18f);
             legs.objectsToEnableOnComplete = new List<GameObject>();
-            legs.objectsToDisableOnComplete = new List<GameObject> { Solid("ArenaExit", new Vector2(ArenaExitAt, 0f), new Vector2(ArenaExitAt + 1f, 12f)).gameObject };
+            legs.objectsToDisableOnComplete = new List<GameObject> { LevelScenes.Box("ArenaExit", new Vector2(ArenaExitAt, 0f), new Vector2(ArenaExitAt + 1f, 12f), LevelScenes.GroundLayer).gameObject };
             legs.leftLeg = Leg("LeftLeg", legs);
             legs.rightLeg = Leg("RightLeg", legs);
             legs.trapTriggerLeft = TrapButton("LeftTrapButton", LeftTrapButtonAt, legs, true, out legs.trapLeft);
@@ -235,15 +235,6 @@ namespace Start
             T bullet = go.AddComponent<T>();
             bullet.collisionMask = (1 << LevelScenes.GroundLayer) | (1 << LevelScenes.PlayerBodyLayer);
             return bullet;
-        }
-
-        private static BoxCollider2D Solid(string name, Vector2 min, Vector2 max)
-        {
-            BoxCollider2D box = Make.Add<BoxCollider2D>(name);
-            box.gameObject.layer = LevelScenes.GroundLayer;
-            box.size = max - min;
-            box.transform.position = (min + max) * 0.5f;
-            return box;
         }
     }
 }

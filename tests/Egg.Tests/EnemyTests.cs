@@ -9,7 +9,6 @@ using Egg.Puke;
 using Egg.UI;
 using Egg.UI.Game;
 using Egg.UI.Panels;
-using SimpleJSON;
 using SollaVik;
 using Start;
 using UnityEngine;
@@ -19,49 +18,22 @@ namespace Egg.Tests
 {
     public class EnemyTests : EngineTest
     {
-        /// <summary>Starts the game with the tutorial played and plays the level as its start panel does, up to the player's first tap.</summary>
+        /// <summary>The level played from the map, open, up to the player's first tap.</summary>
         private PlayerController Play(string levelID)
         {
-            JSONNode tutorial = SaveManager.GetLevelData("tutorial");
-            SaveManager.SetIsActivated(tutorial, true);
-            tutorial["highscoreTime"].AsFloat = 40f;
-            SaveManager.Save();
-            ProgressTests.Restart(dataPath);
-
-            Scenes.Boot();
-            Engine.Run(3f);
-            LevelData level;
-            LevelDataManager.GetLevelData(levelID, out level);
-            LoadManager.LoadGame(level);
-            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            SaveManager.SetIsActivated(SaveManager.GetLevelData(levelID), true);
+            PlayerController player = PlayTests.StartLevel(dataPath, levelID);
             Engine.Run(1.1f);
-            return PlayerController.instance;
+            return player;
         }
 
-        private static void Tap(bool right, float seconds = 0.1f)
-        {
-            Vector2 at = new Vector2(right ? 960f : 320f, 360f);
-            Engine.Touch(0, at, true);
-            Engine.Run(seconds);
-            Engine.Touch(0, at, false);
-            Engine.Step();
-        }
+        private static void Tap(bool right, float seconds = 0.1f) { PlayTests.Tap(right, seconds); }
 
-        private static void RunTo(PlayerController player, float x)
-        {
-            for (int i = 0; i < 600 && player.transform.position.x < x; i++) Engine.Step();
-        }
+        private static List<T> Heard<T>() where T : Message { return PlayTests.Heard<T>(); }
 
         private static T Find<T>(string name) where T : Component
         {
             return GameObject.Find(name).GetComponent<T>();
-        }
-
-        private static List<T> Heard<T>() where T : Message
-        {
-            var heard = new List<T>();
-            Messenger.AddListener<T>(m => heard.Add(m));
-            return heard;
         }
 
         /// <summary>Runs at the enemy as it comes back from its right turn, and hops onto it.</summary>
@@ -218,7 +190,7 @@ namespace Egg.Tests
             var deaths = Heard<CTriggerPlayerDeath>();
             player.transform.position = new Vector3(EnemyLevel.ShooterTriggerFrom - 4f, 0f);
             Tap(true);
-            RunTo(player, EnemyLevel.ShooterTriggerFrom + 0.5f);
+            PlayTests.RunTo(player, EnemyLevel.ShooterTriggerFrom + 0.5f);
             // The player turns back.
             Tap(false);
             Engine.Run(1.5f);
@@ -247,7 +219,7 @@ namespace Egg.Tests
             Engine.Run(1.5f);
             Assert.Equal(CharacterStates.PunkerGuyHeadbangStuck, punker.currentState);
             Tap(true);
-            RunTo(player, EnemyLevel.PunkerAt.x - 4f);
+            PlayTests.RunTo(player, EnemyLevel.PunkerAt.x - 4f);
             Tap(true, 0.3f);
             Engine.Run(0.6f);
 
