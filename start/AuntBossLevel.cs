@@ -10,7 +10,7 @@ namespace Start
     /// The aunt boss fight, added to the shared level layout: a few steps from the start the intro
     /// takes the player to the aunt's arena far to the right, where the player flies under her
     /// while she shoots eggs; a caught rainbow egg gives a shield that knocks her eggs back at her.
-    /// Her defeat plays the outro, which completes the level.
+    /// Her defeat shows the outro chicken and plays the outro, which completes the level.
     /// </summary>
     public static class AuntBossLevel
     {
@@ -74,6 +74,7 @@ namespace Start
             box.isTrigger = true;
             aunt.gameObject.AddComponent<Animator>();
             aunt.outro = Make.Add<AuntBossOutroController>("AuntBossOutro");
+            IntroLevel.OutroChicken(aunt.OnEntityKill, AuntAt);
             aunt.glassHits = 1;
             Transform muzzle = Make.Object("Muzzle", aunt.transform).transform;
             muzzle.localPosition = new Vector3(0f, -2f, 0f);
