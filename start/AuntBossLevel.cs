@@ -42,11 +42,7 @@ namespace Start
             arrival.AddEvent("Start", 2f, "SimpleEvent", AnimatorEvent.BossIntroBeginGilbert);
             Aunt(intro);
 
-            BoxCollider2D trigger = Make.Add<BoxCollider2D>("BossTrigger");
-            trigger.isTrigger = true;
-            trigger.size = new Vector2(1f, 4f);
-            trigger.offset = new Vector2(0f, 2f);
-            trigger.transform.position = new Vector2(IntroTriggerAt, 0f);
+            BoxCollider2D trigger = LevelScenes.Box("BossTrigger", new Vector2(IntroTriggerAt - 0.5f, 0f), new Vector2(IntroTriggerAt + 0.5f, 4f), 0, true);
             trigger.gameObject.AddComponent<PlayerTrigger>().OnPlayerEnter.AddPersistentListener(intro, "StartIntro");
 
             GameObject shield = Make.Object("RainbowShield");

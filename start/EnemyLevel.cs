@@ -69,7 +69,7 @@ namespace Start
         private static void FlyingChick()
         {
             PatrolPath path = Make.Add<PatrolPath>("ChickPath");
-            path.pathPoints = new System.Collections.Generic.List<Transform>();
+            path.pathPoints = new List<Transform>();
             foreach (float y in new[] { 1f, 5f })
             {
                 Transform point = Make.Object("Point", path.transform).transform;
@@ -87,9 +87,17 @@ namespace Start
         /// </summary>
         private static void EggShooter()
         {
-            EggShooterBullet egg = Bullet<EggShooterBullet>("EggShooterBullet", ShooterAt, 200f);
+            GameObject go = Make.Object("EggShooterBullet");
+            go.transform.position = ShooterAt;
+            go.transform.rotation = Quaternion.Euler(0f, 0f, 200f);
+            CircleCollider2D round = go.AddComponent<CircleCollider2D>();
+            round.isTrigger = true;
+            round.radius = 0.3f;
+            go.AddComponent<Animator>();
+            EggShooterBullet egg = go.AddComponent<EggShooterBullet>();
+            egg.collisionMask = (1 << LevelScenes.GroundLayer) | (1 << LevelScenes.PlayerBodyLayer);
             egg.speed = 8f;
-            egg.gameObject.SetActive(false);
+            go.SetActive(false);
             var trigger = Make.Add<BoxCollider2D>("EggShooter");
             trigger.isTrigger = true;
             trigger.size = new Vector2(4f, 4f);
@@ -205,7 +213,7 @@ namespace Start
             return leg;
         }
 
-        /// <summary>A button on the ground whose press flips its trap shut; the trap stays shut a while.</summary>
+        /// <summary>A button on the ground; its trap is the animator under it, which its press flips shut.</summary>
         private static NumberedButton TrapButton(string name, float x, MegaChickenLegs legs, bool isLeft, out Animator trap)
         {
             BoxCollider2D box = Make.Add<BoxCollider2D>(name);
@@ -221,20 +229,6 @@ namespace Start
             trap.AddTransition("FlipOn", "Closed");
             trap.AddTransition("FlipOff", "Open");
             return button;
-        }
-
-        /// <summary>A bullet heading at the angle given; it breaks on the player's body and on the ground.</summary>
-        public static T Bullet<T>(string name, Vector2 at, float angle) where T : Bullet
-        {
-            GameObject go = Make.Object(name);
-            go.transform.position = at;
-            go.transform.rotation = Quaternion.Euler(0f, 0f, angle);
-            go.AddComponent<CircleCollider2D>().radius = 0.3f;
-            go.GetComponent<CircleCollider2D>().isTrigger = true;
-            Animator animator = go.AddComponent<Animator>();
-            T bullet = go.AddComponent<T>();
-            bullet.collisionMask = (1 << LevelScenes.GroundLayer) | (1 << LevelScenes.PlayerBodyLayer);
-            return bullet;
         }
     }
 }

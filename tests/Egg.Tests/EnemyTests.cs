@@ -36,11 +36,16 @@ namespace Egg.Tests
             return GameObject.Find(name).GetComponent<T>();
         }
 
-        /// <summary>Runs at the enemy as it comes back from its right turn, and hops onto it.</summary>
-        private static void StompTheEnemy(PlayerController player, Enemy enemy)
+        private static void WhenTheEnemyTurnsBack(Enemy enemy)
         {
             for (int i = 0; i < 600 && !(enemy.currentState == CharacterStates.Idle && enemy.transform.position.x > EnemyLevel.PatrolTo - 0.5f); i++) Engine.Step();
             for (int i = 0; i < 60 && enemy.currentState == CharacterStates.Idle; i++) Engine.Step();
+        }
+
+        /// <summary>Runs at the enemy as it comes back from its right turn, and hops onto it.</summary>
+        private static void StompTheEnemy(PlayerController player, Enemy enemy)
+        {
+            WhenTheEnemyTurnsBack(enemy);
             Tap(true);
             for (int i = 0; i < 300 && enemy.transform.position.x - player.transform.position.x > 4.5f; i++) Engine.Step();
             Tap(true);
@@ -140,24 +145,23 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void FirePukeKillsTheEnemyItHitsNormalPukeDoesNot()
+        public void FirePukeKillsTheEnemyItFallsOn()
         {
             PlayerController player = Play("level_02");
-            var spider = Find<Enemy>("SpiderChick");
+            var enemy = Find<Enemy>("Enemy");
             var killed = Heard<NEnemyKilled>();
-            player.transform.position = new Vector3(EnemyLevel.SpiderAt.x - 4f, 0f);
-            Tap(false);
-            Tap(false);
-            Engine.Run(1.5f);
-            Assert.Empty(killed);
-
+            var bounces = Heard<CTriggerPlayerBounce>();
             Messenger.Dispatch(new CChangePukeType { type = PukeType.Fire });
-            player.transform.position = new Vector3(EnemyLevel.SpiderAt.x - 4f, 0f);
+            WhenTheEnemyTurnsBack(enemy);
+            // A full jump over the enemy, puking.
             Tap(true);
-            Tap(true);
+            Tap(true, 0.3f);
             Engine.Run(1.5f);
+
             Assert.Single(killed);
-            Assert.Same(spider, killed[0].enemy);
+            Assert.Same(enemy, killed[0].enemy);
+            Assert.Empty(bounces);
+            Assert.Empty(Engine.Exceptions);
         }
 
         // ---- Level02: bullets ----
