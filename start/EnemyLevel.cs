@@ -53,15 +53,22 @@ namespace Start
         /// </summary>
         private static T Enemy<T>(string name, Vector2 at) where T : Enemy
         {
-            T enemy = Make.Add<T>(name);
-            enemy.transform.position = at;
+            T enemy = Body<T>(name, at);
             enemy.id = CharacterID.EggShooter;
             enemy.killDisableTimer = 1f;
+            enemy.gameObject.AddComponent<Animator>();
+            return enemy;
+        }
+
+        /// <summary>An enemy's body at its position: a 1 by 1 box on its feet whose rays find the ground.</summary>
+        internal static T Body<T>(string name, Vector2 at) where T : Enemy
+        {
+            T enemy = Make.Add<T>(name);
+            enemy.transform.position = at;
             enemy.GetComponent<Controller2D>().collisionMask = 1 << LevelScenes.GroundLayer;
             BoxCollider2D box = enemy.GetComponent<BoxCollider2D>();
             box.size = new Vector2(1f, 1f);
             box.offset = new Vector2(0f, 0.5f);
-            enemy.gameObject.AddComponent<Animator>();
             return enemy;
         }
 
@@ -132,19 +139,13 @@ namespace Start
             punker.gameObject.AddComponent<AnimatorEventSender>();
             punker.gameObject.AddComponent<PunkerGuyAnimator>().sawblade = Make.Add<Animator>("SawbladeGraphics", punker.transform);
             animator.AddState("Idle", 1f, true);
-            State(animator, "Headbang", 0.5f, CharacterAnimatorEvent.PunkerGuyHeadbangAttackComplete);
-            State(animator, "Headbang_stuck", 0.2f, CharacterAnimatorEvent.PunkerGuyStuck);
-            State(animator, "Unstuck", 0.3f, CharacterAnimatorEvent.PunkerGuyUnstuck);
-            State(animator, "GetHit", 0.5f, CharacterAnimatorEvent.PunkerGuyHeadbangGetHitComplete);
+            LevelScenes.State(animator, "Headbang", 0.5f, 0.5f, CharacterAnimatorEvent.PunkerGuyHeadbangAttackComplete);
+            LevelScenes.State(animator, "Headbang_stuck", 0.2f, 0.2f, CharacterAnimatorEvent.PunkerGuyStuck);
+            LevelScenes.State(animator, "Unstuck", 0.3f, 0.3f, CharacterAnimatorEvent.PunkerGuyUnstuck);
+            LevelScenes.State(animator, "GetHit", 0.5f, 0.5f, CharacterAnimatorEvent.PunkerGuyHeadbangGetHitComplete);
 
             SubCollider(punker, PunkerGuySubCollider.ColliderType.Body, new Vector2(0f, 1.1f), new Vector2(1.6f, 2.2f));
             SubCollider(punker, PunkerGuySubCollider.ColliderType.Sawblade, new Vector2(-1f, 2.2f), new Vector2(0.8f, 0.8f));
-        }
-
-        private static void State(Animator animator, string name, float length, CharacterAnimatorEvent animEvent)
-        {
-            animator.AddState(name, length);
-            animator.AddEvent(name, length, "CharacterEvent", animEvent);
         }
 
         /// <summary>A trigger box on the punker that hands the player's body touching it to him.</summary>
@@ -191,9 +192,9 @@ namespace Start
             Animator animator = leg.GetComponent<Animator>();
             leg.gameObject.AddComponent<AnimatorEventSender>().target = leg.gameObject;
             animator.AddState("Up", 0f);
-            State(animator, "Stomp_start", 0.3f, CharacterAnimatorEvent.MegaChickenLegAttackComplete);
-            State(animator, "Stomp_end", 0.3f, CharacterAnimatorEvent.MegaChickenLegRetrieve);
-            State(animator, "Stuck", 0.5f, CharacterAnimatorEvent.MegaChickenLegStuckComplete);
+            LevelScenes.State(animator, "Stomp_start", 0.3f, 0.3f, CharacterAnimatorEvent.MegaChickenLegAttackComplete);
+            LevelScenes.State(animator, "Stomp_end", 0.3f, 0.3f, CharacterAnimatorEvent.MegaChickenLegRetrieve);
+            LevelScenes.State(animator, "Stuck", 0.5f, 0.5f, CharacterAnimatorEvent.MegaChickenLegStuckComplete);
             leg.warning = Make.Add<Animator>("Warning", leg.transform);
             leg.layerOrder = leg.gameObject.AddComponent<ManualSortingLayerOrder>();
 

@@ -130,7 +130,7 @@ namespace Start
         }
 
         /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given.</summary>
-        private static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent)
+        internal static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent)
         {
             animator.AddState(name, length);
             animator.AddEvent(name, time, "CharacterEvent", animEvent);

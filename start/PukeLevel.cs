@@ -95,16 +95,11 @@ namespace Start
         /// <summary>An egg that does not walk; landed on, it cracks and gives the player the rocket for 3 seconds.</summary>
         private static void AbilityEgg()
         {
-            AbilityEnemy egg = Make.Add<AbilityEnemy>("Ability egg");
-            egg.transform.position = AbilityAt;
+            AbilityEnemy egg = EnemyLevel.Body<AbilityEnemy>("Ability egg", AbilityAt);
             egg.isPatrolling = false;
             egg.killDisableTimer = 4f;
             egg.pukeTypeTarget = PukeType.Rocket;
             egg.pukeDuration = 3f;
-            egg.GetComponent<Controller2D>().collisionMask = 1 << LevelScenes.GroundLayer;
-            BoxCollider2D box = egg.GetComponent<BoxCollider2D>();
-            box.size = new Vector2(1f, 1f);
-            box.offset = new Vector2(0f, 0.5f);
             Animator animator = Make.Add<Animator>("Graphics", egg.transform);
             foreach (string state in new[] { "Idle", "Death", "Crack" }) animator.AddState(state, 1f, state == "Idle");
         }
