@@ -61,7 +61,7 @@ namespace Start
                     {
                         Component made = Object(f.Name, script.transform, script.transform is RectTransform).AddComponent(ft);
                         f.SetValue(script, made);
-                        if (depth > 0 && !(made is Behaviour b && b.GetType().Assembly == typeof(Component).Assembly)) Wire(made, depth - 1);
+                        if (depth > 0) Wire(made, depth - 1);
                     }
                     else if (ft == typeof(Transform) || ft == typeof(RectTransform))
                         f.SetValue(script, Object(f.Name, script.transform, script.transform is RectTransform || ft == typeof(RectTransform)).transform);

@@ -28,7 +28,7 @@ namespace Egg.Tests
         {
             SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 30f;
             SaveManager.Save();
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
         }
 
         private static void Boot()
@@ -238,7 +238,7 @@ namespace Egg.Tests
             Assert.False(Group("Music").Mute);
             Click("btnClose");
 
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
             Boot();
 
             Assert.True(Group("SFX").Mute && Group("GUI").Mute);

@@ -15,6 +15,12 @@ namespace Egg.Tests
         protected EngineTest()
         {
             Directory.CreateDirectory(dataPath);
+            Restart(dataPath);
+        }
+
+        /// <summary>A new launch of the program on the same device.</summary>
+        internal static void Restart(string dataPath)
+        {
             Engine.Reset();
             Engine.DataPath = dataPath;
             GameStatics.Reset();

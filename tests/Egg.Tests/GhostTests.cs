@@ -46,7 +46,7 @@ namespace Egg.Tests
             SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
             SaveManager.isSettingsGhost = showGhost;
             SaveManager.Save();
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
             Scenes.Boot();
             Engine.Run(3f);
         }

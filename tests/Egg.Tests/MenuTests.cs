@@ -30,7 +30,7 @@ namespace Egg.Tests
             bool reveal = false;
             SaveManager.CheckUnlockNewLevel(ref reveal);
             SaveManager.Save();
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
         }
 
         /// <summary>Starts the game and lets it run past the logo to the menu.</summary>

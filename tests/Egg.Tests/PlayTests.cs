@@ -35,7 +35,7 @@ namespace Egg.Tests
             bool reveal = false;
             SaveManager.CheckUnlockNewLevel(ref reveal);
             SaveManager.Save();
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
 
             Scenes.Boot();
             Engine.Run(3f);

@@ -28,14 +28,6 @@ namespace Egg.Tests
             Messenger.Dispatch(new NPostScore { timeScore = time, duration = time + 1, numStars = stars, numCoins = coins, numGoldenEggs = eggs, hasFoundSecret = secret });
         }
 
-        /// <summary>A new launch of the program on the same device.</summary>
-        internal static void Restart(string dataPath)
-        {
-            Engine.Reset();
-            Engine.DataPath = dataPath;
-            GameStatics.Reset();
-        }
-
         internal static JSONNode Saved { get { return JSON.Parse(PlayerPrefs.GetString("settingsData")); } }
 
         internal static JSONNode SavedLevel(string levelID)

@@ -38,7 +38,7 @@ namespace Egg.Tests
             Engine.Step(2);
             GameServerManager.Disconnect();
 
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
             GameServerManager.Init();
             SaveManager.Init();
             ProgressTests.Enter("level_01");
@@ -80,7 +80,7 @@ namespace Egg.Tests
             Messenger.Dispatch(new NPlayerStandingStill { duration = 60f });
             Assert.Single(Service.UnlockedAchievements);
 
-            ProgressTests.Restart(dataPath);
+            Restart(dataPath);
             SaveManager.Init();
             GameServerManager.Init();
             GameServerManager.ShowAchievements();
