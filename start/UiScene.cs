@@ -24,6 +24,8 @@ namespace Start
             Panel<PreloaderPanel>(ui).gameObject.AddComponent<Image>();
 
             var settings = Panel<SettingsPanel>(ui);
+            // Shown over the pause panel, which keeps the game paused under it.
+            settings.isClosingOtherPanels = false;
             Label(settings.transform, "Title", "settingsPanel.title");
             foreach (RadioButton radio in new[] { settings.btnLangEnglish, settings.btnLangNorwegian, settings.btnLangSpanish })
                 radio.groupID = "language";

@@ -205,6 +205,9 @@ namespace Egg.Tests
             JSONArray saved = ProgressTests.Saved["stats"]["levelStats"]["saveDataPerLevel"].AsArray;
             Assert.Equal(LevelDataManager.GetLevelCount(), saved.Count);
             for (int i = 0; i < saved.Count; i++) Assert.True(saved[i]["isActivated"].AsBool);
+
+            Click("supersecret_rocket");
+            Assert.Equal("16: ROCKET", Shown<StartLevelPanel>().lblTitle.text);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -346,6 +346,39 @@ namespace Egg.Tests
             Assert.False(SceneManager.GetSceneByName("Level01").isLoaded);
             Assert.Null(Object.FindObjectOfType<StartLevelPanel>());
             Assert.Equal(1f, Time.timeScale);
+
+            // The reloaded map takes taps only on activated levels.
+            Engine.Click(GameObject.Find("level_05"));
+            Engine.Run(1.5f);
+            Assert.Null(Object.FindObjectOfType<StartLevelPanel>());
+            Engine.Click(GameObject.Find("level_01"));
+            Engine.Run(1.5f);
+            Assert.Equal("2: FIRST STEPS", Object.FindObjectOfType<StartLevelPanel>().lblTitle.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void SettingsOpenOverThePausePanelAndTheGameStaysPaused()
+        {
+            PlayerController player = Ready();
+            Tap(true);
+            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Run(1f);
+            float x = player.transform.position.x;
+
+            Engine.Click(Pause.btnSettings.gameObject);
+            Engine.Run(1.5f);
+            var settings = UIController.instance.GetPanel<SettingsPanel>();
+            Assert.True(settings.gameObject.activeSelf);
+            Assert.True(Pause.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(x, player.transform.position.x);
+
+            Engine.Click(settings.btnClose.gameObject);
+            Engine.Run(1.5f);
+            Assert.False(settings.gameObject.activeSelf);
+            Assert.True(Pause.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -165,9 +165,9 @@ namespace Egg.UI.Panels.Level
 				_currentSaveData.isRequiredStarsCompleted = ( levelData.numRequiredStars > 0 && SaveManager.GetIsRequiredStarsComplete( data ) );
 			}
 			
-			// On the first load nothing is treated as new, so the stored snapshot copies the
-			// current save and no unlock or star animation plays.
-			if( isFirstLoad )
+			// On the first load and on a forced unlock nothing is treated as new, so the stored
+			// snapshot copies the current save and no unlock or star animation plays.
+			if( isFirstLoad || isForcedUnlocked )
 			{
 				tempSaveData.isActivated = _currentSaveData.isActivated;
 				tempSaveData.highscoreTime = _currentSaveData.highscoreTime;
@@ -223,18 +223,13 @@ namespace Egg.UI.Panels.Level
 			
 			SetStaticButtonStates( tempSaveData );
 
-			// An existing entry is swapped for the snapshot that was used; only a new entry sets
-			// the enabled state here.
-			if( _tempSaveData.ContainsKey( levelID ) )
-				_tempSaveData[ levelID ] = tempSaveData;
+			// An existing entry is swapped for the snapshot that was used; on every load the
+			// enabled state follows it.
+			_tempSaveData[ levelID ] = tempSaveData;
+			if( _isLocked )
+				SetEnabled( true );
 			else
-			{
-				_tempSaveData.Add( levelID, tempSaveData );
-				if( _isLocked )
-					SetEnabled( true );
-				else
-					SetEnabled( tempSaveData.isActivated );
-			}
+				SetEnabled( tempSaveData.isActivated );
 		}
 
 		/// <summary>
@@ -388,16 +383,11 @@ namespace Egg.UI.Panels.Level
 				}
 			}
 
-			if( _tempSaveData.ContainsKey( levelID ) )
-				_tempSaveData[ levelID ] = _currentSaveData;
+			_tempSaveData[ levelID ] = _currentSaveData;
+			if( _isLocked )
+				SetEnabled( true );
 			else
-			{
-				_tempSaveData.Add( levelID, _currentSaveData );
-				if( _isLocked )
-					SetEnabled( true );
-				else
-					SetEnabled( _currentSaveData.isActivated );
-			}
+				SetEnabled( _currentSaveData.isActivated );
 		}
 		
 		/// <summary>
