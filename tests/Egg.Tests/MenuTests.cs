@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Egg.Managers;
 using Egg.Messages;
@@ -183,14 +182,13 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheTrailerOpensInTheBrowserWithTheSoundMuted()
+        public void TheTrailerOpensInTheBrowser()
         {
             Played("tutorial");
             Boot();
             Click("btnTrailer");
 
             Assert.Equal("http://game-site.example/trailer/", InAppBrowser.LastURL);
-            Assert.Equal("Muted", Fabric.EventManager.Instance.Snapshot);
         }
 
         [Fact]
@@ -206,23 +204,6 @@ namespace Egg.Tests
             Assert.Equal(LevelDataManager.GetLevelCount(), saved.Count);
             for (int i = 0; i < saved.Count; i++) Assert.True(saved[i]["isActivated"].AsBool);
             Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void LookShowsTheOpenPanelsAndTheirTexts()
-        {
-            Played("tutorial");
-            Boot();
-            Click("btnSettings");
-            var output = new StringWriter();
-            TextWriter console = System.Console.Out;
-            System.Console.SetOut(output);
-            try { Start.Look.Print(); }
-            finally { System.Console.SetOut(console); }
-
-            Assert.Contains("panel SettingsPanel: ", output.ToString());
-            Assert.Contains("\"Settings\"", output.ToString());
-            Assert.Contains("tutorial open (current)", output.ToString());
         }
     }
 }

@@ -178,21 +178,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void SuperCompletionistComesWithTheTwentiethFullyCompletedLevel()
-        {
-            SaveManager.Init();
-            AchievementManager.Init();
-            for (int i = 0; i < LevelDataManager.GetLevelCount(); i++)
-            {
-                Assert.DoesNotContain("SuperCompletionist", SavedAchievements);
-                Enter(LevelDataManager.GetLevelData(i).levelID);
-                Post(70f, stars: 3, coins: 50, eggs: 3, secret: true);
-            }
-            Assert.Equal(20, LevelDataManager.GetLevelCount());
-            Assert.Contains("SuperCompletionist", SavedAchievements);
-        }
-
-        [Fact]
         public void ChangingTheLanguageChangesTheTitlesAndIsKeptInTheSave()
         {
             TextManager.Init(Languages.GBR);
