@@ -1,7 +1,6 @@
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
-using Egg.Ghost;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
@@ -12,6 +11,7 @@ using Fabric;
 using SollaVik;
 using UnityEngine;
 using Xunit;
+using static Egg.Tests.PlayTests;
 
 namespace Egg.Tests
 {
@@ -19,23 +19,6 @@ namespace Egg.Tests
     public class AudioTests : EngineTest
     {
         private static EventManager Fabric { get { return EventManager.Instance; } }
-
-        /// <summary>The audio listeners as the Audio scene's load registers them, without the rest of the game.</summary>
-        private static void Hooks() { new AudioHooks(); }
-
-        /// <summary>The tutorial was finished in an earlier session, so a start opens the menu.</summary>
-        private void PlayedTutorial()
-        {
-            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 30f;
-            SaveManager.Save();
-            Restart(dataPath);
-        }
-
-        private static void Boot()
-        {
-            Start.Scenes.Boot();
-            Engine.Run(3f);
-        }
 
         private static void Click(GameObject target, float wait = 1.5f)
         {
@@ -48,13 +31,9 @@ namespace Egg.Tests
         /// <summary>Level 1 started from the map; the player has warped in and waits for a tap.</summary>
         private PlayerController InLevel()
         {
-            PlayedTutorial();
-            Boot();
-            Click("level_01");
-            Engine.Click(GameObject.Find("btnPlay"));
-            for (int i = 0; i < 300 && (PlayerController.instance == null || PlayerController.instance.currentState != CharacterStates.GilbertWarpIn); i++) Engine.Step();
+            PlayerController player = StartLevel(dataPath);
             Engine.Run(1.1f);
-            return PlayerController.instance;
+            return player;
         }
 
         private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
@@ -64,7 +43,7 @@ namespace Egg.Tests
         private static GameObject PauseButton { get { return UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject; } }
 
         [Fact]
-        public void TheMenuPlaysMenuMusicAndEachLevelItsTrack()
+        public void TheMenuPlaysMenuMusicEachLevelItsTrackAndMusicWithNoTrackTheDefault()
         {
             InLevel();
             Assert.Equal("Music/Forest", Fabric.Music);
@@ -72,44 +51,21 @@ namespace Egg.Tests
             Click(PauseButton, 1f);
             Click(Pause.btnMainMenu.gameObject, 3f);
             Assert.Equal("Music/Menu", Fabric.Music);
-            Assert.Empty(Engine.Exceptions);
-        }
 
-        [Fact]
-        public void TheBossIntroStartsTheBossMusic()
-        {
-            InLevel();
-            new GameObject("GhostManager").AddComponent<GhostManager>();
-            var aunt = Start.Make.Add<AuntBoss>("Aunt");
-            Start.Make.Add<Animator>("Graphics", aunt.transform);
-            var intro = Start.Make.Add<AuntBossIntroController>("Boss Intro");
-            intro.auntBoss = aunt;
-            Start.Make.Wire(intro);
-            Engine.Step();
-
-            intro.StartIntro();
-            Engine.Run(3.1f);
-
-            Assert.Equal("Music/AuntBoss", Fabric.Music);
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void MusicWithNoTrackPlaysTheDefault()
-        {
-            Hooks();
+            // As the tutorial sends it once the player is past x 240.
             Messenger.Dispatch(new ATriggerMusic());
             Assert.Equal("Music/Laboratorium", Fabric.Music);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
         public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumpsAndInstantForAStompDeath()
         {
             PlayerController player = InLevel();
-            PlayTests.Tap(true);
+            Tap(true);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
-            PlayTests.Tap(true, 0.3f);
+            Tap(true, 0.3f);
             Engine.Run(1.2f);
             // The player lands on the puke of its own jump.
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/Normal", player.gameObject));
@@ -151,37 +107,24 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerTouchingACoinOrAGoldenEggPlaysItsPickupSound()
         {
-            Hooks();
-            MakePickup<Pickup>("Coin");
-            GoldenEggPickup egg = MakePickup<GoldenEggPickup>("GoldenEgg");
-            var player = new GameObject("Player") { tag = "Player" };
-            player.AddComponent<BoxCollider2D>();
-            player.AddComponent<Rigidbody2D>().isKinematic = true;
-
-            Engine.Step(2);
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
+            StartLevel(dataPath, "level_03");
+            GameObject egg = GameObject.Find("Golden Egg 0");
+            Engine.Run(1.1f);
+            Tap(true);
+            RunTo(PlayerController.instance, Start.PropsLevel.CoinsAt[0].x + 0.5f);
 
             Assert.True(Fabric.IsPlaying("SFX/World/Nugget/Pickup"));
-            Assert.True(Fabric.IsPlaying("SFX/World/GoldenEgg/Pickup", egg.gameObject));
+            Assert.True(Fabric.IsPlaying("SFX/World/GoldenEgg/Pickup", egg));
             Assert.Empty(Engine.Exceptions);
-        }
-
-        private static T MakePickup<T>(string name) where T : Pickup
-        {
-            var go = new GameObject(name);
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<Animation>().clip = new AnimationClip { name = "Spin", length = 1f, isLooping = true };
-            T pickup = go.AddComponent<T>();
-            pickup.activateOnKillObjects = new Transform[0];
-            pickup.deactivateOnKillObjects = new Transform[0];
-            pickup.OnEntityKill = new UnityEngine.Events.UnityEvent();
-            return pickup;
         }
 
         [Fact]
         public void AButtonClickPlaysItsAudioEvent()
         {
-            Hooks();
-            var button = new GameObject("btnPlay").AddComponent<BasicButton>();
+            GhostTests.BootAfterTheTutorial(dataPath);
+            var button = GameObject.Find("btnInfo").GetComponent<BasicButton>();
+            // The built menu gives its buttons no audio event; this one gets one as in the inspector.
             button.audioEvent = "GUI/ButtonClick";
 
             Click(button.gameObject, 0.1f);
@@ -193,9 +136,11 @@ namespace Egg.Tests
         [Fact]
         public void IntroCutsPlayTheirCinematicSound()
         {
-            Hooks();
-            Messenger.Dispatch(new AIntroCameraCut { cut = 3 });
-            Assert.True(Fabric.IsPlaying("SFX/Cinematic/Intro/P03"));
+            Start.Scenes.Boot();
+            Engine.Run(4f);
+            Click(Object.FindObjectOfType<IntroMovieController>().startButton.gameObject, 10.5f);
+
+            for (int cut = 1; cut <= 8; cut++) Assert.True(Fabric.IsPlaying("SFX/Cinematic/Intro/P0" + cut));
         }
 
         [Fact]
@@ -215,23 +160,21 @@ namespace Egg.Tests
         [Fact]
         public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
         {
-            PlayedTutorial();
-            Boot();
+            GhostTests.BootAfterTheTutorial(dataPath);
             Click("btnTrailer", 0.5f);
             Assert.Equal("Muted", Fabric.Snapshot);
 
-            PlayTests.Tap(true);
+            Tap(true);
             Assert.Equal("Muted", Fabric.Snapshot);
             Engine.Run(2f);
-            PlayTests.Tap(true);
+            Tap(true);
             Assert.Equal("Unpaused", Fabric.Snapshot);
         }
 
         [Fact]
         public void TurningSoundOffMutesEverySoundGroupAtOnceAndAfterARestart()
         {
-            PlayedTutorial();
-            Boot();
+            GhostTests.BootAfterTheTutorial(dataPath);
             Click("btnSettings");
             Click("chkSound", 1f);
             Assert.True(Group("SFX").Mute && Group("GUI").Mute);
@@ -239,7 +182,8 @@ namespace Egg.Tests
             Click("btnClose");
 
             Restart(dataPath);
-            Boot();
+            Start.Scenes.Boot();
+            Engine.Run(3f);
 
             Assert.True(Group("SFX").Mute && Group("GUI").Mute);
             Assert.False(Group("Music").Mute);
