@@ -1,4 +1,3 @@
-
 namespace Egg.UI.Buttons
 {
     /// <summary>
