@@ -112,6 +112,7 @@ namespace Start
             var btn = Make.Ui<T>(name, parent, x, y, 80, 80);
             btn.gameObject.AddComponent<Image>();
             btn.animTarget = btn.transform;
+            btn.audioEvent = "GUI/ButtonClick";
             return btn;
         }
 

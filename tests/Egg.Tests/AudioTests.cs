@@ -123,11 +123,7 @@ namespace Egg.Tests
         public void AButtonClickPlaysItsAudioEvent()
         {
             GhostTests.BootAfterTheTutorial(dataPath);
-            var button = GameObject.Find("btnInfo").GetComponent<BasicButton>();
-            // The built menu gives its buttons no audio event; this one gets one as in the inspector.
-            button.audioEvent = "GUI/ButtonClick";
-
-            Click(button.gameObject, 0.1f);
+            Click("btnInfo", 0.1f);
 
             Assert.True(Fabric.IsPlaying("GUI/ButtonClick"));
             Assert.Empty(Engine.Exceptions);
