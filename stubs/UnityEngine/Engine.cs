@@ -34,7 +34,7 @@ namespace UnityEngine
         public static event Action OnFixedStep;
         public static event Action OnReset;
 
-        internal class InvokeEntry { public MonoBehaviour target; public string method; public float at, repeat; }
+        internal class InvokeEntry { public MonoBehaviour target; public string method; public float at; }
 
         static Engine() { Reset(); }
 
@@ -49,6 +49,7 @@ namespace UnityEngine
             dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", path = "", isLoaded = true };
             PlayerPrefs.Reload();
             Input.Reset();
+            Random.Reset();
             OnReset?.Invoke();
         }
 
@@ -264,7 +265,7 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             if (routine == null) return null;
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, methodName = methodName };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -309,7 +310,7 @@ namespace UnityEngine
             foreach (InvokeEntry e in invokes.ToArray())
             {
                 if (e.at > Time.time || !invokes.Contains(e)) continue;
-                if (e.repeat >= 0f) e.at += Mathf.Max(e.repeat, 1e-5f); else invokes.Remove(e);
+                invokes.Remove(e);
                 if (e.target && e.target.gameObject.activeInHierarchy)
                 {
                     MethodInfo m = FindMethod(e.target.GetType(), e.method);
@@ -374,7 +375,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Clone(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -392,7 +393,6 @@ namespace UnityEngine
                         if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
                     sceneBeingBuilt = previous;
                     copy.name = source.name + "(Clone)";
-                    if (parent != null) copy.transform.SetParent(parent, false);
                     if (place) { copy.transform.position = position; copy.transform.rotation = rotation; }
                 });
             }

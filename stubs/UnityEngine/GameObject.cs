@@ -21,10 +21,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect)
         {
@@ -37,7 +33,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return _transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
@@ -49,7 +44,6 @@ namespace UnityEngine
             }
         }
         public Scene scene { get { return new Scene(transform.root.gameObject.sceneData); } }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -79,7 +73,7 @@ namespace UnityEngine
             foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 var rc = (RequireComponent)a;
-                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1 })
                     if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -110,13 +104,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) Collect(t.gameObject, l, false, true);
-            return l.ToArray();
-        }
 
         private static void Collect<T>(GameObject go, List<T> list, bool children, bool includeInactive)
         {
@@ -136,10 +123,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { foreach (GameObject go in Engine.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) return go; return null; }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { var l = new List<GameObject>(); foreach (GameObject go in Engine.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) l.Add(go); return l.ToArray(); }
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool found = false;
@@ -154,11 +137,6 @@ namespace UnityEngine
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform t in transform.GetComponentsInChildren<Transform>()) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

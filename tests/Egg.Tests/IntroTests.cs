@@ -178,7 +178,6 @@ namespace Egg.Tests
         [Fact]
         public void TheOutroChickenShowsWhenTheOutroStartsAndKeepsStackingNewParts()
         {
-            Random.InitState(1);
             var outroStarts = new UnityEvent();
             OutroChicken chicken = null;
             Engine.Build(() => chicken = IntroLevel.OutroChicken(outroStarts, Vector2.zero));

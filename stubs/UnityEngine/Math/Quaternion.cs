@@ -50,14 +50,7 @@ namespace UnityEngine
             return d < -0.005729578f ? d + 360f : d > 359.99427f ? d - 360f : d + 0f;
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            if (axis.sqrMagnitude < 1e-12f) return identity;
-            axis = axis.normalized * (float)Math.Sin(angle * Math.PI / 360.0);
-            return new Quaternion(axis.x, axis.y, axis.z, (float)Math.Cos(angle * Math.PI / 360.0));
-        }
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -74,8 +67,6 @@ namespace UnityEngine
                 (xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
                 (xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
         }
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);

@@ -7,7 +7,9 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        /// <summary>Engine.Reset starts one same sequence again, as it starts time again.</summary>
+        internal static void Reset() { rng = new System.Random(1); }
+
         public static float value => rng.Next(16777217) / 16777216f;
         public static float Range(float min, float max) => min + (max - min) * value;
         public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min > max ? rng.Next(max + 1, min + 1) : min;

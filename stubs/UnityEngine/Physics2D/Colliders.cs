@@ -1,22 +1,12 @@
-// Stand-in for the Unity engine: the 2D colliders (boxes and circles exact, polygons and edges as their bounds) and PhysicsMaterial2D.
+// Stand-in for the Unity engine: the 2D colliders (boxes and circles exact, polygons as their bounds).
 using System;
 
 namespace UnityEngine
 {
-    public class PhysicsMaterial2D : Object
-    {
-        public float friction = 0.4f;
-        public float bounciness;
-
-        public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
-    }
-
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
 
         protected Collider2D() { Physics2D.Hook(); }
 
@@ -30,10 +20,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>World-space axis-aligned bounds; rotation is ignored except for polygon and edge points.</summary>
+        /// <summary>World-space axis-aligned bounds; rotation is ignored except for polygon points.</summary>
         public Bounds bounds { get { Vector2 lo, hi; Extent(out lo, out hi); return new Bounds(new Vector3((lo.x + hi.x) * 0.5f, (lo.y + hi.y) * 0.5f, transform.position.z), hi - lo); } }
-
-        public bool OverlapPoint(Vector2 point) { return Physics2D.Touch(Physics2D.ShapeOf(this), Physics2D.Shape.Box(point, point), 0f); }
 
         // Position and scale of a local point, ignoring rotation.
         internal Vector2 Place(Vector2 local)
@@ -116,16 +104,15 @@ namespace UnityEngine
     {
         [SerializeField] private Vector2[][] paths = { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
-        public int pathCount
-        {
-            get { return paths.Length; }
-            set { Array.Resize(ref paths, value); for (int i = 0; i < value; i++) if (paths[i] == null) paths[i] = new Vector2[0]; }
-        }
-        public Vector2[] points { get { return GetPath(0); } set { SetPath(0, value); } }
         public Vector2[] GetPath(int index) { return (Vector2[])paths[index].Clone(); }
         public void SetPath(int index, Vector2[] points)
         {
-            if (index >= paths.Length) pathCount = index + 1;
+            if (index >= paths.Length)
+            {
+                int count = paths.Length;
+                Array.Resize(ref paths, index + 1);
+                for (int i = count; i < paths.Length; i++) paths[i] = new Vector2[0];
+            }
             paths[index] = (Vector2[])points.Clone();
         }
 
@@ -142,16 +129,5 @@ namespace UnityEngine
                 }
             if (lo.x > hi.x) lo = hi = (Vector2)c.transform.position;
         }
-    }
-
-    /// <summary>Acts as the axis-aligned bounds of its world-space points.</summary>
-    public class EdgeCollider2D : Collider2D
-    {
-        [SerializeField] private Vector2[] _points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-        public Vector2[] points { get { return (Vector2[])_points.Clone(); } set { _points = (Vector2[])value.Clone(); } }
-        public int pointCount { get { return _points.Length; } }
-
-        internal override void Extent(out Vector2 lo, out Vector2 hi) { PolygonCollider2D.PointBounds(this, new[] { _points }, out lo, out hi); }
     }
 }

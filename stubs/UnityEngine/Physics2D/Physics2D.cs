@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: Physics2D queries (raycasts, overlaps) and the trigger and collision messages of each fixed step.
-using System;
+// Stand-in for the Unity engine: Physics2D raycasts and the trigger messages of each fixed step.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,46 +7,23 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Vector2 point, normal;
-        public float distance, fraction;
+        public float distance;
         internal Collider2D m_Collider;
 
         public Collider2D collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.m_Collider != null; }
     }
 
-    public struct ContactPoint2D
-    {
-        public Vector2 point { get; internal set; }
-        /// <summary>Points from the incoming collider toward the one that receives the message.</summary>
-        public Vector2 normal { get; internal set; }
-        public float separation { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-    }
-
-    public class Collision2D
-    {
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-        public Rigidbody2D otherRigidbody { get; internal set; }
-        public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-    }
-
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers = true;
 
         private const float TouchEpsilon = 1e-4f;
-        private class Contact { public Collider2D a, b; public Rigidbody2D ra, rb; public bool trigger, seen; }
+        private class Contact { public Collider2D a, b; public Rigidbody2D ra, rb; public bool seen; }
         private static readonly List<Contact> contacts = new List<Contact>();
 
         internal struct Shape
@@ -83,20 +59,6 @@ namespace UnityEngine
             return Cast(origin, direction, distance, layerMask, minDepth, maxDepth).OrderBy(h => h.distance).ToArray();
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Box(point, point), layerMask, minDepth, maxDepth).FirstOrDefault(); }
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Round(point, radius), layerMask, minDepth, maxDepth).FirstOrDefault(); }
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Round(point, radius), layerMask, minDepth, maxDepth).ToArray(); }
-        /// <summary>The angle is ignored: the box is axis-aligned.</summary>
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Box(point - size * 0.5f, point + size * 0.5f), layerMask, minDepth, maxDepth).FirstOrDefault(); }
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Box(point - size * 0.5f, point + size * 0.5f), layerMask, minDepth, maxDepth).ToArray(); }
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        { return Overlap(Shape.Box(pointA, pointB), layerMask, minDepth, maxDepth).FirstOrDefault(); }
-
         private static List<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float distance, int mask, float minDepth, float maxDepth)
         {
             var hits = new List<RaycastHit2D>();
@@ -105,15 +67,9 @@ namespace UnityEngine
             {
                 float dist; Vector2 n;
                 if (!Matches(c, mask, minDepth, maxDepth) || !c.Cast(origin, d, distance, out dist, out n)) continue;
-                float fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : dist / distance;
-                hits.Add(new RaycastHit2D { point = origin + d * dist, normal = n, distance = dist, fraction = fraction, m_Collider = c });
+                hits.Add(new RaycastHit2D { point = origin + d * dist, normal = n, distance = dist, m_Collider = c });
             }
             return hits;
-        }
-
-        private static IEnumerable<Collider2D> Overlap(Shape s, int mask, float minDepth, float maxDepth)
-        {
-            return Live().Where(c => Matches(c, mask, minDepth, maxDepth) && Touch(ShapeOf(c), s, 0f));
         }
 
         private static bool Matches(Collider2D c, int mask, float minDepth, float maxDepth)
@@ -171,14 +127,13 @@ namespace UnityEngine
                 {
                     Collider2D a = live[i], b = live[j];
                     Rigidbody2D ra = bodies[i], rb = bodies[j];
-                    // Unity's rule: a body on at least one side, not the same body; solid contacts need a dynamic body.
+                    // Unity's rule: a trigger on one side, a body on at least one side, not the same body.
                     if ((ra == null && rb == null) || (object)ra == rb) continue;
-                    bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && !IsDynamic(ra) && !IsDynamic(rb)) continue;
+                    if (!a.isTrigger && !b.isTrigger) continue;
                     if (!Touch(shapes[i], shapes[j], TouchEpsilon)) continue;
                     Contact k = contacts.Find(x => ((object)x.a == a && (object)x.b == b) || ((object)x.a == b && (object)x.b == a));
                     if (k != null) { k.seen = true; events.Add(new KeyValuePair<Contact, string>(k, "Stay")); continue; }
-                    k = new Contact { a = a, b = b, ra = ra, rb = rb, trigger = trigger, seen = true };
+                    k = new Contact { a = a, b = b, ra = ra, rb = rb, seen = true };
                     contacts.Add(k);
                     events.Add(new KeyValuePair<Contact, string>(k, "Enter"));
                 }
@@ -187,14 +142,11 @@ namespace UnityEngine
             foreach (var e in events) Send(e.Key, e.Value);
         }
 
-        private static bool IsDynamic(Rigidbody2D rb) { return rb != null && rb.bodyType == RigidbodyType2D.Dynamic; }
-
         private static void Send(Contact k, string phase)
         {
-            string message = (k.trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
-            bool touching = phase != "Exit";
-            Deliver(k.a, k.ra, message, k.trigger ? (object)k.b : Describe(k.a, k.b, k.ra, k.rb, touching));
-            Deliver(k.b, k.rb, message, k.trigger ? (object)k.a : Describe(k.b, k.a, k.rb, k.ra, touching));
+            string message = "OnTrigger" + phase + "2D";
+            Deliver(k.a, k.ra, message, k.b);
+            Deliver(k.b, k.rb, message, k.a);
         }
 
         // Every script on the collider's object, and on its body's object when the collider is on a child.
@@ -208,18 +160,6 @@ namespace UnityEngine
         {
             if (go == null) return;
             foreach (Component c in go.components.ToArray()) if (!c.destroyed) Engine.Call(c, message, arg);
-        }
-
-        private static Collision2D Describe(Collider2D self, Collider2D other, Rigidbody2D selfBody, Rigidbody2D otherBody, bool touching)
-        {
-            var col = new Collision2D { collider = other, otherCollider = self, rigidbody = otherBody, otherRigidbody = selfBody, contacts = new ContactPoint2D[0] };
-            col.relativeVelocity = (otherBody != null ? otherBody.velocity : Vector2.zero) - (selfBody != null ? selfBody.velocity : Vector2.zero);
-            if (!touching) return col;
-            Shape s = ShapeOf(self), o = ShapeOf(other);
-            Vector2 lo = Vector2.Max(s.lo, o.lo), hi = Vector2.Min(s.hi, o.hi), depth = hi - lo, away = s.c - o.c;
-            Vector2 normal = depth.x < depth.y ? new Vector2(away.x < 0f ? -1f : 1f, 0f) : new Vector2(0f, away.y < 0f ? -1f : 1f);
-            col.contacts = new[] { new ContactPoint2D { point = (lo + hi) * 0.5f, normal = normal, separation = -Math.Min(depth.x, depth.y), collider = other, otherCollider = self } };
-            return col;
         }
     }
 }
