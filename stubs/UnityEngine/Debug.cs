@@ -5,10 +5,7 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        /// <summary>Stand-in only: set false to silence Debug.Log (warnings and errors still print).</summary>
-        public static bool logEnabled = true;
-
-        public static void Log(object message) { if (logEnabled) Console.WriteLine(message); }
+        public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }

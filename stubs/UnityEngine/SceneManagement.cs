@@ -20,9 +20,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return data != null ? data.name : null; } }
         public string path { get { return data != null ? data.path : ""; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public bool IsValid() { return data != null; }
-        public int buildIndex { get { return -1; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -31,8 +28,6 @@ namespace UnityEngine.SceneManagement
             return roots.ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s.data == data; }
         public override int GetHashCode() { return data != null ? data.GetHashCode() : 0; }
     }
@@ -41,7 +36,6 @@ namespace UnityEngine.SceneManagement
     {
         public static int sceneCount { get { return Engine.scenes.Count; } }
         public static Scene GetSceneAt(int index) { return new Scene(Engine.scenes[index]); }
-        public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded) return false;
@@ -65,14 +59,6 @@ namespace UnityEngine.SceneManagement
             if (!s.isLoaded) return false;
             Engine.UnloadNow(s.data);
             return true;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var op = new AsyncOperation();
-            UnloadScene(sceneName);
-            op.Complete();
-            return op;
         }
     }
 }

@@ -8,16 +8,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; }
         public static float fixedTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : _deltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float timeScale { get { return _timeScale; } set { _timeScale = Mathf.Max(0f, value); } }
-        public static float maximumDeltaTime = 1f / 3f;
 
         internal static void ResetClock()
         {

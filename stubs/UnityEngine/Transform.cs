@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { Self }
+    public enum Space { Self = 1 }
 
     public class Transform : Component, IEnumerable
     {

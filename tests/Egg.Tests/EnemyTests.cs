@@ -295,15 +295,18 @@ namespace Egg.Tests
             Tap(false);
             Engine.Run(1f);
             Assert.True(legs.leftLeg.isOnGround);
-            Assert.False(legs.trapLeft.GetCurrentAnimatorStateInfo(0).IsName("Closed"));
+            Assert.NotEqual("Closed", Clip(legs.trapLeft));
 
             Engine.Run(0.6f);
-            Assert.True(legs.trapLeft.GetCurrentAnimatorStateInfo(0).IsName("Closed"));
+            Assert.Equal("Closed", Clip(legs.trapLeft));
             Assert.True(legs.leftLeg.isTrapped);
-            Assert.True(legs.leftLeg.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Stuck"));
+            Assert.Equal("Stuck", Clip(legs.leftLeg.GetComponent<Animator>()));
             Assert.Equal(CharacterStates.GilbertRun, player.currentState);
             Assert.Empty(Engine.Exceptions);
         }
+
+        /// <summary>The state an animator plays, by the name of its clip.</summary>
+        private static string Clip(Animator animator) { return animator.GetCurrentAnimatorClipInfo(0)[0].clip.name; }
 
         // ---- AuntBoss ----
 

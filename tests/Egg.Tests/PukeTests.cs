@@ -196,7 +196,7 @@ namespace Egg.Tests
             Engine.Run(0.6f);
             Assert.InRange(bucket.currentPuke, 1, 5);
             Assert.False(blob.activeSelf);
-            Assert.True(lamp.GetCurrentAnimatorStateInfo(0).IsName("On"));
+            Assert.Equal("On", lamp.GetCurrentAnimatorClipInfo(0)[0].clip.name);
         }
 
         [Fact]
@@ -221,7 +221,7 @@ namespace Egg.Tests
             Assert.True(egg.IsDead);
             for (int i = 0; i < 180 && player.currentPukeType != PukeType.Rocket; i++) Engine.Step();
             Assert.Single(cracks);
-            Assert.True(egg.animator.GetCurrentAnimatorStateInfo(0).IsName("Crack"));
+            Assert.Equal("Crack", egg.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
             Assert.Equal(PukeType.Rocket, player.currentPukeType);
             Assert.Equal("3", countdown.label.text);
             float y = player.transform.position.y;

@@ -9,12 +9,9 @@ namespace UnityEngine
         internal bool playing, fresh;
 
         public string name { get; set; }
-        public AnimationClip clip { get { return _clip; } }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
         public float length { get { return _clip.length; } }
         public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-        public bool enabled { get { return playing; } set { playing = value; } }
     }
 
     public class Animation : Behaviour
@@ -33,8 +30,6 @@ namespace UnityEngine
             if (s == null) states.Add(new AnimationState { name = newName, _clip = clip }); else s._clip = clip;
         }
 
-        public AnimationClip GetClip(string name) { AnimationState s = State(name); return s != null ? s.clip : null; }
-
         public bool Play() { return clip != null && Play(clip.name); }
 
         /// <summary>Stops the others; a state already playing goes on from where it is.</summary>
@@ -46,8 +41,6 @@ namespace UnityEngine
             if (!s.playing) { s.playing = true; s.fresh = true; }
             return true;
         }
-
-        public void Stop() { foreach (AnimationState s in states) { s.playing = false; s.time = 0f; } }
 
         // The default clip has a state of its name even when it was not added.
         private AnimationState State(string name)
@@ -65,7 +58,7 @@ namespace UnityEngine
                 if (!s.playing) continue;
                 float from = s.time;
                 bool inclusive = s.fresh;
-                s.time += Time.deltaTime * s.speed;
+                s.time += Time.deltaTime;
                 s.fresh = false;
                 s._clip.Fire(gameObject, from, s.time, inclusive, () => s.playing && !destroyed);
                 if (s.playing && !s._clip.isLooping && s.time >= s.length) { s.playing = false; s.time = 0f; }

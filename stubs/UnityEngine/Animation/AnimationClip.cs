@@ -8,10 +8,7 @@ namespace UnityEngine
     public sealed class AnimationEvent
     {
         public float time;
-        public string functionName = "", stringParameter = "";
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
+        public string functionName = "";
         internal object argument;
     }
 
@@ -23,23 +20,12 @@ namespace UnityEngine
         public float length { get; set; }
         public bool isLooping { get; set; }
 
-        public AnimationEvent[] events
-        {
-            get { return (AnimationEvent[])_events.Clone(); }
-            set { _events = (value ?? new AnimationEvent[0]).OrderBy(e => e.time).ToArray(); }
-        }
-
-        public void AddEvent(AnimationEvent evt) { events = _events.Concat(new[] { evt }).ToArray(); }
+        public void AddEvent(AnimationEvent evt) { _events = _events.Concat(new[] { evt }).OrderBy(e => e.time).ToArray(); }
 
         /// <summary>Stand-in only: an event that sends functionName with the argument (or, with none, the AnimationEvent).</summary>
         public void AddEvent(float time, string functionName, object argument = null)
         {
-            var e = new AnimationEvent { time = time, functionName = functionName, argument = argument };
-            if (argument is string s) e.stringParameter = s;
-            else if (argument is float f) e.floatParameter = f;
-            else if (argument is int || argument is Enum) e.intParameter = Convert.ToInt32(argument);
-            else if (argument is Object o) e.objectReferenceParameter = o;
-            AddEvent(e);
+            AddEvent(new AnimationEvent { time = time, functionName = functionName, argument = argument });
         }
 
         /// <summary>Sends the events in (from, to] - [from, to] when inclusive - on each loop when looping, while still() holds.</summary>
@@ -59,35 +45,14 @@ namespace UnityEngine
         }
     }
 
-    public class RuntimeAnimatorController : Object
-    {
-        /// <summary>Stand-in only: the clips the host gives the controller.</summary>
-        public List<AnimationClip> clips = new List<AnimationClip>();
-
-        public virtual AnimationClip[] animationClips { get { return clips.ToArray(); } }
-    }
+    public class RuntimeAnimatorController : Object { }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         private readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
 
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
-        /// <summary>The overriding clip for the original clip of that name, else the original.</summary>
-        public AnimationClip this[string name]
-        {
-            get { return Override(name) ?? runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == name); }
-            set { overrides[name] = value; }
-        }
-        public AnimationClip this[AnimationClip clip] { get { return this[clip.name]; } set { this[clip.name] = value; } }
-
-        public override AnimationClip[] animationClips
-        {
-            get { return runtimeAnimatorController == null ? new AnimationClip[0] : runtimeAnimatorController.animationClips.Select(c => Override(c.name) ?? c).ToArray(); }
-        }
+        /// <summary>The overriding clip for the original clip of that name.</summary>
+        public AnimationClip this[string name] { set { overrides[name] = value; } }
 
         internal AnimationClip Override(string name)
         {

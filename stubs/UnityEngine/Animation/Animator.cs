@@ -1,39 +1,25 @@
-// Stand-in for the Unity engine: Animator with states, triggers, parameters and clip events that the host gives it.
+// Stand-in for the Unity engine: Animator with states, triggers and clip events that the host gives it.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal string name;
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
-        public bool IsName(string n) { return name != null && (n == name || n == "Base Layer." + name); }
     }
 
     public class Animator : Behaviour
     {
         [Serializable] internal class State { public string name, next; public AnimationClip clip; }
         [Serializable] internal class Transition { public string trigger, to; }
-        [Serializable] internal class Param { public string name; public double value; }
 
-        public float speed = 1f;
         public AnimatorUpdateMode updateMode;
         private RuntimeAnimatorController _controller;
         private List<State> states = new List<State>();
         private List<Transition> transitions = new List<Transition>();
-        private List<Param> parameters = new List<Param>();
         private List<string> triggers = new List<string>();
         private int current = -1, epoch;
         private float time;
@@ -68,7 +54,7 @@ namespace UnityEngine
             set { _controller = value; Rebind(); }
         }
 
-        public void Rebind() { current = -1; time = 0f; parameters.Clear(); triggers.Clear(); }
+        public void Rebind() { current = -1; time = 0f; triggers.Clear(); }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -80,35 +66,15 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { if (!triggers.Contains(name)) triggers.Add(name); }
         public void ResetTrigger(string name) { triggers.Remove(name); }
-        public void SetBool(string name, bool value) { Set(name, value ? 1 : 0); }
-        public bool GetBool(string name) { return Get(name) != 0; }
-        public void SetInteger(string name, int value) { Set(name, value); }
-        public int GetInteger(string name) { return (int)Get(name); }
-        public void SetFloat(string name, float value) { Set(name, value); }
-        public float GetFloat(string name) { return (float)Get(name); }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            if (!Ready()) return default(AnimatorStateInfo);
-            AnimationClip clip = ClipOf(states[current]);
-            return new AnimatorStateInfo { name = states[current].name, length = clip.length, normalizedTime = clip.length > 0f ? time / clip.length : 0f, speed = speed, loop = clip.isLooping };
-        }
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return Ready() ? new[] { new AnimatorClipInfo { clip = ClipOf(states[current]), weight = 1f } } : new AnimatorClipInfo[0];
+            return Ready() ? new[] { new AnimatorClipInfo { clip = ClipOf(states[current]) } } : new AnimatorClipInfo[0];
         }
 
         // ---- running ----
-
-        private void Set(string name, double value)
-        {
-            Param p = parameters.Find(x => x.name == name);
-            if (p == null) parameters.Add(p = new Param { name = name });
-            p.value = value;
-        }
-
-        private double Get(string name) { Param p = parameters.Find(x => x.name == name); return p != null ? p.value : 0; }
 
         private int Index(string name) { return states.FindIndex(s => s.name == name || "Base Layer." + s.name == name); }
 
@@ -148,7 +114,7 @@ namespace UnityEngine
             AnimationClip clip = ClipOf(s);
             float from = time;
             bool inclusive = fresh;
-            time += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            time += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
             fresh = false;
             int mark = epoch;
             clip.Fire(gameObject, from, time, inclusive, () => epoch == mark && !destroyed);

@@ -4,8 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
-    public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
+    public enum ParticleSystemSimulationSpace { Local, World }
 
     public struct ParticleCollisionEvent
     {
@@ -47,9 +46,7 @@ namespace UnityEngine
 
         // Settings, written through the module structs.
         MinMaxCurve m_StartSpeed = 5f, m_StartLifetime = 5f, m_GravityModifier = 0f, m_RateOverTime = 10f;
-        MinMaxGradient m_StartColor = Color.white;
-        bool m_Loop = true, m_EmissionEnabled = true, m_CollisionEnabled;
-        float m_Duration = 5f;
+        bool m_CollisionEnabled;
         ParticleSystemSimulationSpace m_Space = ParticleSystemSimulationSpace.Local;
         int m_MaxParticles = 1000;
         LayerMask m_CollidesWith = -1;
@@ -58,8 +55,8 @@ namespace UnityEngine
         internal sealed class State
         {
             internal int owner;
-            internal bool playing, emitting, paused, hasLast;
-            internal float time, pending;
+            internal bool playing, emitting, hasLast;
+            internal float pending;
             internal Vector3 last;
             internal readonly List<Particle> particles = new List<Particle>();
             internal readonly Dictionary<GameObject, List<ParticleCollisionEvent>> events = new Dictionary<GameObject, List<ParticleCollisionEvent>>();
@@ -71,12 +68,6 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public CollisionModule collision { get { return new CollisionModule(this); } }
 
-        public bool isPlaying { get { return state.playing && !state.paused; } }
-        public bool isEmitting { get { return state.playing && state.emitting && !state.paused; } }
-        public bool isPaused { get { return state.paused; } }
-        public bool isStopped { get { return !state.playing && !state.paused; } }
-        public int particleCount { get { return state.particles.Count; } }
-
         ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 
         public void Play(bool withChildren = true)
@@ -84,33 +75,20 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Family(withChildren))
             {
                 State s = ps.state;
-                if (s.paused && s.playing) { s.paused = false; continue; }
-                s.paused = false;
                 if (s.playing && s.emitting) continue;
                 s.playing = s.emitting = true;
-                s.time = s.pending = 0f;
+                s.pending = 0f;
             }
         }
 
-        /// <summary>Stops emitting; the live particles fly on until they die (isPlaying stays true until then).</summary>
+        /// <summary>Stops emitting; the live particles fly on until they die.</summary>
         public void Stop(bool withChildren = true)
         {
             foreach (ParticleSystem ps in Family(withChildren))
             {
                 State s = ps.state;
-                s.emitting = s.paused = false;
+                s.emitting = false;
                 if (s.particles.Count == 0) s.playing = false;
-            }
-        }
-
-        public void Pause(bool withChildren = true) { foreach (ParticleSystem ps in Family(withChildren)) ps.state.paused = true; }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (ParticleSystem ps in Family(withChildren))
-            {
-                ps.state.particles.Clear();
-                if (!ps.state.emitting) ps.state.playing = false;
             }
         }
 
@@ -122,23 +100,14 @@ namespace UnityEngine
             dir = dir.sqrMagnitude > 1e-12f ? dir.normalized : Vector3.right;
             for (int i = 0; i < count && s.particles.Count < m_MaxParticles; i++)
             {
-                float life = m_StartLifetime.Sample();
-                s.particles.Add(new Particle { position = origin, velocity = dir * m_StartSpeed.Sample(), startLifetime = life, remainingLifetime = life, startColor = m_StartColor.color });
+                s.particles.Add(new Particle { position = origin, velocity = dir * m_StartSpeed.Sample(), remainingLifetime = m_StartLifetime.Sample() });
             }
-        }
-
-        public int GetParticles(Particle[] particles)
-        {
-            int n = Math.Min(particles.Length, state.particles.Count);
-            state.particles.CopyTo(0, particles, 0, n);
-            return n;
         }
 
         void Simulate(float dt)
         {
             State s = state;
             s.events.Clear();
-            if (s.paused) return;
             Vector3 origin = transform.position;
             if (m_Space == ParticleSystemSimulationSpace.Local && s.hasLast && origin != s.last)
             {
@@ -149,15 +118,10 @@ namespace UnityEngine
             s.hasLast = true;
             if (s.playing && s.emitting)
             {
-                if (!m_Loop && s.time >= m_Duration) s.emitting = false;
-                else if (m_EmissionEnabled)
-                {
-                    s.pending += Math.Max(0f, m_RateOverTime.Sample()) * dt;
-                    int n = (int)s.pending;
-                    s.pending -= n;
-                    Emit(n);
-                }
-                s.time += dt;
+                s.pending += Math.Max(0f, m_RateOverTime.Sample()) * dt;
+                int n = (int)s.pending;
+                s.pending -= n;
+                Emit(n);
             }
             Vector2 g = gravity * m_GravityModifier.Sample();
             for (int i = s.particles.Count - 1; i >= 0; i--)
@@ -200,28 +164,16 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position, velocity;
-            public float startLifetime, remainingLifetime;
-            public Color32 startColor;
+            public float remainingLifetime;
         }
 
         [Serializable]
         public struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode;
-            public float constantMin, constantMax;
-            public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMin = constantMax = constant; }
-            public MinMaxCurve(float min, float max) { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
-            public float constant { get { return constantMax; } set { constantMax = value; } }
-            internal float Sample() { return mode == ParticleSystemCurveMode.TwoConstants ? Random.Range(constantMin, constantMax) : constantMax; }
+            public float constantMax;
+            public MinMaxCurve(float constant) { constantMax = constant; }
+            internal float Sample() { return constantMax; }
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        [Serializable]
-        public struct MinMaxGradient
-        {
-            public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
         }
 
         public struct MainModule
@@ -231,18 +183,13 @@ namespace UnityEngine
             public MinMaxCurve startSpeed { get { return ps.m_StartSpeed; } set { ps.m_StartSpeed = value; } }
             public MinMaxCurve startLifetime { get { return ps.m_StartLifetime; } set { ps.m_StartLifetime = value; } }
             public MinMaxCurve gravityModifier { get { return ps.m_GravityModifier; } set { ps.m_GravityModifier = value; } }
-            public MinMaxGradient startColor { get { return ps.m_StartColor; } set { ps.m_StartColor = value; } }
-            public bool loop { get { return ps.m_Loop; } set { ps.m_Loop = value; } }
-            public float duration { get { return ps.m_Duration; } set { ps.m_Duration = value; } }
             public ParticleSystemSimulationSpace simulationSpace { get { return ps.m_Space; } set { ps.m_Space = value; } }
-            public int maxParticles { get { return ps.m_MaxParticles; } set { ps.m_MaxParticles = value; } }
         }
 
         public struct EmissionModule
         {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get { return ps.m_EmissionEnabled; } set { ps.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.m_RateOverTime; } set { ps.m_RateOverTime = value; } }
         }
 

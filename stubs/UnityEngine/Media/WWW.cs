@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: WWW and WWWForm, doing real HTTP through HttpClient (HTTP_PROXY is honoured) and reading file:// URLs.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -27,11 +26,8 @@ namespace UnityEngine
         bool waited;
         byte[] _bytes = new byte[0];
         string _error;
-        Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -40,7 +36,6 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return done; } }
         public override bool keepWaiting
         {
             get
@@ -52,7 +47,6 @@ namespace UnityEngine
         public string error { get { return done ? _error : null; } }
         public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
-        public Dictionary<string, string> responseHeaders { get { return done ? _headers : new Dictionary<string, string>(); } }
 
         public void Dispose() { cancel.Cancel(); }
 
@@ -80,11 +74,6 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token))
                 {
                     _bytes = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-                    var received = new Dictionary<string, string>();
-                    received["STATUS"] = string.Format(CultureInfo.InvariantCulture, "HTTP/{0} {1} {2}", response.Version, (int)response.StatusCode, response.ReasonPhrase);
-                    foreach (var h in response.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (var h in response.Content.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    _headers = received;
                     if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -98,7 +87,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
 
         /// <summary>A new dictionary on every read, as in Unity; callers may add their own headers to it.</summary>
         public Dictionary<string, string> headers

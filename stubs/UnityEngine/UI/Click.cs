@@ -16,10 +16,8 @@ namespace UnityEngine
                 return;
             }
             var data = new PointerEventData(EventSystem.current) { position = EventSystem.ScreenRect(target.transform).center };
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = data.position };
-            data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            data.clickCount = 1;
             ExecuteHierarchy<IPointerClickHandler>(target, h => h.OnPointerClick(data));
         }
 

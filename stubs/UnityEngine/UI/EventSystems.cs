@@ -18,27 +18,21 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public readonly EventSystem eventSystem;
-        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
         public Vector2 position;
-        public int pointerId;
         public InputButton button;
-        public int clickCount;
-        public GameObject pointerPress;
-        public RaycastResult pointerCurrentRaycast;
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public int index, depth, sortingOrder;
-        public Vector2 screenPosition;
+        public int depth, sortingOrder;
     }
 
     public class EventSystem : UIBehaviour
@@ -113,10 +107,10 @@ namespace UnityEngine.EventSystems
                     sortingFixed = canvas.overrideSorting;
                 }
                 if (!underCanvas || blocked) continue;
-                hits.Add(new RaycastResult { gameObject = g.gameObject, depth = order[g.transform], sortingOrder = sorting, screenPosition = eventData.position });
+                hits.Add(new RaycastResult { gameObject = g.gameObject, depth = order[g.transform], sortingOrder = sorting });
             }
             hits.Sort((a, b) => a.sortingOrder != b.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
-            for (int i = 0; i < hits.Count; i++) { RaycastResult r = hits[i]; r.index = i; raycastResults.Add(r); }
+            raycastResults.AddRange(hits);
         }
 
         private static void Number(Transform t, Dictionary<Transform, int> order)

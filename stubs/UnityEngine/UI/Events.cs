@@ -76,11 +76,8 @@ namespace UnityEngine.Events
         /// <summary>Stand-in only: wires a call with a fixed argument (bool, int, float, string or an Object) as the inspector does.</summary>
         public void AddPersistentListener(Object target, string methodName, object argument) { Persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true }); }
 
-        public int GetPersistentEventCount() { return Persistent.Count; }
-        public void RemoveAllListeners() { Listeners().Clear(); }
 
         internal void AddCall(Delegate call) { if (call != null) Listeners().Add(call); }
-        internal void RemoveCall(Delegate call) { Listeners().RemoveAll(d => d.Equals(call)); }
 
         /// <summary>Persistent calls first, then runtime listeners, as Unity orders them; exceptions reach the caller.</summary>
         internal Delegate[] InvokePersistent(Type[] types, object[] values)
@@ -94,7 +91,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke()
         {
             foreach (Delegate d in InvokePersistent(Type.EmptyTypes, null)) ((UnityAction)d)();
@@ -105,7 +101,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in InvokePersistent(new[] { typeof(T0) }, new object[] { arg0 })) ((UnityAction<T0>)d)(arg0);
