@@ -1,3 +1,4 @@
+using System;
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
@@ -60,6 +61,12 @@ namespace Egg.Tests
         private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
 
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+
+        /// <summary>The mix snapshot the game moved to last, and the time it took.</summary>
+        private string Snapshot { get { return LastPrinted("Fabric: TransitionToSnapshot "); } }
+
+        /// <summary>The game's last pause or unpause of the sound effects.</summary>
+        private string LastPause { get { return Array.FindLast(Printed, l => l == "Fabric: PauseSound SFX" || l == "Fabric: UnpauseSound SFX")?.Substring("Fabric: ".Length); } }
 
         private static GameObject PauseButton { get { return UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject; } }
 
@@ -203,13 +210,13 @@ namespace Egg.Tests
         {
             InLevel();
             Click(PauseButton, 1f);
-            Assert.Equal("Paused", Fabric.Snapshot);
-            Assert.True(Fabric.IsPaused("SFX/Characters/Gilbert/Run"));
-            Assert.False(Fabric.IsPaused("Music/Forest"));
+            Assert.StartsWith("Paused ", Snapshot);
+            Assert.Equal("PauseSound SFX", LastPause);
+            Assert.DoesNotContain("Fabric: PauseSound Music", Printed);
 
             Click(Pause.btnContinue.gameObject);
-            Assert.Equal("Unpaused", Fabric.Snapshot);
-            Assert.False(Fabric.IsPaused("SFX/Characters/Gilbert/Run"));
+            Assert.StartsWith("Unpaused ", Snapshot);
+            Assert.Equal("UnpauseSound SFX", LastPause);
         }
 
         [Fact]
@@ -218,13 +225,13 @@ namespace Egg.Tests
             PlayedTutorial();
             Boot();
             Click("btnTrailer", 0.5f);
-            Assert.Equal("Muted", Fabric.Snapshot);
+            Assert.StartsWith("Muted ", Snapshot);
 
             PlayTests.Tap(true);
-            Assert.Equal("Muted", Fabric.Snapshot);
+            Assert.StartsWith("Muted ", Snapshot);
             Engine.Run(2f);
             PlayTests.Tap(true);
-            Assert.Equal("Unpaused", Fabric.Snapshot);
+            Assert.StartsWith("Unpaused ", Snapshot);
         }
 
         [Fact]

@@ -176,9 +176,9 @@ namespace Egg.Tests
             Assert.False(GameServerManager.IsConnectedToGameServices);
             Click("btnLeaderboards");
             Assert.True(GameServerManager.IsConnectedToGameServices);
-            Assert.Equal("leaderboards", UM_GameServiceManager.Instance.OpenedView);
+            Assert.Equal("leaderboards", LastPrinted("UM_GameServiceManager: show "));
             Click("btnAchievements");
-            Assert.Equal("achievements", UM_GameServiceManager.Instance.OpenedView);
+            Assert.Equal("achievements", LastPrinted("UM_GameServiceManager: show "));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -189,8 +189,8 @@ namespace Egg.Tests
             Boot();
             Click("btnTrailer");
 
-            Assert.Equal("http://game-site.example/trailer/", InAppBrowser.LastURL);
-            Assert.Equal("Muted", Fabric.EventManager.Instance.Snapshot);
+            Assert.Equal("http://game-site.example/trailer/", LastPrinted("InAppBrowser: open "));
+            Assert.StartsWith("Muted ", LastPrinted("Fabric: TransitionToSnapshot "));
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace Egg.Tests
             Post(42.5f, stars: 2, coins: 30, eggs: 3, secret: true);
             Post(45f, stars: 1, coins: 40, eggs: 1);
             Post(40.25f, stars: 3, coins: 10, eggs: 2);
-            Assert.Contains("timing LevelComplete/level_01/40250/CompleteTime", GoogleAnalytics.Client.Hits);
+            Assert.Contains("GoogleAnalytics: timing LevelComplete/level_01/40250/CompleteTime", Printed);
 
             Restart(dataPath);
             SaveManager.Init();

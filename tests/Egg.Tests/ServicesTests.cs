@@ -12,6 +12,12 @@ namespace Egg.Tests
     {
         private static UM_GameServiceManager Service { get { return UM_GameServiceManager.Instance; } }
 
+        /// <summary>The scores the service took, as it printed them.</summary>
+        private string[] Submitted { get { return Printed.Where(l => l.StartsWith("UM_GameServiceManager: submit score ") && !l.EndsWith("not signed in")).ToArray(); } }
+
+        /// <summary>The achievements the service unlocked, from the given printed line on.</summary>
+        private string[] Unlocked(int from = 0) { return Printed.Skip(from).Where(l => l.StartsWith("UM_GameServiceManager: achievement ") && l.EndsWith(" unlocked")).ToArray(); }
+
         [Fact]
         public void StartSignsInAndANewBestTimeIsSubmittedInMilliseconds()
         {
@@ -26,7 +32,7 @@ namespace Egg.Tests
             Assert.False(ProgressTests.SavedLevel("level_01")["isSubmitted"].AsBool);
             Engine.Step(2);
 
-            Assert.Equal(new long[] { 12500 }, Service.GetLeaderboard("eggggg.level_01").SubmittedScores);
+            Assert.Equal(new[] { "UM_GameServiceManager: submit score 12500 to eggggg.level_01" }, Submitted);
             Assert.True(ProgressTests.SavedLevel("level_01")["isSubmitted"].AsBool);
             Assert.Empty(Engine.Exceptions);
         }
@@ -46,7 +52,7 @@ namespace Egg.Tests
             Engine.Step(5);
 
             Assert.False(Service.IsConnected);
-            Assert.Empty(Service.GetLeaderboard("eggggg.level_01").SubmittedScores);
+            Assert.Empty(Submitted);
             Assert.False(ProgressTests.SavedLevel("level_01")["isSubmitted"].AsBool);
         }
 
@@ -56,14 +62,14 @@ namespace Egg.Tests
             GameServerManager.SavePlayerDisconnect();
             GameServerManager.Init();
             GameServerManager.ShowLeaderboard("level_02");
-            Assert.Null(Service.OpenedView);
+            Assert.Null(LastPrinted("UM_GameServiceManager: show "));
             Engine.Step(2);
-            Assert.Equal("leaderboard:eggggg.level_02", Service.OpenedView);
+            Assert.Equal("leaderboard:eggggg.level_02", LastPrinted("UM_GameServiceManager: show "));
 
             GameServerManager.Disconnect();
             GameServerManager.ShowAchievements();
             Engine.Step(2);
-            Assert.Equal("achievements", Service.OpenedView);
+            Assert.Equal("achievements", LastPrinted("UM_GameServiceManager: show "));
         }
 
         [Fact]
@@ -74,18 +80,19 @@ namespace Egg.Tests
             GameServerManager.Init();
             Engine.Step(2);
             Messenger.Dispatch(new NPoolFull());
-            Assert.Equal(new[] { "eggggg.FullPool" }, Service.UnlockedAchievements);
+            Assert.Equal(new[] { "UM_GameServiceManager: achievement eggggg.FullPool unlocked" }, Unlocked());
 
             GameServerManager.Disconnect();
             Messenger.Dispatch(new NPlayerStandingStill { duration = 60f });
-            Assert.Single(Service.UnlockedAchievements);
+            Assert.Single(Unlocked());
 
+            int restart = Printed.Length;
             Restart(dataPath);
             SaveManager.Init();
             GameServerManager.Init();
             GameServerManager.ShowAchievements();
             Engine.Step(2);
-            Assert.Equal(new[] { "eggggg.StandingStill" }, Service.UnlockedAchievements);
+            Assert.Equal(new[] { "UM_GameServiceManager: achievement eggggg.StandingStill unlocked" }, Unlocked(restart));
             var saved = ProgressTests.Saved["stats"]["achievementStats"];
             Assert.True(saved[0]["isSubmitted"].AsBool && saved[1]["isSubmitted"].AsBool);
         }
@@ -101,8 +108,8 @@ namespace Egg.Tests
             GameServerManager.AskForReview();
             Engine.Step(2);
 
-            Assert.Equal(1, MobileNativeRateUs.ShownCount);
-            Assert.Contains("event RatePopup/" + hit + "//-1", GoogleAnalytics.Client.Hits);
+            Assert.Single(Printed, l => l.StartsWith("MobileNativeRateUs: answered "));
+            Assert.Contains("GoogleAnalytics: event RatePopup/" + hit + "//-1", Printed);
         }
     }
 }

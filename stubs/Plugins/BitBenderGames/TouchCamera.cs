@@ -22,8 +22,6 @@ namespace BitBenderGames
         private Vector3 startPos, lastPos, momentum;
         private float downTime;
 
-        public bool IsDragging { get { return dragging; } }
-
         private void Update()
         {
             foreach (Touch t in Input.touches)

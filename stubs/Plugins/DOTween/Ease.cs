@@ -5,10 +5,7 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutExpo, InOutExpo, OutElastic, OutBack, InOutBounce
     }
 
     internal static class EaseManager
@@ -33,38 +30,10 @@ namespace DG.Tweening
                 case Ease.InOutSine: return -(Math.Cos(Math.PI * t) - 1.0) / 2.0;
                 case Ease.InQuad: return In(t, 2);
                 case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return In(t, 3);
-                case Ease.OutCubic: return Out(t, 3);
-                case Ease.InOutCubic: return InOut(t, 3);
-                case Ease.InQuart: return In(t, 4);
-                case Ease.OutQuart: return Out(t, 4);
-                case Ease.InOutQuart: return InOut(t, 4);
-                case Ease.InQuint: return In(t, 5);
-                case Ease.OutQuint: return Out(t, 5);
-                case Ease.InOutQuint: return InOut(t, 5);
-                case Ease.InExpo: return Math.Pow(2.0, 10.0 * t - 10.0);
                 case Ease.OutExpo: return 1.0 - Math.Pow(2.0, -10.0 * t);
                 case Ease.InOutExpo: return t < 0.5 ? Math.Pow(2.0, 20.0 * t - 10.0) / 2.0 : (2.0 - Math.Pow(2.0, -20.0 * t + 10.0)) / 2.0;
-                case Ease.InCirc: return 1.0 - Math.Sqrt(1.0 - t * t);
-                case Ease.OutCirc: return Math.Sqrt(1.0 - (t - 1.0) * (t - 1.0));
-                case Ease.InOutCirc:
-                    return t < 0.5 ? (1.0 - Math.Sqrt(1.0 - 4.0 * t * t)) / 2.0 : (Math.Sqrt(1.0 - Math.Pow(-2.0 * t + 2.0, 2.0)) + 1.0) / 2.0;
-                case Ease.InElastic: return -Math.Pow(2.0, 10.0 * (t - 1.0)) * Math.Sin((t - 1.0 - 0.075) * Tau / 0.3);
                 case Ease.OutElastic: return Math.Pow(2.0, -10.0 * t) * Math.Sin((t - 0.075) * Tau / 0.3) + 1.0;
-                case Ease.InOutElastic:
-                {
-                    double u = 2.0 * t - 1.0, s = Math.Sin((u - 0.1125) * Tau / 0.45);
-                    return u < 0.0 ? -0.5 * Math.Pow(2.0, 10.0 * u) * s : 0.5 * Math.Pow(2.0, -10.0 * u) * s + 1.0;
-                }
-                case Ease.InBack: return t * t * ((Overshoot + 1.0) * t - Overshoot);
                 case Ease.OutBack: { double u = t - 1.0; return u * u * ((Overshoot + 1.0) * u + Overshoot) + 1.0; }
-                case Ease.InOutBack:
-                {
-                    double s = Overshoot * 1.525, u = 2.0 * t;
-                    return u < 1.0 ? u * u * ((s + 1.0) * u - s) / 2.0 : ((u - 2.0) * (u - 2.0) * ((s + 1.0) * (u - 2.0) + s) + 2.0) / 2.0;
-                }
-                case Ease.InBounce: return 1.0 - OutBounce(1.0 - t);
-                case Ease.OutBounce: return OutBounce(t);
                 case Ease.InOutBounce: return t < 0.5 ? (1.0 - OutBounce(1.0 - 2.0 * t)) / 2.0 : (1.0 + OutBounce(2.0 * t - 1.0)) / 2.0;
                 default: return Out(t, 2); // OutQuad, and Unset as the default ease
             }

@@ -1,4 +1,4 @@
-// Stand-in for the DOTween plug-in: the chained settings, callbacks and Sequence building, and the tween controls.
+// Stand-in for the DOTween plug-in: the chained settings and callbacks, and the tween controls.
 namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
@@ -6,33 +6,20 @@ namespace DG.Tweening
         private static bool Ok(Tween t) { return t != null && t.active; }
 
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (Ok(t)) t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (Ok(t) && !t.started && t.parent == null) t.delay = delay; return t; }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { if (Ok(t) && !t.started && t.parent == null) t.loops = loops < 0 ? -1 : loops == 0 ? 1 : loops; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (Ok(t) && !t.started) t.delay = delay; return t; }
+        public static T SetLoops<T>(this T t, int loops) where T : Tween { if (Ok(t) && !t.started) t.loops = loops < 0 ? -1 : loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            if (Ok(t) && !t.started && t.parent == null) { t.loopType = loopType; t.SetLoops(loops); }
+            if (Ok(t) && !t.started) { t.loopType = loopType; t.SetLoops(loops); }
             return t;
         }
         /// True runs the tween on unscaled time, so it plays while Time.timeScale is 0.
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (Ok(t)) t.independentUpdate = isIndependentUpdate; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { if (Ok(t)) t.target = target; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { if (Ok(t)) t.id = id; return t; }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (Ok(t) && !t.started) t.relative = isRelative; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (Ok(t)) t.autoKill = autoKillOnCompletion; return t; }
 
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onPlay = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onKill = action; return t; }
-
-        public static Sequence Append(this Sequence s, Tween t) { return Ok(s) ? s.Add(s.duration, t, null) : s; }
-        public static Sequence Join(this Sequence s, Tween t) { return Ok(s) ? s.Add(s.lastInsert, t, null) : s; }
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) { return Ok(s) ? s.Add(atPosition, t, null) : s; }
-        public static Sequence AppendInterval(this Sequence s, float interval) { return Ok(s) ? s.AddInterval(interval) : s; }
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { return Ok(s) ? s.Add(s.duration, null, callback) : s; }
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) { return Ok(s) ? s.Add(atPosition, null, callback) : s; }
     }
 
     /// Controls on a tween; like DOTween they do nothing on a null or killed tween.
@@ -46,7 +33,6 @@ namespace DG.Tweening
         }
 
         public static void Complete(this Tween t) { if (t != null) t.DoComplete(); }
-        public static bool IsActive(this Tween t) { return t != null && t.active; }
         public static bool IsPlaying(this Tween t) { return t != null && t.active && t.playing; }
     }
 }

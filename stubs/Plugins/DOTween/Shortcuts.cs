@@ -102,7 +102,7 @@ namespace DG.Tweening
 
         private static Tweener Rotation(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b,
+            return new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped,
                 (s, e) => new Vector3(s.x + Wrap(e.x - s.x), s.y + Wrap(e.y - s.y), s.z + Wrap(e.z - s.z)));
         }
 

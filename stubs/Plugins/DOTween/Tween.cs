@@ -18,17 +18,16 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal object target, id;
+        internal object target;
         internal UnityEngine.Object owner; // the object a shortcut changes: a tween whose owner or target is destroyed dies
         internal float duration, delay;
-        internal int loops = 1, stepsDone;
+        internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease;
-        internal bool independentUpdate, autoKill = true, relative;
+        internal bool independentUpdate;
         internal bool active = true, playing = true, started, complete;
-        internal Sequence parent;
         internal double elapsed;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onStart, onUpdate, onComplete;
 
         internal Tween(Ease ease, float duration)
         {
@@ -59,7 +58,6 @@ namespace DG.Tweening
                 try { Startup(); }
                 catch (Exception e) { TweenManager.Log(e); DoKill(); return; }
                 TweenManager.Fire(onStart);
-                TweenManager.Fire(onPlay);
                 if (!active) return;
             }
             double t = Math.Max(0.0, time - delay);
@@ -69,31 +67,24 @@ namespace DG.Tweening
             try { Render((float)(Backward(loop) ? duration - pos : pos), loop); }
             catch (Exception e) { TweenManager.Log(e); DoKill(); return; }
             TweenManager.Fire(onUpdate);
-            int steps = done ? loops : loop;
-            if (stepsDone > steps) stepsDone = steps;
-            for (; stepsDone < steps && active; stepsDone++) TweenManager.Fire(onStepComplete);
             if (!done) { complete = false; return; }
             if (complete || !active) return;
             complete = true;
-            if (parent == null) playing = false;
+            playing = false;
             TweenManager.Fire(onComplete);
-            if (autoKill && parent == null) DoKill();
+            DoKill();
         }
 
         internal void DoComplete()
         {
-            if (active && parent == null && loops >= 0 && !complete) Goto(FullDuration);
+            if (active && loops >= 0 && !complete) Goto(FullDuration);
         }
 
         internal void DoKill()
         {
             if (!active) return;
             active = playing = false;
-            Killed();
-            TweenManager.Fire(onKill);
         }
-
-        internal virtual void Killed() { }
     }
 
     public abstract class Tweener : Tween
@@ -113,20 +104,19 @@ namespace DG.Tweening
         private readonly DOGetter<T> getter;
         private readonly DOSetter<T> setter;
         private readonly Func<T, T, float, T> lerp;
-        private readonly Func<T, T, T> add, fixEnd;
+        private readonly Func<T, T, T> fixEnd;
         private T start, end;
 
-        internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add, Func<T, T, T> fixEnd = null)
+        internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> fixEnd = null)
             : base(duration)
         {
-            this.getter = getter; this.setter = setter; end = endValue; this.lerp = lerp; this.add = add; this.fixEnd = fixEnd;
+            this.getter = getter; this.setter = setter; end = endValue; this.lerp = lerp; this.fixEnd = fixEnd;
         }
 
         internal override void Startup()
         {
             start = getter();
-            if (relative) end = add(start, end);
-            else if (fixEnd != null) end = fixEnd(start, end);
+            if (fixEnd != null) end = fixEnd(start, end);
         }
 
         internal override void Render(float position, int loop)
@@ -184,11 +174,11 @@ namespace DG.Tweening
             if (tweens.Count == 0) return;
             foreach (Tween t in tweens.ToArray())
             {
-                if (!t.active || t.parent != null) continue;
+                if (!t.active) continue;
                 if (t.TargetGone) t.DoKill();
                 else if (t.playing) t.Goto(t.elapsed + (t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime));
             }
-            tweens.RemoveAll(t => !t.active || t.parent != null);
+            tweens.RemoveAll(t => !t.active);
         }
 
         internal static int Kill(object targetOrId, bool complete)
@@ -196,8 +186,8 @@ namespace DG.Tweening
             int n = 0;
             foreach (Tween t in tweens.ToArray())
             {
-                if (!t.active || t.parent != null || targetOrId == null) continue;
-                if (!ReferenceEquals(t.target, targetOrId) && !Equals(t.id, targetOrId)) continue;
+                if (!t.active || targetOrId == null) continue;
+                if (!ReferenceEquals(t.target, targetOrId)) continue;
                 if (complete) t.DoComplete();
                 t.DoKill();
                 n++;
@@ -224,31 +214,29 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return new TweenerCore<float>(getter, setter, endValue, duration, (a, b, f) => a + (b - a) * f, (a, b) => a + b);
+            return new TweenerCore<float>(getter, setter, endValue, duration, (a, b, f) => a + (b - a) * f);
         }
 
         /// Like DOTween, an int tween sets whole numbers (rounded).
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
         {
-            return new TweenerCore<int>(getter, setter, endValue, duration, (a, b, f) => (int)Math.Round(a + (b - a) * (double)f), (a, b) => a + b);
+            return new TweenerCore<int>(getter, setter, endValue, duration, (a, b, f) => (int)Math.Round(a + (b - a) * (double)f));
         }
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
         {
-            return new TweenerCore<Vector2>(getter, setter, endValue, duration, Vector2.LerpUnclamped, (a, b) => a + b);
+            return new TweenerCore<Vector2>(getter, setter, endValue, duration, Vector2.LerpUnclamped);
         }
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
-            return new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
+            return new TweenerCore<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped);
         }
 
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
         {
-            return new TweenerCore<Color>(getter, setter, endValue, duration, Color.LerpUnclamped, (a, b) => a + b);
+            return new TweenerCore<Color>(getter, setter, endValue, duration, Color.LerpUnclamped);
         }
-
-        public static Sequence Sequence() { return new Sequence(); }
 
         /// Kills the running tweens whose target or id is `targetOrId`; returns how many.
         public static int Kill(object targetOrId, bool complete = false) { return TweenManager.Kill(targetOrId, complete); }

@@ -8,8 +8,7 @@ namespace Fabric
 
     /// <summary>
     /// State: events playing (name and object; a one-shot stays listed until stopped or its object is destroyed),
-    /// the music track (the playing event under "Music/"), the mix snapshot, paused event groups ("SFX" pauses
-    /// every "SFX/..." event), global and per-event parameters, switches and sequence positions.
+    /// the music track (the playing event under "Music/") and sequence positions.
     /// Everything is cleared by Engine.Reset.
     /// </summary>
     public class EventManager
@@ -17,11 +16,6 @@ namespace Fabric
         private static EventManager instance;
 
         private readonly List<KeyValuePair<string, GameObject>> playing = new List<KeyValuePair<string, GameObject>>();
-        private readonly Dictionary<string, int> playCounts = new Dictionary<string, int>();
-        private readonly HashSet<string> paused = new HashSet<string>();
-        private readonly Dictionary<string, float> globals = new Dictionary<string, float>();
-        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-        private readonly Dictionary<string, string> switches = new Dictionary<string, string>();
         private readonly Dictionary<string, int> sequences = new Dictionary<string, int>();
 
         static EventManager() { Engine.OnReset += () => instance = null; }
@@ -29,8 +23,6 @@ namespace Fabric
         public static EventManager Instance { get { return instance ?? (instance = new EventManager()); } }
 
         public string Music { get; private set; }
-        public string Snapshot { get; private set; }
-        public float SnapshotTransitionTime { get; private set; }
 
         public bool PostEvent(string eventName) { return PostEvent(eventName, EventAction.PlaySound, null, null); }
         public bool PostEvent(string eventName, GameObject parentGameObject) { return PostEvent(eventName, EventAction.PlaySound, null, parentGameObject); }
@@ -49,17 +41,11 @@ namespace Fabric
                         Music = eventName;
                     }
                     if (!IsPlaying(eventName, parentGameObject)) playing.Add(new KeyValuePair<string, GameObject>(eventName, parentGameObject));
-                    int n;
-                    playCounts.TryGetValue(eventName, out n);
-                    playCounts[eventName] = n + 1;
                     break;
                 case EventAction.StopSound:
                     playing.RemoveAll(p => p.Key == eventName && (parentGameObject == null || p.Value == parentGameObject));
                     if (Music == eventName) Music = null;
                     break;
-                case EventAction.PauseSound: paused.Add(eventName); break;
-                case EventAction.UnpauseSound: paused.Remove(eventName); break;
-                case EventAction.SetSwitch: switches[Key(eventName, parentGameObject)] = parameter as string; break;
                 case EventAction.AdvanceSequence: sequences[eventName] = GetSequencePosition(eventName) + 1; break;
                 case EventAction.ResetSequence: sequences[eventName] = 0; break;
             }
@@ -69,21 +55,17 @@ namespace Fabric
         public void SetParameter(string eventName, string parameterName, float value, GameObject parentGameObject)
         {
             Debug.Log("Fabric: SetParameter " + eventName + " " + parameterName + "=" + value + (parentGameObject != null ? " on " + parentGameObject.name : ""));
-            parameters[Key(eventName, parentGameObject) + "#" + parameterName] = value;
         }
 
         public void SetGlobalParameter(string parameterName, float value)
         {
             Debug.Log("Fabric: SetGlobalParameter " + parameterName + "=" + value);
-            globals[parameterName] = value;
         }
 
         /// <summary>Moves the mix to a named snapshot (e.g. "Paused", "Unpaused", "Muted") over the given seconds.</summary>
         public void TransitionToSnapshot(string snapshotName, float transitionTime)
         {
             Debug.Log("Fabric: TransitionToSnapshot " + snapshotName + " in " + transitionTime + "s");
-            Snapshot = snapshotName;
-            SnapshotTransitionTime = transitionTime;
         }
 
         // ---- stand-in only: reading the state ----
@@ -93,28 +75,6 @@ namespace Fabric
             playing.RemoveAll(p => !ReferenceEquals(p.Value, null) && p.Value == null);
             return playing.Exists(p => p.Key == eventName && (parentGameObject == null || p.Value == parentGameObject));
         }
-
-        public IEnumerable<string> PlayingEvents { get { foreach (var p in playing) if (ReferenceEquals(p.Value, null) || p.Value != null) yield return p.Key; } }
-        public int TimesPlayed(string eventName) { int n; return playCounts.TryGetValue(eventName, out n) ? n : 0; }
-
-        /// <summary>True while the event or a group above it in the path ("SFX" for "SFX/World/...") is paused.</summary>
-        public bool IsPaused(string eventName)
-        {
-            foreach (string p in paused) if (eventName == p || eventName.StartsWith(p + "/")) return true;
-            return false;
-        }
-
-        public float GetGlobalParameter(string parameterName) { float v; return globals.TryGetValue(parameterName, out v) ? v : 0f; }
-
-        public float GetParameter(string eventName, string parameterName, GameObject parentGameObject = null)
-        {
-            float v;
-            return parameters.TryGetValue(Key(eventName, parentGameObject) + "#" + parameterName, out v) ? v : 0f;
-        }
-
-        public string GetSwitch(string eventName, GameObject parentGameObject = null) { string s; return switches.TryGetValue(Key(eventName, parentGameObject), out s) ? s : null; }
         public int GetSequencePosition(string eventName) { int i; return sequences.TryGetValue(eventName, out i) ? i : 0; }
-
-        private static string Key(string eventName, GameObject go) { return go == null ? eventName : eventName + "@" + go.GetInstanceID(); }
     }
 }

@@ -15,16 +15,11 @@ namespace SimpleJSON
         public virtual JSONNode this[int index] { get { return new JSONLazy(this, null); } set { Add(value); } }
         public virtual int Count { get { return 0; } }
         public virtual string Value { get { return ""; } set { } }
-        public virtual IEnumerable<JSONNode> Children { get { yield break; } }
         public virtual JSONArray AsArray { get { return this as JSONArray; } }
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
         internal virtual bool IsNull { get { return false; } }
 
         public virtual void Add(string key, JSONNode item) { }
         public void Add(JSONNode item) { Add(null, item); }
-        public virtual JSONNode Remove(string key) { return null; }
-        public virtual JSONNode Remove(int index) { return null; }
-        public virtual JSONNode Remove(JSONNode node) { return null; }
 
         internal virtual void SetLeaf(string v, bool quoted) { }
         internal abstract void Write(StringBuilder sb);
@@ -107,16 +102,7 @@ namespace SimpleJSON
             set { if (index >= 0 && index < list.Count) list[index] = Norm(value); else Add(value); }
         }
         public override int Count { get { return list.Count; } }
-        public override IEnumerable<JSONNode> Children { get { return list; } }
         public override void Add(string key, JSONNode item) { list.Add(Norm(item)); }
-        public override JSONNode Remove(int index)
-        {
-            if (index < 0 || index >= list.Count) return null;
-            var n = list[index];
-            list.RemoveAt(index);
-            return n;
-        }
-        public override JSONNode Remove(JSONNode node) { return Remove(list.IndexOf(Norm(node))); }
 
         internal override void Write(StringBuilder sb)
         {
@@ -147,7 +133,6 @@ namespace SimpleJSON
             }
         }
         public override int Count { get { return items.Count; } }
-        public override IEnumerable<JSONNode> Children { get { foreach (var p in items) yield return p.Value; } }
 
         public override void Add(string key, JSONNode item)
         {
@@ -155,15 +140,6 @@ namespace SimpleJSON
             int i = Find(p.Key);
             if (i < 0) items.Add(p); else items[i] = p;
         }
-        public override JSONNode Remove(string key) { return Remove(Find(key)); }
-        public override JSONNode Remove(int index)
-        {
-            if (index < 0 || index >= items.Count) return null;
-            var n = items[index].Value;
-            items.RemoveAt(index);
-            return n;
-        }
-        public override JSONNode Remove(JSONNode node) { node = Norm(node); return Remove(items.FindIndex(p => ReferenceEquals(p.Value, node))); }
 
         internal override void Write(StringBuilder sb)
         {
@@ -210,15 +186,10 @@ namespace SimpleJSON
             get { return real is null ? "" : real.Value; }
             set { if (real is null) Make(new JSONData(value)); else real.Value = value; }
         }
-        public override IEnumerable<JSONNode> Children { get { return real is null ? base.Children : real.Children; } }
         public override JSONArray AsArray { get { return real is null ? (JSONArray)Make(new JSONArray()) : real.AsArray; } }
-        public override JSONClass AsObject { get { return real is null ? (JSONClass)Make(new JSONClass()) : real.AsObject; } }
         internal override bool IsNull { get { return real is null || real.IsNull; } }
 
         public override void Add(string k, JSONNode item) { (real ?? Make(k is null ? new JSONArray() : new JSONClass())).Add(k, item); }
-        public override JSONNode Remove(string k) { return real?.Remove(k); }
-        public override JSONNode Remove(int index) { return real?.Remove(index); }
-        public override JSONNode Remove(JSONNode node) { return real?.Remove(node); }
 
         internal override void SetLeaf(string v, bool quoted) { if (real is null) Make(new JSONData(v, quoted)); else real.SetLeaf(v, quoted); }
         internal override void Write(StringBuilder sb) { real?.Write(sb); }

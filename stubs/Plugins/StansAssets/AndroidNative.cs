@@ -23,9 +23,9 @@ public class GooglePlayConnectionResult
 
 public class GooglePlayResult { }
 
-public enum AN_LicenseStatusCode { RESULT_LICENSED = 0x0100, RESULT_DONTALLOW = 0x0231, RESULT_RETRY = 0x0123 }
+public enum AN_LicenseStatusCode { RESULT_LICENSED = 0x0100, RESULT_DONTALLOW = 0x0231 }
 
-public enum AN_LicenseResult { LICENSED = AN_LicenseStatusCode.RESULT_LICENSED, NOT_LICENSED = AN_LicenseStatusCode.RESULT_DONTALLOW, RETRY = AN_LicenseStatusCode.RESULT_RETRY }
+public enum AN_LicenseResult { LICENSED = AN_LicenseStatusCode.RESULT_LICENSED }
 
 /// <summary>A licence status that reads as either enum of the plug-in's versions.</summary>
 public struct AN_LicenseStatus
@@ -33,12 +33,9 @@ public struct AN_LicenseStatus
     private readonly int value;
     internal AN_LicenseStatus(AN_LicenseStatusCode code) { value = (int)code; }
 
-    public static implicit operator AN_LicenseStatusCode(AN_LicenseStatus s) { return (AN_LicenseStatusCode)s.value; }
     public static implicit operator AN_LicenseResult(AN_LicenseStatus s) { return (AN_LicenseResult)s.value; }
     public static bool operator ==(AN_LicenseStatus a, AN_LicenseStatusCode b) { return a.value == (int)b; }
     public static bool operator !=(AN_LicenseStatus a, AN_LicenseStatusCode b) { return a.value != (int)b; }
-    public static bool operator ==(AN_LicenseStatus a, AN_LicenseResult b) { return a.value == (int)b; }
-    public static bool operator !=(AN_LicenseStatus a, AN_LicenseResult b) { return a.value != (int)b; }
     public override bool Equals(object o) { return o is AN_LicenseStatus s && s.value == value; }
     public override int GetHashCode() { return value; }
     public override string ToString() { return ((AN_LicenseStatusCode)value).ToString(); }
@@ -73,9 +70,6 @@ public class AN_LicenseManager : Singleton<AN_LicenseManager>
 
 public class GoogleCloudMessageService : Singleton<GoogleCloudMessageService>
 {
-    public bool IsInitialized { get; private set; }
-    public bool IsOneSignalInitialized { get; private set; }
-
-    public void InitOneSignalNotifications() { IsOneSignalInitialized = true; Debug.Log("GoogleCloudMessageService: OneSignal notifications started"); }
-    public void Init() { IsInitialized = true; Debug.Log("GoogleCloudMessageService: initialised"); }
+    public void InitOneSignalNotifications() { Debug.Log("GoogleCloudMessageService: OneSignal notifications started"); }
+    public void Init() { Debug.Log("GoogleCloudMessageService: initialised"); }
 }

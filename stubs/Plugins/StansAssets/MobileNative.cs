@@ -9,15 +9,13 @@ public class MobileNativeRateUs
 {
     /// <summary>Stand-in only: the button the player presses in the next dialogs (REMIND after Engine.Reset).</summary>
     public static MNDialogResult Choice = MNDialogResult.REMIND;
-    /// <summary>Stand-in only: how many dialogs were shown since Engine.Reset.</summary>
-    public static int ShownCount { get; private set; }
 
     private readonly string title, message, yes, later, no;
     private string appUrl;
 
     public event Action<MNDialogResult> OnComplete;
 
-    static MobileNativeRateUs() { Engine.OnReset += () => { Choice = MNDialogResult.REMIND; ShownCount = 0; }; }
+    static MobileNativeRateUs() { Engine.OnReset += () => Choice = MNDialogResult.REMIND; }
 
     public MobileNativeRateUs(string title, string message, string yes, string later, string no)
     {
@@ -29,7 +27,6 @@ public class MobileNativeRateUs
     /// <summary>Shows the dialog; the player's answer arrives on the next frame.</summary>
     public void Start()
     {
-        ShownCount++;
         Debug.Log("MobileNativeRateUs: " + title + " / " + message + " [" + yes + " | " + later + " | " + no + "] " + appUrl);
         NextFrame.Post(() =>
         {

@@ -20,9 +20,6 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
 
     public UM_ConnectionState ConnectionState { get; private set; }
     public bool IsConnected { get { return ConnectionState == UM_ConnectionState.CONNECTED; } }
-    /// <summary>Stand-in only: the last native view opened ("leaderboards", "leaderboard:id", "achievements"), else null.</summary>
-    public string OpenedView { get; private set; }
-    public IEnumerable<string> UnlockedAchievements { get { return achievements; } }
 
     /// <summary>Signs the player in; the answer arrives on the next frame.</summary>
     public void Connect()
@@ -55,14 +52,11 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
         return board;
     }
 
-    public void SubmitScore(string leaderboardId, long score) { SubmitScore(GetLeaderboard(leaderboardId), score); }
-
-    /// <summary>Stores the score while signed in; ActionScoreSubmitted reports the outcome on the next frame.</summary>
+    /// <summary>Takes the score while signed in; ActionScoreSubmitted reports the outcome on the next frame.</summary>
     public void SubmitScore(UM_Leaderboard leaderboard, long score)
     {
         bool ok = IsConnected;
         Debug.Log("UM_GameServiceManager: submit score " + score + " to " + leaderboard.Id + (ok ? "" : " refused, not signed in"));
-        if (ok) leaderboard.scores.Add(score);
         var result = new UM_LeaderboardResult(leaderboard, ok ? null : new Error(2, "Player is not signed in"));
         NextFrame.Post(() => ActionScoreSubmitted?.Invoke(result));
     }
@@ -79,21 +73,16 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
 
     private void Open(string view)
     {
-        OpenedView = view;
         Debug.Log("UM_GameServiceManager: show " + view);
     }
 }
 
 public class UM_Leaderboard
 {
-    internal readonly List<long> scores = new List<long>();
-
     public UM_Leaderboard(string id) { Id = IOSId = id; }
 
     public string Id { get; private set; }
     public string IOSId { get; private set; }
-    /// <summary>Every score accepted for this board, in order.</summary>
-    public IReadOnlyList<long> SubmittedScores { get { return scores; } }
 }
 
 public class UM_LeaderboardResult
@@ -107,8 +96,6 @@ public class UM_LeaderboardResult
 
 public class ISN_Result
 {
-    public ISN_Result(Error error = null) { Error = error; }
-
     public Error Error { get; private set; }
     public bool IsSucceeded { get { return Error == null; } }
 }
