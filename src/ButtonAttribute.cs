@@ -8,7 +8,5 @@ public class ButtonAttribute : Attribute
 {
     public enum Mode { Allways, PlayOnly }
 
-    public readonly Mode mode;
-
-    public ButtonAttribute(Mode mode) { this.mode = mode; }
+    public ButtonAttribute(Mode mode) { }
 }

@@ -7,8 +7,6 @@ namespace Utils
     /// </summary>
     public class HideIfAttribute : PropertyAttribute
     {
-        public readonly string condition;
-
-        public HideIfAttribute(string condition) { this.condition = condition; }
+        public HideIfAttribute(string condition) { }
     }
 }

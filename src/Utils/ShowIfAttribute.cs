@@ -7,8 +7,6 @@ namespace Utils
     /// </summary>
     public class ShowIfAttribute : PropertyAttribute
     {
-        public readonly string condition;
-
-        public ShowIfAttribute(string condition) { this.condition = condition; }
+        public ShowIfAttribute(string condition) { }
     }
 }

@@ -7,8 +7,6 @@ namespace Utils
     /// </summary>
     public class StringListAttribute : PropertyAttribute
     {
-        public readonly string listName;
-
-        public StringListAttribute(string listName) { this.listName = listName; }
+        public StringListAttribute(string listName) { }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 
 namespace Servers
@@ -15,7 +14,7 @@ namespace Servers
     {
         public const string Host = "api.backend.example";
 
-        class Ghost { public string level, player; public float time; }
+        class Ghost { public string level, player; }
 
         readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         readonly Dictionary<string, Ghost> ghosts = new Dictionary<string, Ghost>();
@@ -46,7 +45,7 @@ namespace Servers
                 switch (page)
                 {
                     case "submitGhost":
-                        string id = Keep(r.Header("level"), player, float.Parse(r.Header("time"), CultureInfo.InvariantCulture), r.Body);
+                        string id = Keep(r.Header("level"), player, r.Body);
                         return Response.Json("{\"code\":200,\"ghost\":\"" + id + "\"}");
                     case "getGhost":
                         Ghost ghost;
@@ -60,31 +59,17 @@ namespace Servers
         }
 
         /// <summary>Keeps a player's ghost for a level, in place of the one they sent before; returns its id.</summary>
-        public string Keep(string level, string player, float time, byte[] bytes)
+        public string Keep(string level, string player, byte[] bytes)
         {
             lock (this)
             {
                 foreach (var g in ghosts)
                     if (g.Value.level == level && g.Value.player == player) { ghosts.Remove(g.Key); Files.TryRemove(g.Key, out _); break; }
                 string id = "G" + ++next;
-                ghosts[id] = new Ghost { level = level, player = player, time = time };
+                ghosts[id] = new Ghost { level = level, player = player };
                 Files[id] = bytes;
                 return id;
             }
         }
-
-        /// <summary>The id, player and time of each ghost kept for a level.</summary>
-        public List<(string id, string player, float time)> GhostsOf(string level)
-        {
-            lock (this)
-            {
-                var list = new List<(string, string, float)>();
-                foreach (var g in ghosts) if (g.Value.level == level) list.Add((g.Key, g.Value.player, g.Value.time));
-                return list;
-            }
-        }
-
-        /// <summary>Ends every session: the next call with an old SessionID gets code 401.</summary>
-        public void ExpireSessions() { lock (this) sessions.Clear(); }
     }
 }

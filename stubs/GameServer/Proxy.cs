@@ -41,17 +41,15 @@ namespace Servers
 
         public Proxy Serve(string host, Func<Request, Response> site) { sites[host] = site; return this; }
 
-        /// <summary>Listens on 127.0.0.1 at the port (0: any free one, kept for later starts).</summary>
-        public Proxy Start(int port = 0)
+        /// <summary>Listens on 127.0.0.1 at the port (0: any free one).</summary>
+        public Proxy Start(int port)
         {
-            listener = new TcpListener(IPAddress.Loopback, port == 0 ? Port : port);
+            listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Task.Run(Accept);
             return this;
         }
-
-        public void Stop() { listener?.Stop(); listener = null; }
 
         async Task Accept()
         {

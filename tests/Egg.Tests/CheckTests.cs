@@ -1,4 +1,5 @@
 using Egg.Managers;
+using Servers;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,14 +28,15 @@ namespace Egg.Tests
         [Fact]
         public void WithoutTheBuildServerTheCheckShowsNoConnection()
         {
-            Backend.Proxy.Stop();
+            // The proxy answers for the build server as for a host it cannot reach.
+            Backend.Proxy.Serve(LicenceServer.Host, request => new Response { Status = 502 });
             try
             {
                 ExpireBuild check = Boot();
                 Assert.True(check.noConnection.activeSelf);
                 Assert.False(check.invalid.activeSelf || check.valid.activeSelf || check.validating.activeSelf);
             }
-            finally { Backend.Proxy.Start(); }
+            finally { Backend.Proxy.Serve(LicenceServer.Host, new LicenceServer().Answer); }
         }
 
         [Fact]

@@ -106,11 +106,11 @@ namespace Egg.Tests
             for (int i = 0; i < 90; i++)
             {
                 if (i == 30) Tap(false);
-                int count = ghosts.recording.Count;
+                int count = ghosts.recording.times.Count;
                 Engine.Step();
-                if (ghosts.recording.Count == count) continue;
-                SerializerData.GhostData sample = ghosts.recording.samples[ghosts.recording.Count - 1];
-                Assert.Equal(UIController.instance.GetCurrentGameTime(), ghosts.recording.times[ghosts.recording.Count - 1]);
+                if (ghosts.recording.times.Count == count) continue;
+                SerializerData.GhostData sample = ghosts.recording.samples[ghosts.recording.times.Count - 1];
+                Assert.Equal(UIController.instance.GetCurrentGameTime(), ghosts.recording.times[ghosts.recording.times.Count - 1]);
                 Assert.Equal(body.position, sample.position);
                 Assert.Equal(body.rotation.eulerAngles.z, sample.rotation);
                 Assert.Equal(body.lossyScale.x < 0, sample.flipped);
@@ -118,15 +118,15 @@ namespace Egg.Tests
                 flipped |= sample.flipped;
             }
             Assert.True(flipped);
-            Assert.True(ghosts.recording.Count > 20);
+            Assert.True(ghosts.recording.times.Count > 20);
             Engine.Run(2f);
             Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
 
             SetGameTime(299.9f);
             Engine.Step(10);
-            int atFiveMinutes = ghosts.recording.Count;
+            int atFiveMinutes = ghosts.recording.times.Count;
             Engine.Step(30);
-            Assert.Equal(atFiveMinutes, ghosts.recording.Count);
+            Assert.Equal(atFiveMinutes, ghosts.recording.times.Count);
 
             SetGameTime(600.1f);
             Engine.Step();
@@ -142,8 +142,8 @@ namespace Egg.Tests
             byte[] best = File.ReadAllBytes(GhostPath("level_01", "local"));
             SerializerData.Timeline run = GhostFileManager.GetLocalReplay("level_01");
             Assert.Equal(LevelScenes.Start.x, run.samples[0].x, 1);
-            Assert.True(run.samples[run.Count - 1].x > LevelScenes.GoalAt.x - 1.5f);
-            Assert.Contains(Backend.Game.GhostsOf("level_01"), g => Backend.Game.Files[g.id].SequenceEqual(best));
+            Assert.True(run.samples[run.samples.Count - 1].x > LevelScenes.GoalAt.x - 1.5f);
+            Assert.Contains(Backend.Game.Files.Values, f => f.SequenceEqual(best));
 
             player = WarpedIn();
             var posted = new List<NPostScore>();
@@ -193,29 +193,35 @@ namespace Egg.Tests
         [Fact]
         public void A401ClearsTheSessionAndTheNextCallSignsInAgain()
         {
-            GhostFileManager.SaveLocalReplay("submit2", Run(0, 1));
-            GameServerManager.Init();
-            GhostFileManager.SubmitReplay("submit2", 30f);
-            Engine.Step(10);
-            Assert.Single(Backend.Game.GhostsOf("submit2"));
-            string firstPlayer = Backend.Game.GhostsOf("submit2")[0].player;
+            var server = new Servers.GameServer();
+            Backend.Proxy.Serve(Servers.GameServer.Host, server.Answer);
+            try
+            {
+                GhostFileManager.SaveLocalReplay("submit2", Run(0, 1));
+                GameServerManager.Init();
+                GhostFileManager.SubmitReplay("submit2", 30f);
+                Engine.Step(10);
+                Assert.Single(server.Files);
 
-            Backend.Game.ExpireSessions();
-            GhostFileManager.SubmitReplay("submit2", 20f);
-            Engine.Step(10);
-            Assert.Equal(30f, Backend.Game.GhostsOf("submit2")[0].time);
+                // A restarted server knows no session: the game's next call gets code 401.
+                server = new Servers.GameServer();
+                Backend.Proxy.Serve(Servers.GameServer.Host, server.Answer);
+                GhostFileManager.SubmitReplay("submit2", 20f);
+                Engine.Step(10);
+                Assert.Empty(server.Files);
 
-            GhostFileManager.SubmitReplay("submit2", 20f);
-            Engine.Step(10);
-            Assert.True(Backend.Game.GhostsOf("submit2").Exists(g => g.time == 20f));
-            Assert.NotEqual(firstPlayer, Backend.Game.GhostsOf("submit2").Find(g => g.time == 20f).player);
-            Assert.Empty(Engine.Exceptions);
+                GhostFileManager.SubmitReplay("submit2", 20f);
+                Engine.Step(10);
+                Assert.Single(server.Files);
+                Assert.Empty(Engine.Exceptions);
+            }
+            finally { Backend.Proxy.Serve(Servers.GameServer.Host, Backend.Game.Answer); }
         }
 
         [Fact]
         public void ADownloadedGhostIsStoredAndRecordedInTheGhostFilesMap()
         {
-            string id = Backend.Game.Keep("download1", "friend", 40f, Bytes(Run(3, 5, 7)));
+            string id = Backend.Game.Keep("download1", "friend", Bytes(Run(3, 5, 7)));
             GhostFileManager.Init();
             GameServerManager.Init();
             GhostFileManager.DownloadReplay(id, "download1");
@@ -233,7 +239,7 @@ namespace Egg.Tests
         [Fact]
         public void AFailedDownloadWritesNothing()
         {
-            string id = Backend.Game.Keep("download2", "friend", 40f, Bytes(Run(3, 5)));
+            string id = Backend.Game.Keep("download2", "friend", Bytes(Run(3, 5)));
             Backend.Game.Files.TryRemove(id, out _);
             GhostFileManager.Init();
             GameServerManager.Init();

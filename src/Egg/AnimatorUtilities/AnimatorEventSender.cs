@@ -7,9 +7,8 @@ namespace Egg.AnimatorUtilities
 {
     /// <summary>
     /// Sits beside an Animator and turns the events of its clips into messages. A clip event names
-    /// one of the four public methods and passes the event as its argument: game events go out
-    /// filtered on the target object (NAnimatorEvent, NSimpleAnimatorEvent), sound cues unfiltered
-    /// for AudioHooks (AAnimatorEvent for a character, AAnimatorSimpleEvent for anything else).
+    /// one of the two public methods and passes the event as its argument; the message goes out
+    /// filtered on the target object (NAnimatorEvent, NSimpleAnimatorEvent).
     /// </summary>
     public class AnimatorEventSender : MonoBehaviour
     {
@@ -20,8 +19,6 @@ namespace Egg.AnimatorUtilities
 
         private NAnimatorEvent _eventMsg = new NAnimatorEvent();
         private NSimpleAnimatorEvent _simpleEventMsg = new NSimpleAnimatorEvent();
-        private AAnimatorEvent _audioMsg = new AAnimatorEvent();
-        private AAnimatorSimpleEvent _simpleAudioMsg = new AAnimatorSimpleEvent();
 
         void Awake()
         {
@@ -41,30 +38,6 @@ namespace Egg.AnimatorUtilities
             _simpleEventMsg.target = target;
             _simpleEventMsg.animEvent = animEvent;
             Messenger.Dispatch(_simpleEventMsg, target);
-        }
-
-        /// <summary>
-        /// Plays "SFX/Characters/{id}/{event}" for the character; without one it is a simple cue.
-        /// </summary>
-        public void CharacterAudioEvent(CharacterAnimatorEvent animEvent)
-        {
-            if (_character == null)
-            {
-                AudioEvent(animEvent);
-                return;
-            }
-
-            _audioMsg.character = _character;
-            _audioMsg.characterID = _character.id;
-            _audioMsg.animEvent = animEvent;
-            Messenger.Dispatch(_audioMsg);
-        }
-
-        public void AudioEvent(CharacterAnimatorEvent animEvent)
-        {
-            _simpleAudioMsg.target = target;
-            _simpleAudioMsg.animEvent = animEvent;
-            Messenger.Dispatch(_simpleAudioMsg);
         }
     }
 }

@@ -28,8 +28,6 @@ namespace Egg.Ghost
 				samples = new List<GhostData>(capacity);
 			}
 
-			public int Count { get { return times.Count; } }
-
 			public void Add(float time, GhostData data)
 			{
 				times.Add(time);
