@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -14,12 +13,11 @@ namespace UnityEngine
     /// Frames run faster than real time, so the first wait after the frame it was sent in gives the answer up to
     /// ten real seconds to come, as a server that answers within a frame at 60 fps would.
     /// </summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static HttpClient client;
         static readonly object gate = new object();
 
-        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
         readonly Task fetch;
         readonly int sentFrame = Time.frameCount;
@@ -48,8 +46,6 @@ namespace UnityEngine
         public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
 
-        public void Dispose() { cancel.Cancel(); }
-
         /// <summary>One client for every request; .NET's default proxy reads HTTP_PROXY (and NO_PROXY) when it is first used.</summary>
         static HttpClient Client
         {
@@ -61,7 +57,7 @@ namespace UnityEngine
             try
             {
                 var uri = new Uri(url);
-                if (uri.IsFile) { _bytes = await File.ReadAllBytesAsync(uri.LocalPath, cancel.Token); return; }
+                if (uri.IsFile) { _bytes = await File.ReadAllBytesAsync(uri.LocalPath); return; }
                 var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
                 if (postData != null) request.Content = new ByteArrayContent(postData);
                 if (headers != null)
@@ -71,9 +67,9 @@ namespace UnityEngine
                             request.Content.Headers.Remove(h.Key);
                             request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
-                using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token))
+                using (HttpResponseMessage response = await Client.SendAsync(request))
                 {
-                    _bytes = await response.Content.ReadAsByteArrayAsync(cancel.Token);
+                    _bytes = await response.Content.ReadAsByteArrayAsync();
                     if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }

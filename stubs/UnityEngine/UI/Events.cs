@@ -76,7 +76,6 @@ namespace UnityEngine.Events
         /// <summary>Stand-in only: wires a call with a fixed argument (bool, int, float, string or an Object) as the inspector does.</summary>
         public void AddPersistentListener(Object target, string methodName, object argument) { Persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true }); }
 
-
         internal void AddCall(Delegate call) { if (call != null) Listeners().Add(call); }
 
         /// <summary>Persistent calls first, then runtime listeners, as Unity orders them; exceptions reach the caller.</summary>
