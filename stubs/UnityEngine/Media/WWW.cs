@@ -1,11 +1,9 @@
 // Stand-in for the Unity engine: WWW and WWWForm, doing real HTTP through HttpClient (HTTP_PROXY is honoured) and reading file:// URLs.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -15,23 +13,19 @@ namespace UnityEngine
     /// Frames run faster than real time, so the first wait after the frame it was sent in gives the answer up to
     /// ten real seconds to come, as a server that answers within a frame at 60 fps would.
     /// </summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static HttpClient client;
         static readonly object gate = new object();
 
-        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
         readonly Task fetch;
         readonly int sentFrame = Time.frameCount;
         bool waited;
         byte[] _bytes = new byte[0];
         string _error;
-        Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -40,7 +34,6 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return done; } }
         public override bool keepWaiting
         {
             get
@@ -52,9 +45,6 @@ namespace UnityEngine
         public string error { get { return done ? _error : null; } }
         public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
-        public Dictionary<string, string> responseHeaders { get { return done ? _headers : new Dictionary<string, string>(); } }
-
-        public void Dispose() { cancel.Cancel(); }
 
         /// <summary>One client for every request; .NET's default proxy reads HTTP_PROXY (and NO_PROXY) when it is first used.</summary>
         static HttpClient Client
@@ -67,7 +57,7 @@ namespace UnityEngine
             try
             {
                 var uri = new Uri(url);
-                if (uri.IsFile) { _bytes = await File.ReadAllBytesAsync(uri.LocalPath, cancel.Token); return; }
+                if (uri.IsFile) { _bytes = await File.ReadAllBytesAsync(uri.LocalPath); return; }
                 var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
                 if (postData != null) request.Content = new ByteArrayContent(postData);
                 if (headers != null)
@@ -77,14 +67,9 @@ namespace UnityEngine
                             request.Content.Headers.Remove(h.Key);
                             request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
-                using (HttpResponseMessage response = await Client.SendAsync(request, cancel.Token))
+                using (HttpResponseMessage response = await Client.SendAsync(request))
                 {
-                    _bytes = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-                    var received = new Dictionary<string, string>();
-                    received["STATUS"] = string.Format(CultureInfo.InvariantCulture, "HTTP/{0} {1} {2}", response.Version, (int)response.StatusCode, response.ReasonPhrase);
-                    foreach (var h in response.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (var h in response.Content.Headers) received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    _headers = received;
+                    _bytes = await response.Content.ReadAsByteArrayAsync();
                     if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -98,7 +83,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
 
         /// <summary>A new dictionary on every read, as in Unity; callers may add their own headers to it.</summary>
         public Dictionary<string, string> headers
