@@ -60,10 +60,15 @@ namespace Start
             return enemy;
         }
 
-        /// <summary>An enemy's body at its position: a 1 by 1 box on its feet whose rays find the ground.</summary>
+        /// <summary>
+        /// An enemy's body at its position: a 1 by 1 box on its feet whose rays find the ground,
+        /// and the SuperPrefabLoader that starts it, as on the character prefab (the legs start
+        /// themselves in Awake).
+        /// </summary>
         internal static T Body<T>(string name, Vector2 at) where T : Enemy
         {
             T enemy = Make.Add<T>(name);
+            if (!(enemy is MegaChickenLegs)) enemy.gameObject.AddComponent<SuperPrefabLoader>();
             enemy.transform.position = at;
             enemy.GetComponent<Controller2D>().collisionMask = 1 << LevelScenes.GroundLayer;
             BoxCollider2D box = enemy.GetComponent<BoxCollider2D>();

@@ -67,11 +67,13 @@ namespace Start
         /// The player: feet at its position, a box for Controller2D's rays against the ground, a
         /// kinematic body so triggers see it, the body collider (tagged Player) that triggers and
         /// enemies react to, a grip collider at the hands, the puke, the death puke and the
-        /// animator with the states whose events the controller waits on.
+        /// animator with the states whose events the controller waits on. Its SuperPrefabLoader
+        /// starts it, as on the character prefab.
         /// </summary>
         private static PlayerController Player()
         {
             PlayerController player = Make.Add<PlayerController>("Player");
+            player.gameObject.AddComponent<SuperPrefabLoader>();
             player.gameObject.layer = PlayerLayer;
             player.disableOnKill = false;
             player.wallLeap = new Vector2(10f, 16f);

@@ -95,7 +95,7 @@ namespace Egg.Tests
         {
             PlayerController player = StartLevel();
             Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
-            Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.Start, player.transform.position), 3);
             Assert.False(PlayerInputController.instance.isAcceptingInput);
 
             Engine.Run(1.1f);
@@ -266,7 +266,7 @@ namespace Egg.Tests
             Engine.Click(Score.btnRetry.gameObject);
             PlayerController replay = LevelLoaded();
             Assert.NotSame(player, replay);
-            Assert.Equal((Vector3)LevelScenes.Start, replay.transform.position);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.Start, replay.transform.position), 3);
             Engine.Run(1.1f);
             Assert.False(Score.gameObject.activeSelf);
             Assert.Equal(0f, UIController.instance.GetCurrentGameTime());

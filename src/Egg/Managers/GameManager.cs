@@ -1,6 +1,5 @@
 namespace Egg.Managers
 {
-	using Egg.CharacterController;
 	using Egg.Characters;
 	using Egg.Helpers;
 	using Egg.Messages;
@@ -98,9 +97,6 @@ namespace Egg.Managers
 			{
 				InitListeners();
 			}
-
-			// The level's characters start once the level and the persistent scenes are in.
-			foreach (Character character in FindObjectsOfType<Character>()) character.Initialise();
 
 			Messenger.Dispatch(new NGameManagerLoaded());
 		}
