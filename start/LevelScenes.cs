@@ -92,8 +92,9 @@ namespace Start
             State(animator, "Death", 1.5f, 0f, CharacterAnimatorEvent.DeathStart);
             animator.AddEvent("Death", 1f, "CharacterEvent", CharacterAnimatorEvent.DeathRespawn);
             animator.AddEvent("Death", 1.5f, "CharacterEvent", CharacterAnimatorEvent.DeathComplete);
-            State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
-            State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
+            // A landing or a turn runs on: its clip starts the run and goes on into the run clip.
+            State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted, "Run");
+            State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted, "Run");
             State(animator, "WallSlide_end", 0.2f, 0.2f, CharacterAnimatorEvent.WallIdleStart);
             animator.AddState("Run", 0.4f, true);
             animator.AddEvent("Run", 0.1f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
@@ -131,10 +132,10 @@ namespace Start
             collision.collidesWith = ~(1 << PlayerLayer);
         }
 
-        /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given.</summary>
-        internal static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent)
+        /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given, and goes on to the next state if one is given.</summary>
+        internal static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent, string next = null)
         {
-            animator.AddState(name, length);
+            animator.AddState(name, length, false, next);
             animator.AddEvent(name, time, "CharacterEvent", animEvent);
         }
 

@@ -76,17 +76,24 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void FootstepsReportThePukeOnTheGround()
+        public void AfterALandingAndATurnTheRunsFootstepsGoOnAndReportThePukeOnTheGround()
         {
             PlayerController player = Ready();
-            Tap(false);
-            Engine.Run(0.8f);
             var steps = new List<PukeType>();
             Messenger.AddListener<AFootstep>(m => steps.Add(m.groundPuke));
             Tap(true);
+            Tap(true, 0.3f);
             Engine.Run(1f);
-            Assert.Equal(PukeType.Normal, steps[1]);
-            Assert.Equal(PukeType.None, steps.Last());
+            steps.Clear();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { PukeType.None, PukeType.None }, steps);
+
+            // Back over the stains of the jump's puke.
+            Tap(false);
+            steps.Clear();
+            Engine.Run(1.5f);
+            Assert.Contains(PukeType.Normal, steps);
+            Assert.Equal(PukeType.None, steps[0]);
         }
 
         [Fact]
