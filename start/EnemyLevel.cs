@@ -120,7 +120,8 @@ namespace Start
         /// <summary>
         /// The punker guy waits for the player to come near, shows his lives and headbangs three
         /// times, then stands stuck: only then can the player land on his body. The sawblade on his
-        /// head kills; running into his body while he is stuck bounces the player off stunned.
+        /// head kills; his body, bent over from in front of the sawblade to his back, bounces the
+        /// player who runs into it while he is stuck off stunned, back and up clear of the sawblade.
         /// Between attacks he walks a patrol.
         /// </summary>
         private static void PunkerGuy()
@@ -149,7 +150,7 @@ namespace Start
             LevelScenes.State(animator, "Unstuck", 0.3f, 0.3f, CharacterAnimatorEvent.PunkerGuyUnstuck);
             LevelScenes.State(animator, "GetHit", 0.5f, 0.5f, CharacterAnimatorEvent.PunkerGuyHeadbangGetHitComplete);
 
-            SubCollider(punker, PunkerGuySubCollider.ColliderType.Body, new Vector2(0f, 1.1f), new Vector2(1.6f, 2.2f));
+            SubCollider(punker, PunkerGuySubCollider.ColliderType.Body, new Vector2(-0.5f, 1.1f), new Vector2(2.6f, 2.2f));
             SubCollider(punker, PunkerGuySubCollider.ColliderType.Sawblade, new Vector2(-1f, 2.2f), new Vector2(0.8f, 0.8f));
         }
 

@@ -244,6 +244,7 @@ namespace Egg.Tests
             PlayerController player = Play("level_02");
             var stuns = Heard<CTriggerPlayerStunBounce>();
             var lives = Heard<CBossLivesUpdateUI>();
+            var deaths = Heard<CTriggerPlayerDeath>();
             player.transform.position = new Vector3(EnemyLevel.PunkerAt.x - 10f, 0f);
             Engine.Run(2f);
             Tap(true);
@@ -253,6 +254,9 @@ namespace Egg.Tests
             Assert.Equal(new Vector2(-8f, 3f), stuns[0].jumpDistance);
             Engine.Step();
             Assert.True(player.velocity.x < 0f && player.velocity.y > 0f);
+            Engine.Run(1f);
+            Assert.Empty(deaths);
+            Assert.True(player.controller.collisions.below);
             Assert.Empty(lives);
             Assert.Empty(Engine.Exceptions);
         }
