@@ -18,7 +18,7 @@ namespace Start
 {
     /// <summary>
     /// Prints what a player would see: the loaded scenes, each open panel with its texts and
-    /// buttons, the menu buttons, the player, the puke and the level map.
+    /// buttons, the menu buttons, the player, the enemies, the puke and the level map.
     /// </summary>
     public static class Look
     {
@@ -38,6 +38,8 @@ namespace Start
                 Console.WriteLine("game ui" + Contents(game.transform));
             foreach (PlayerController player in UnityEngine.Object.FindObjectsOfType<PlayerController>())
                 Console.WriteLine("player at " + player.transform.position + ": " + player.currentState.name + ", puke " + player.currentPukeType);
+            foreach (Egg.Characters.Enemy enemy in UnityEngine.Object.FindObjectsOfType<Egg.Characters.Enemy>())
+                Console.WriteLine("enemy " + enemy.name + " at " + enemy.transform.position + ": " + (enemy.IsDead ? "dead" : enemy.currentState.name));
             foreach (WorldPukeParent world in UnityEngine.Object.FindObjectsOfType<WorldPukeParent>())
                 Console.WriteLine("puke stains:" + string.Concat(world.GetComponentsInChildren<WorldPuke>().GroupBy(w => w.pukeType).Select(g => " " + g.Count() + " " + g.Key)));
             foreach (DynamicPukePool pool in UnityEngine.Object.FindObjectsOfType<DynamicPukePool>())
