@@ -76,8 +76,9 @@ namespace Start
                 egg.gameObject.AddComponent<Animator>().AddState("Pieces", 0.5f);
                 game.goldenEggs.Add(egg);
             }
+            // The countdown is active in the scene, so its Awake has hidden its label before a
+            // countdown first shows it.
             Make.Wire(game);
-            game.gameCountdownTimer.gameObject.SetActive(false);
 
             var menu = Make.Ui<MenuUI>("MenuUI", ui, 640, 360, 1280, 720);
             menu.btnSettings = Button<BasicButton>("btnSettings", menu.transform, 580, -300);

@@ -139,11 +139,11 @@ namespace Egg.Tests
         public void TheRocketsPukeLoopPlaysUntilItsCountdownEnds()
         {
             PlayerController player = InLevel();
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            PlayTests.ToTheRocket(player);
             Engine.Run(0.5f);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket", player.gameObject));
 
-            Engine.Run(2f);
+            Engine.Run(3f);
             Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket"));
             Assert.Empty(Engine.Exceptions);
         }

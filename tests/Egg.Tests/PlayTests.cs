@@ -29,6 +29,14 @@ namespace Egg.Tests
         /// <summary>Starts the game with the tutorial played, and a level (level 1) from the map and its start panel.</summary>
         internal static PlayerController StartLevel(string dataPath, string level = "level_01")
         {
+            OpenLevel(dataPath, level);
+            Engine.Click(GameObject.Find("btnPlay"));
+            return LevelLoaded();
+        }
+
+        /// <summary>The game started with the tutorial played, and the level's start panel open on the map.</summary>
+        internal static void OpenLevel(string dataPath, string level)
+        {
             JSONNode tutorial = SaveManager.GetLevelData("tutorial");
             SaveManager.SetIsActivated(tutorial, true);
             tutorial["highscoreTime"].AsFloat = 40f;
@@ -41,8 +49,6 @@ namespace Egg.Tests
             Engine.Run(3f);
             Engine.Click(GameObject.Find(level));
             Engine.Run(1.5f);
-            Engine.Click(GameObject.Find("btnPlay"));
-            return LevelLoaded();
         }
 
         internal static PlayerController LevelLoaded()
@@ -81,6 +87,20 @@ namespace Egg.Tests
             Tap(true, 0.3f);
             RunTo(player, LevelScenes.GoalAt.x - 1f);
             Engine.Step(10);
+        }
+
+        /// <summary>Level 1: over the pit, up onto the step, and from there onto the rocket egg on the ledge, until the player has the rocket.</summary>
+        internal static void ToTheRocket(PlayerController player)
+        {
+            Tap(true);
+            RunTo(player, 10.5f);
+            Tap(true, 0.3f);
+            RunTo(player, 18f);
+            Tap(true, 0.4f);
+            Engine.Run(0.3f);
+            Tap(false);
+            Tap(false, 0.4f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Rocket; i++) Engine.Step();
         }
 
         internal static List<T> Heard<T>() where T : Message
@@ -372,22 +392,29 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheRocketsCountdownEndsItAndGivesThePukeBack()
+        public void TheRocketsCountdownShowsItsSecondsThenEndsItAndGivesThePukeBack()
         {
-            PlayerController player = Ready();
-            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            OpenLevel(dataPath, "level_01");
             var complete = Heard<NCountdownTimerComplete>();
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            Engine.Click(GameObject.Find("btnPlay"));
+            PlayerController player = LevelLoaded();
+            Engine.Run(1.1f);
+            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            ToTheRocket(player);
+            Assert.Empty(complete);
             Engine.Run(0.5f);
-            Assert.Equal(PukeType.Rocket, player.currentPukeType);
-            Assert.True(countdown.gameObject.activeSelf);
+            Assert.True(countdown.label.gameObject.activeInHierarchy);
+            Assert.Equal("2", countdown.label.text);
+            Engine.Run(1f);
             Assert.Equal("1", countdown.label.text);
 
             Engine.Run(1.6f);
             Assert.Single(complete);
+            Assert.Equal("0", countdown.label.text);
             Assert.Equal(PukeType.Normal, player.currentPukeType);
             Engine.Run(2f);
             Assert.False(countdown.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }

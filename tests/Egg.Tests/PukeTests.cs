@@ -230,7 +230,6 @@ namespace Egg.Tests
             Assert.Single(cracks);
             Assert.True(egg.animator.GetCurrentAnimatorStateInfo(0).IsName("Crack"));
             Assert.Equal(PukeType.Rocket, player.currentPukeType);
-            Assert.Equal("3", countdown.label.text);
             float y = player.transform.position.y;
             Engine.Run(1f);
             Assert.True(player.transform.position.y > y + 10f);

@@ -17,7 +17,7 @@ namespace Egg.UI.Game
 		private Coroutine _hideRoutine = null;
 
 		//Defaults
-		private bool _isTimerRunning = true;
+		private bool _isTimerRunning = false;
 		private float _duration = 30;
 
 		private NCountdownTimerComplete _countdownCompleteMsg = new NCountdownTimerComplete();
