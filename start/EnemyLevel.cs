@@ -7,6 +7,7 @@ using Egg.Characters.MegaChicken;
 using Egg.Characters.Objects;
 using Egg.Characters.Punker;
 using Egg.Helpers;
+using Egg.Puke;
 using Puke;
 using UnityEngine;
 
@@ -15,11 +16,14 @@ namespace Start
     /// <summary>
     /// Level02's enemies, bullets and bosses, added to the shared level layout, whose goal moves to
     /// the end of a longer run: a patrolling enemy before the pit, a jumping spider chick and a
-    /// flying chick after it, an egg shooter, the punker guy and the mega chicken's legs.
+    /// flying chick after it, an egg shooter, the punker guy and the mega chicken's legs. An
+    /// ability egg behind the start gives fire puke, which burns the patrolling enemy; one where a
+    /// short hop over the pit lands (fire puke burns an egg too) gives rainbow puke, which beats
+    /// the enemies it touches.
     /// </summary>
     public static class EnemyLevel
     {
-        public static readonly Vector2 EnemyAt = new Vector2(4f, 0f), SpiderAt = new Vector2(18f, 0f), ChickAt = new Vector2(30f, 1f),
+        public static readonly Vector2 FireAt = new Vector2(-3.3f, 0f), RainbowAt = new Vector2(14.5f, 0f), EnemyAt = new Vector2(4f, 0f), SpiderAt = new Vector2(18f, 0f), ChickAt = new Vector2(30f, 1f),
             ShooterAt = new Vector2(58f, 4f), PunkerAt = new Vector2(76f, 0f), LegsAt = new Vector2(110f, 0f), GoalAt = new Vector2(150f, 0f);
         public const float PatrolFrom = 2f, PatrolTo = 5f, ShooterTriggerFrom = 44f, LeftTrapButtonAt = 98f, RightTrapButtonAt = 122f, ArenaExitAt = 128f;
         /// <summary>The legs' lanes, from the legs' centre; the left leg is caught in the second, the right one in the fourth.</summary>
@@ -29,6 +33,8 @@ namespace Start
         {
             LevelScenes.Box("Ground 3", new Vector2(40f, -2f), new Vector2(160f, 0f), LevelScenes.GroundLayer);
             GameObject.Find("Goal").transform.position = GoalAt;
+            PukeLevel.AbilityEgg("Fire egg", FireAt, PukeType.Fire);
+            PukeLevel.AbilityEgg("Rainbow egg", RainbowAt, PukeType.Rainbow);
 
             Enemy enemy = Enemy<Enemy>("Enemy", EnemyAt);
             enemy.moveSpeed = 2f;

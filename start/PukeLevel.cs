@@ -9,13 +9,16 @@ namespace Start
     /// <summary>
     /// Level01's puke: the level's ground and wall, a ledge and a step under the world puke parent
     /// (puke stains them), a puke pool in the pit that the player can fill and swim in,
-    /// puke-triggered props before the pit (a bucket, a blob that dissolves, a switch) and an
-    /// ability egg on the ledge, which gives the rocket. Built after the shared layout.
+    /// puke-triggered props before the pit (a bucket, a blob that dissolves, a switch), an
+    /// ability egg on a perch over the way, which the first jump lands on and which gives sticky
+    /// puke, and one on the ledge, which gives the rocket. Built after the shared layout.
     /// </summary>
     public static class PukeLevel
     {
-        /// <summary>Past the pit: a ledge above head height (sticky puke holds the player under it) with the ability egg on it, reached from a step to its right.</summary>
+        /// <summary>Past the pit: a ledge above head height (sticky puke holds the player under it) with the rocket egg on it, reached from a step to its right.</summary>
         public static readonly Vector2 LedgeFrom = new Vector2(15f, 5f), LedgeTo = new Vector2(18f, 5.5f), StepFrom = new Vector2(19f, 2.5f), StepTo = new Vector2(22f, 3f), AbilityAt = new Vector2(17.5f, 5.5f);
+        /// <summary>On a perch above head height, where a jump from the start comes down.</summary>
+        public static readonly Vector2 StickyAt = new Vector2(4f, 2.2f);
         public const float PoolDepth = 2f;
 
         public static void Build()
@@ -24,6 +27,7 @@ namespace Start
             foreach (string name in new[] { "Wall", "Ground", "Ground 2" }) GameObject.Find(name).transform.SetParent(world);
             Platform("Ledge", LedgeFrom, LedgeTo, world);
             Platform("Step", StepFrom, StepTo, world);
+            Platform("Perch", StickyAt + new Vector2(-0.7f, -0.5f), StickyAt + new Vector2(0.7f, 0f), world);
 
             Pool();
 
@@ -35,7 +39,8 @@ namespace Start
             lamp.AddState("On", 1f, true);
             pukeSwitch.onPukeCollide.AddPersistentListener(lamp, "SetTrigger", "On");
 
-            AbilityEgg();
+            AbilityEgg("Sticky egg", StickyAt, PukeType.Sticky);
+            AbilityEgg("Rocket egg", AbilityAt, PukeType.Rocket).pukeDuration = 3f;
         }
 
         private static void Platform(string name, Vector2 from, Vector2 to, Transform world)
@@ -92,16 +97,16 @@ namespace Start
             return prop;
         }
 
-        /// <summary>An egg that does not walk; landed on, it cracks and gives the player the rocket for 3 seconds.</summary>
-        private static void AbilityEgg()
+        /// <summary>An egg that does not walk; landed on, it cracks and gives the player its puke (the rocket for its duration).</summary>
+        internal static AbilityEnemy AbilityEgg(string name, Vector2 at, PukeType type)
         {
-            AbilityEnemy egg = EnemyLevel.Body<AbilityEnemy>("Ability egg", AbilityAt);
+            AbilityEnemy egg = EnemyLevel.Body<AbilityEnemy>(name, at);
             egg.isPatrolling = false;
             egg.killDisableTimer = 4f;
-            egg.pukeTypeTarget = PukeType.Rocket;
-            egg.pukeDuration = 3f;
+            egg.pukeTypeTarget = type;
             Animator animator = Make.Add<Animator>("Graphics", egg.transform);
             foreach (string state in new[] { "Idle", "Death", "Crack" }) animator.AddState(state, 1f, state == "Idle");
+            return egg;
         }
     }
 }

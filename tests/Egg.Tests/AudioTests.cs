@@ -109,8 +109,9 @@ namespace Egg.Tests
             PlayTests.Tap(true);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
+            PlayTests.RunTo(player, 5.3f);
             PlayTests.Tap(true, 0.3f);
-            Engine.Run(1.2f);
+            Engine.Run(0.6f);
             // The player lands on the puke of its own jump.
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/Normal", player.gameObject));
 

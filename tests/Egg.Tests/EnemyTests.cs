@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Egg.Characters;
 using Egg.Characters.Objects;
 using Egg.Characters.Player;
@@ -144,23 +145,48 @@ namespace Egg.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        /// <summary>
+        /// Down onto the fire egg behind the start, then, as the enemy turns back, a jump over it,
+        /// puking fire.
+        /// </summary>
+        internal static void BurnTheEnemy(PlayerController player)
+        {
+            Tap(false);
+            Tap(false, 0.1f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Fire; i++) Engine.Step();
+            WhenTheEnemyTurnsBack(GameObject.Find("Enemy").GetComponent<Enemy>());
+            Tap(true);
+            Engine.Run(0.6f);
+            Tap(true, 0.3f);
+            Engine.Run(1f);
+        }
+
+        /// <summary>On over the pit with a short hop, whose fire falls into the pit, onto the rainbow egg.</summary>
+        internal static void ToTheRainbowEgg(PlayerController player)
+        {
+            PlayTests.RunTo(player, 10.8f);
+            Tap(true);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Rainbow; i++) Engine.Step();
+        }
+
         [Fact]
-        public void FirePukeKillsTheEnemyItFallsOn()
+        public void FirePukeKillsTheEnemyItFallsOnAndRainbowPukeTheEnemyItTouches()
         {
             PlayerController player = Play("level_02");
-            var enemy = Find<Enemy>("Enemy");
             var killed = Heard<NEnemyKilled>();
             var bounces = Heard<CTriggerPlayerBounce>();
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Fire });
-            WhenTheEnemyTurnsBack(enemy);
-            // A full jump over the enemy, puking.
-            Tap(true);
-            Tap(true, 0.3f);
-            Engine.Run(1.5f);
+            var enemy = Find<Enemy>("Enemy");
+            BurnTheEnemy(player);
+            Assert.Contains(killed, k => k.enemy == enemy);
+            Assert.DoesNotContain(bounces, b => b.source == enemy);
 
-            Assert.Single(killed);
-            Assert.Same(enemy, killed[0].enemy);
-            Assert.Empty(bounces);
+            ToTheRainbowEgg(player);
+            Assert.Equal(PukeType.Rainbow, player.currentPukeType);
+            var spider = Find<Enemy>("SpiderChick");
+            for (int i = 0; i < 120 && killed.Last().enemy != spider; i++) Engine.Step();
+            Assert.Same(spider, killed.Last().enemy);
+            Assert.Same(spider, bounces.Last().source);
+            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
             Assert.Empty(Engine.Exceptions);
         }
 

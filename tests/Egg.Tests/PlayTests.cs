@@ -89,6 +89,14 @@ namespace Egg.Tests
             Engine.Step(10);
         }
 
+        /// <summary>Level 1: a jump from the start onto the egg on the perch, until the player has its sticky puke.</summary>
+        internal static void ToTheStickyEgg(PlayerController player)
+        {
+            Tap(true);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
+        }
+
         /// <summary>Level 1: over the pit, up onto the step, and from there onto the rocket egg on the ledge, until the player has the rocket.</summary>
         internal static void ToTheRocket(PlayerController player)
         {
@@ -154,12 +162,13 @@ namespace Egg.Tests
         {
             PlayerController player = Ready();
             Tap(true);
+            RunTo(player, 5.3f);
             Tap(true, 0.3f);
             Engine.Run(0.2f);
             Assert.True(player.transform.position.y > 2f);
             Assert.False(player.controller.collisions.below);
 
-            Engine.Run(1f);
+            Engine.Run(0.6f);
             Assert.Equal(0f, player.transform.position.y, 2);
             Assert.True(player.controller.collisions.below);
             Assert.Equal(CharacterStates.GilbertRun, player.currentState);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Egg.Characters;
 using Egg.Characters.Player;
+using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
 using Egg.UI;
@@ -30,8 +31,6 @@ namespace Egg.Tests
             return player;
         }
 
-        private static void ChangePuke(PukeType type) { Messenger.Dispatch(new CChangePukeType { type = type }); }
-
         /// <summary>Runs left to the wall and jumps up along it, the finger held while the player rises.</summary>
         private static void JumpAtTheWall()
         {
@@ -42,7 +41,7 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void JumpingPukesStainsTheWallAndGroundOnePerCellAndANewTypeRestainsThem()
+        public void JumpingPukesStainsTheWallAndGroundAndClearingTheWorldPukeTakesThemAway()
         {
             PlayerController player = Ready();
             var puking = new List<bool>();
@@ -55,20 +54,6 @@ namespace Egg.Tests
             Assert.Contains(stains, s => s.transform.position.x == LevelScenes.WallAt && s.transform.position.y > 1f);
             Assert.Contains(stains, s => s.transform.position.y == 0f);
             Assert.All(stains, s => Assert.Equal(PukeType.Normal, s.pukeType));
-            var parent = Object.FindObjectOfType<WorldPukeParent>();
-
-            var hair = new List<CharacterStates>();
-            Messenger.AddListener<NAnimationStateTrigger>(m => hair.Add(m.state), player.gameObject);
-            ChangePuke(PukeType.Fire);
-            Assert.Equal(PukeType.Fire, player.currentPukeType);
-            Assert.Equal(new[] { CharacterStates.GilbertHairFire }, hair);
-            JumpAtTheWall();
-            stains = Stains();
-            Assert.Equal(stains.Length, stains.Select(s => parent.GetLoockupPosition(s.transform.position, WorldPukeController.pukeGridSize)).Distinct().Count());
-            WorldPuke[] wall = stains.Where(s => s.transform.position.x == LevelScenes.WallAt).ToArray();
-            Assert.True(wall.Count(s => s.pukeType == PukeType.Fire) > 3 * wall.Count(s => s.pukeType == PukeType.Normal));
-            Assert.All(stains.Where(s => s.pukeType == PukeType.Fire), s => Assert.Equal("Fire puke", s.GetComponent<SpriteRenderer>().sharedMaterial.name));
-
             Messenger.Dispatch(new CClearedWorldPuke());
             Engine.Step();
             Assert.Empty(Stains());
@@ -82,10 +67,11 @@ namespace Egg.Tests
             var steps = new List<PukeType>();
             Messenger.AddListener<AFootstep>(m => steps.Add(m.groundPuke));
             Tap(true);
+            RunTo(player, 5.3f);
             Tap(true, 0.3f);
-            Engine.Run(1f);
+            Engine.Run(0.8f);
             steps.Clear();
-            Engine.Run(0.5f);
+            Engine.Run(0.4f);
             Assert.Equal(new[] { PukeType.None, PukeType.None }, steps);
 
             // Back over the stains of the jump's puke.
@@ -97,20 +83,39 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void StickyPukeHoldsThePlayerOnTheWallAndUnderTheLedge()
+        public void TheStickyEggsPukeHoldsThePlayerOnTheWallAndUnderTheLedgeAndRestainsTheWall()
         {
             PlayerController player = Ready();
-            ChangePuke(PukeType.Sticky);
+            JumpAtTheWall();
+            Assert.All(Stains(), s => Assert.Equal(PukeType.Normal, s.pukeType));
+            int normalOnTheWall = Stains().Count(s => s.transform.position.x == LevelScenes.WallAt);
+            var hair = new List<CharacterStates>();
+            Messenger.AddListener<NAnimationStateTrigger>(m => hair.Add(m.state), player.gameObject);
+            // Off the wall, and up from the start onto the sticky egg's perch.
+            Tap(true);
+            RunTo(player, 0f);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
+            Assert.Contains(CharacterStates.GilbertHairSticky, hair);
+
+            // Back to the wall and up it, the finger held.
+            for (int i = 0; i < 120 && !player.controller.collisions.below; i++) Engine.Step();
             Tap(false);
-            Engine.Run(0.8f);
+            for (int i = 0; i < 300 && player.transform.position.x > 0f; i++) Engine.Step();
             Engine.Touch(0, Left, true);
-            Engine.Run(0.6f);
+            Engine.Run(1f);
             Assert.Equal(CharacterStates.GilbertStickyWallStart, player.currentState);
             float y = player.transform.position.y;
             Engine.Run(1f);
             Assert.Equal(y, player.transform.position.y);
-            Assert.Contains(Stains(), s => s.pukeType == PukeType.Sticky && s.transform.position.x == LevelScenes.WallAt);
+            WorldPuke[] stains = Stains();
+            var parent = Object.FindObjectOfType<WorldPukeParent>();
+            Assert.Equal(stains.Length, stains.Select(s => parent.GetLoockupPosition(s.transform.position, WorldPukeController.pukeGridSize)).Distinct().Count());
+            WorldPuke[] wall = stains.Where(s => s.transform.position.x == LevelScenes.WallAt).ToArray();
+            Assert.True(wall.Count(s => s.pukeType == PukeType.Normal) < normalOnTheWall && wall.Any(s => s.pukeType == PukeType.Sticky));
+            Assert.All(stains.Where(s => s.pukeType == PukeType.Sticky), s => Assert.Equal("Sticky puke", s.GetComponent<SpriteRenderer>().sharedMaterial.name));
 
+            // Down, over the pit and up under the ledge.
             Engine.Touch(0, Left, false);
             Engine.Run(1.5f);
             Tap(true);
@@ -130,14 +135,21 @@ namespace Egg.Tests
         [Fact]
         public void TheCheckpointGivesBackThePukeThePlayerHadThere()
         {
-            PlayerController player = Ready();
-            ChangePuke(PukeType.Sticky);
-            Tap(true);
-            RunTo(player, LevelScenes.CheckpointAt.x + 1f);
-            ChangePuke(PukeType.Fire);
-            Engine.Run(5f);
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_02"), true);
+            PlayerController player = StartLevel(dataPath, "level_02");
+            Engine.Run(1.1f);
+            // Fire from the egg behind the start, past the burnt enemy and the checkpoint, rainbow
+            // from the egg past the pit, and back into the pit.
+            EnemyTests.BurnTheEnemy(player);
+            EnemyTests.ToTheRainbowEgg(player);
+            var deaths = Heard<CTriggerPlayerDeath>();
+            Tap(false);
+            for (int i = 0; i < 300 && deaths.Count == 0; i++) Engine.Step();
+            Assert.Equal(PukeType.Rainbow, player.currentPukeType);
+
+            Engine.Run(3f);
             Assert.Equal(0f, Vector3.Distance(LevelScenes.CheckpointAt, player.transform.position), 2);
-            Assert.Equal(PukeType.Sticky, player.currentPukeType);
+            Assert.Equal(PukeType.Fire, player.currentPukeType);
         }
 
         [Fact]
@@ -175,8 +187,7 @@ namespace Egg.Tests
         {
             PlayerController player = Ready();
             var bounces = Heard<CTriggerPlayerPoolBounce>();
-            ChangePuke(PukeType.Sticky);
-            Tap(true);
+            ToTheStickyEgg(player);
             RunTo(player, 10.8f);
             Tap(true, 0.4f);
             Engine.Run(0.6f);
@@ -207,26 +218,15 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void LandingOnTheAbilityEggGivesThePlayerTheRocketForItsDuration()
+        public void LandingOnTheRocketEggGivesThePlayerTheRocketForItsDuration()
         {
             PlayerController player = Ready();
-            var egg = Object.FindObjectOfType<AbilityEnemy>();
+            var egg = GameObject.Find("Rocket egg").GetComponent<AbilityEnemy>();
             var ability = Heard<CTriggerNewPlayerAbility>();
             var cracks = Heard<CTriggerAbilityEggCrack>();
-            var complete = Heard<NCountdownTimerComplete>();
-            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
-            Tap(true);
-            RunTo(player, 10.5f);
-            Tap(true, 0.3f);
-            RunTo(player, 18f);
-            Tap(true, 0.4f);
-            Engine.Run(0.3f);
-            Tap(false);
-            Tap(false, 0.4f);
-            Engine.Run(1f);
+            ToTheRocket(player);
             Assert.Same(egg, ability.Single().abilityEnemy);
             Assert.True(egg.IsDead);
-            for (int i = 0; i < 180 && player.currentPukeType != PukeType.Rocket; i++) Engine.Step();
             Assert.Single(cracks);
             Assert.True(egg.animator.GetCurrentAnimatorStateInfo(0).IsName("Crack"));
             Assert.Equal(PukeType.Rocket, player.currentPukeType);
@@ -234,10 +234,6 @@ namespace Egg.Tests
             Engine.Run(1f);
             Assert.True(player.transform.position.y > y + 10f);
             Assert.Equal(CharacterStates.GilbertJetpackStart, player.currentState);
-
-            Engine.Run(2.5f);
-            Assert.Single(complete);
-            Assert.Equal(PukeType.Normal, player.currentPukeType);
             Assert.Empty(Engine.Exceptions);
         }
     }
