@@ -140,9 +140,9 @@ namespace Start
         }
 
         /// <summary>A coin: it spins until the player takes it, then its pickup clip counts it and it goes.</summary>
-        public static void Coin(Vector2 at)
+        public static void Coin(Vector2 at, Transform parent = null)
         {
-            Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true).gameObject.AddComponent<Pickup>();
+            Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true, parent).gameObject.AddComponent<Pickup>();
             coin.killDisableTimer = 0.5f;
             Animation animation = coin.gameObject.AddComponent<Animation>();
             animation.clip = new AnimationClip { name = "Spin", length = 1f, isLooping = true };
@@ -153,9 +153,9 @@ namespace Start
         }
 
         /// <summary>A box from min to max; a trigger stands on its bottom centre, a solid sits on its centre.</summary>
-        public static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false)
+        public static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false, Transform parent = null)
         {
-            BoxCollider2D box = Make.Add<BoxCollider2D>(name);
+            BoxCollider2D box = Make.Add<BoxCollider2D>(name, parent);
             box.gameObject.layer = layer;
             box.size = max - min;
             box.isTrigger = trigger;

@@ -9,65 +9,77 @@ using UnityEngine;
 namespace Start
 {
     /// <summary>
-    /// Level03's pickups, props and puzzles, added to the shared level layout. The pickups lie on
-    /// the run to the goal (the super secret behind the start, left of it); the props stand in a
-    /// row on more ground past the goal, each in its own bay.
+    /// Level03's pickups, props and puzzles, added to the shared level layout, whose goal moves to
+    /// the end of a longer run. The pickups lie on the run (the super secret behind the start,
+    /// left of it, and a row of coins past the pit, which with the layout's coin makes fifty);
+    /// then the props, each in its own bay, stand in the run's way to the goal: a trampoline that
+    /// throws the player into a sticky pool, a grip point, patrolling platforms, an elevator,
+    /// numbered buttons and their door, dimension platforms, a disappearing bridge, a float
+    /// puzzle with its gate, an ability egg on a perch that gives sticky puke, and a tall block
+    /// that sinks while a sticky player holds it, so he can climb over it.
     /// </summary>
     public static class PropsLevel
     {
-        public static readonly Vector2[] CoinsAt = { new Vector2(3f, 0.3f), new Vector2(20f, 0.3f) }, EggsAt = { new Vector2(2f, 0.3f), new Vector2(4.5f, 0.3f), new Vector2(18f, 0.3f) };
-        public static readonly Vector2 SecretAt = new Vector2(-3f, 0.3f);
+        public static readonly Vector2[] EggsAt = { new Vector2(2f, 0.3f), new Vector2(4.5f, 0.3f), new Vector2(18f, 0.3f) };
+        public static readonly Vector2 SecretAt = new Vector2(-3f, 0.3f), StickyAt = new Vector2(134f, 2.2f), GoalAt = new Vector2(146f, 0f);
+        /// <summary>The row of coins past the pit: 49, half a unit apart.</summary>
+        public const int RowCoins = 49;
+        public const float RowFrom = 16f, RowStep = 0.5f;
         private const int Ground = LevelScenes.GroundLayer;
 
         public static void Build()
         {
-            LevelScenes.Box("Props Ground", new Vector2(40f, -2f), new Vector2(130f, 0f), Ground);
-            foreach (Vector2 at in CoinsAt) LevelScenes.Coin(at);
+            LevelScenes.Box("Props Ground", new Vector2(40f, -2f), new Vector2(155f, 0f), Ground);
+            GameObject.Find("Goal").transform.position = GoalAt;
+            Transform row = Make.Object("Coins").transform;
+            for (int i = 0; i < RowCoins; i++) LevelScenes.Coin(new Vector2(RowFrom + RowStep * i, 0.3f), row);
             for (int i = 0; i < EggsAt.Length; i++) GoldenEgg(i, EggsAt[i]);
             SuperSecret();
 
-            Trampoline trampoline = LevelScenes.Box("Trampoline", new Vector2(29.5f, 0f), new Vector2(30.5f, 0.5f), 0, true).gameObject.AddComponent<Trampoline>();
-            trampoline.launchPosPoint = Point("LaunchPos", trampoline.transform, new Vector2(30f, 0.5f));
+            Trampoline trampoline = LevelScenes.Box("Trampoline", new Vector2(42.5f, 0f), new Vector2(43.5f, 0.5f), 0, true).gameObject.AddComponent<Trampoline>();
+            trampoline.launchPosPoint = Point("LaunchPos", trampoline.transform, new Vector2(43f, 0.5f));
             trampoline.jumpDistance = new Vector2(3f, 5f);
 
-            StickyPool(new Vector2(36f, 0f));
+            StickyPool(new Vector2(46.5f, 0f));
 
-            GripPoint grip = LevelScenes.Box("GripPoint", new Vector2(41.75f, 4f), new Vector2(42.25f, 4.5f), 0, true).gameObject.AddComponent<GripPoint>();
-            grip.gripPosPoint = Point("GripPos", grip.transform, new Vector2(42f, 4.25f));
+            GripPoint grip = LevelScenes.Box("GripPoint", new Vector2(53.75f, 4f), new Vector2(54.25f, 4.5f), 0, true).gameObject.AddComponent<GripPoint>();
+            grip.gripPosPoint = Point("GripPos", grip.transform, new Vector2(54f, 4.25f));
 
-            Platform(Path("Loop Path", true, new Vector2(50f, 3f), new Vector2(54f, 3f), new Vector2(52f, 6f)), "Loop Platform");
-            Platform(Path("Patrol Path", false, new Vector2(57f, 2f), new Vector2(61f, 2f)), "Moving Platform");
-            Patroller oneshot = Platform(Path("Oneshot Path", false, new Vector2(65f, 2f), new Vector2(69f, 2f)), "Oneshot Platform");
+            Platform(Path("Loop Path", true, new Vector2(60f, 3f), new Vector2(64f, 3f), new Vector2(62f, 6f)), "Loop Platform");
+            Platform(Path("Patrol Path", false, new Vector2(67f, 2.5f), new Vector2(71f, 2.5f)), "Moving Platform");
+            Patroller oneshot = Platform(Path("Oneshot Path", false, new Vector2(75f, 2.5f), new Vector2(79f, 2.5f)), "Oneshot Platform");
             oneshot.oneshot = true;
             oneshot.gameObject.AddComponent<TriggerByPlayerDistance>().Distance = new Vector2(2f, 3f);
 
-            PatrolPath shaft = Path("Elevator Path", false, new Vector2(74f, 0f), new Vector2(74f, 6f));
+            PatrolPath shaft = Path("Elevator Path", false, new Vector2(86f, 0f), new Vector2(86f, 6f));
             PathStepper elevator = Solid("Elevator", shaft.transform, new Vector2(2f, 0.5f)).gameObject.AddComponent<PathStepper>();
             elevator.transform.position = shaft.pathPoints[0].position;
             elevator.path = shaft;
             elevator.moveSpeed = 6f;
-            LevelScenes.Box("Elevator Call", new Vector2(71.5f, 0f), new Vector2(72.5f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>()
+            LevelScenes.Box("Elevator Call", new Vector2(83.5f, 0f), new Vector2(84.5f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>()
                 .OnPlayerEnter.AddPersistentListener(elevator, "SetTarget", 1f);
 
             NumberedButton button = null;
             for (int i = 1; i <= 3; i++)
             {
                 NumberedButton earlier = button;
-                button = LevelScenes.Box("Button " + i, new Vector2(76.5f + 2f * i, 0f), new Vector2(77.5f + 2f * i, 0.3f), 0, true).gameObject.AddComponent<NumberedButton>();
+                button = LevelScenes.Box("Button " + i, new Vector2(86.5f + 2f * i, 0f), new Vector2(87.5f + 2f * i, 0.3f), 0, true).gameObject.AddComponent<NumberedButton>();
                 button.earlierBlock = earlier;
             }
-            button.OnActivate.AddPersistentListener(LevelScenes.Box("Button Door", new Vector2(84f, 0f), new Vector2(84.5f, 4f), Ground).gameObject, "SetActive", false);
+            button.OnActivate.AddPersistentListener(LevelScenes.Box("Button Door", new Vector2(94f, 0f), new Vector2(94.5f, 4f), Ground).gameObject, "SetActive", false);
 
             DimensionGroup();
 
             DisappearingBridge bridge = Make.Add<DisappearingBridge>("Disappearing Bridge");
             bridge.enabled = false;
             bridge.disappearTime = 0.3f;
-            for (int i = 0; i < 4; i++) Solid("Bit " + i, bridge.transform, new Vector2(1f, 0.5f)).transform.position = new Vector2(105.5f + i, 2.5f);
-            LevelScenes.Box("Bridge Trigger", new Vector2(103.5f, 0f), new Vector2(104.5f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>()
+            for (int i = 0; i < 4; i++) Solid("Bit " + i, bridge.transform, new Vector2(1f, 0.5f)).transform.position = new Vector2(115.5f + i, 2.5f);
+            LevelScenes.Box("Bridge Trigger", new Vector2(113.5f, 0f), new Vector2(114.5f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>()
                 .OnPlayerEnter.AddPersistentListener(bridge, "set_enabled", true);
 
             FloatPuzzle();
+            LevelScenes.Box("Perch", StickyAt + new Vector2(-0.7f, -0.5f), StickyAt + new Vector2(0.7f, 0f), Ground);
+            PukeLevel.AbilityEgg("Sticky egg", StickyAt, PukeType.Sticky);
             AttachedBlock();
         }
 
@@ -115,35 +127,38 @@ namespace Start
         {
             GroupTrigger group = Make.Add<GroupTrigger>("Dimension Group");
             DimensionShifting shifter = Make.Add<DimensionShifting>("Dimension Shifter", group.transform);
-            shifter.transform.position = new Vector2(90f, 0f);
+            shifter.transform.position = new Vector2(100f, 0f);
             shifter.GetComponent<TriggerByPlayerDistance>().Distance = new Vector2(2f, 3f);
             shifter.appearTime = 1f;
             shifter.overlapTime = 0.5f;
             for (int i = 0; i < 3; i++)
             {
                 BoxCollider2D platform = Solid("Dimension Platform " + i, shifter.transform, new Vector2(1.5f, 0.5f));
-                platform.transform.position = new Vector2(92f + 2f * i, 2f + i);
+                platform.transform.position = new Vector2(102f + 2f * i, 2.5f + i);
                 shifter.ShiftingObjects.Add(platform.gameObject);
             }
-            PatrolPath path = Path("Group Path", false, new Vector2(98f, 4f), new Vector2(101f, 4f));
+            PatrolPath path = Path("Group Path", false, new Vector2(108f, 4.5f), new Vector2(111f, 4.5f));
             path.transform.SetParent(group.transform, false);
             Platform(path, "Group Platform").gameObject.AddComponent<TriggerByPlayerDistance>().Distance = new Vector2(0.5f, 0.5f);
         }
 
         /// <summary>
-        /// Standing on the switch pulls the gravity float up, which lifts the float lift along its
-        /// path; the float trigger shuts the gate while the float is below the top.
+        /// The switch lies at the foot of the gate and on past it: a player waiting at the gate
+        /// stands on it and pulls the gravity float up, which lifts the float lift along its path;
+        /// the float trigger shuts the gate while the float is below the top, so it opens once the
+        /// float has come to rest there and shuts again behind the player once he has left the
+        /// switch.
         /// </summary>
         private static void FloatPuzzle()
         {
             GravityFloat gravity = Make.Add<GravityFloat>("Gravity Float");
             gravity.maxValue = 1f;
             gravity.deactivatedGravity = 1f;
-            PlayerTrigger floatSwitch = LevelScenes.Box("Float Switch", new Vector2(113.5f, 0f), new Vector2(114.5f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>();
+            PlayerTrigger floatSwitch = LevelScenes.Box("Float Switch", new Vector2(123f, 0f), new Vector2(127f, 1f), 0, true).gameObject.AddComponent<PlayerTrigger>();
             floatSwitch.OnPlayerEnter.AddPersistentListener(gravity, "SetDirection", true);
             floatSwitch.OnPlayerExit.AddPersistentListener(gravity, "SetDirection", false);
 
-            Patroller lift = Platform(Path("Float Path", false, new Vector2(116f, 0.5f), new Vector2(116f, 4.5f)), "Float Lift");
+            Patroller lift = Platform(Path("Float Path", false, new Vector2(129.5f, 2.5f), new Vector2(129.5f, 6.5f)), "Float Lift");
             lift.active = false;
             gravity.OnValueUpdated.AddPersistentListener(lift, "SetPosition");
 
@@ -151,18 +166,21 @@ namespace Start
             atTop.mode = FloatUpdateTrigger.Mode.Less;
             atTop.value = gravity.maxValue;
             gravity.OnValueUpdated.AddPersistentListener(atTop, "UpdateValue");
-            atTop.Result.AddPersistentListener(LevelScenes.Box("Float Gate", new Vector2(118f, 0f), new Vector2(118.5f, 4f), Ground).gameObject, "SetActive");
+            atTop.Result.AddPersistentListener(LevelScenes.Box("Float Gate", new Vector2(125f, 0f), new Vector2(125.5f, 4f), Ground).gameObject, "SetActive");
         }
 
-        /// <summary>A wall block that a sticky player can hold: while he holds it, it moves up to its end point, and back when he lets go.</summary>
+        /// <summary>
+        /// A block taller than a jump across the way: while a sticky player holds its side, it sinks
+        /// to its end point, so he comes over its top, and it rises back when he lets go.
+        /// </summary>
         private static void AttachedBlock()
         {
-            BoxCollider2D block = LevelScenes.Box("Sticky Block", new Vector2(124f, 0f), new Vector2(125f, 3f), Ground);
+            BoxCollider2D block = LevelScenes.Box("Sticky Block", new Vector2(140f, 0f), new Vector2(141f, 6f), Ground);
             MoveWhenAttached mover = block.gameObject.AddComponent<MoveWhenAttached>();
             mover.playerAttached = block.gameObject.AddComponent<PlayerAttachedChecker>();
             mover.duration = 1f;
             mover.startPoint = Point("Block Start", null, block.transform.position).gameObject;
-            mover.endPoint = Point("Block End", null, block.transform.position + new Vector3(0f, 1f)).gameObject;
+            mover.endPoint = Point("Block End", null, block.transform.position + new Vector3(0f, -3f)).gameObject;
         }
 
         private static PatrolPath Path(string name, bool loop, params Vector2[] points)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
@@ -10,6 +11,8 @@ using Egg.UI;
 using Egg.UI.Game;
 using Egg.UI.Panels;
 using Egg.Utils;
+using Egg.Puzzles;
+using Egg.World;
 using SimpleJSON;
 using SollaVik;
 using Start;
@@ -264,25 +267,73 @@ namespace Egg.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        [Fact]
-        public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
+        /// <summary>
+        /// Level 3 from the start: left to the super secret, back over the pit and along the row of
+        /// coins, and on past each prop to the goal.
+        /// </summary>
+        internal static void PlayLevel3(PlayerController player)
         {
-            PlayerController player = Ready();
+            Tap(false);
+            for (int i = 0; i < 120 && player.currentState != CharacterStates.GilbertWallIdle; i++) Engine.Step();
+            Tap(true);
+            RunTo(player, 10.2f);
+            Tap(true, 0.3f);
+            // Thrown by the trampoline into the sticky pool, and on up to the grip point.
+            RunTo(player, 52.5f);
+            Tap(true, 0.3f);
+            Engine.Run(0.5f);
+            Tap(true);
+            // Past the platforms, the elevator, the buttons and their door, the dimension platforms
+            // and the bridge, a wait at the float gate, and up onto the sticky egg.
+            RunTo(player, 100f);
+            RunTo(player, 132.3f);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
+            // Up the block from its foot, held until it sinks and the player is over it.
+            for (int i = 0; i < 300 && player.currentState != CharacterStates.GilbertWallIdle; i++) Engine.Step();
+            Engine.Touch(0, new Vector2(960f, 360f), true);
+            for (int i = 0; i < 300 && player.transform.position.x < PropsLevel.GoalAt.x - 4f; i++) Engine.Step();
+            Engine.Touch(0, new Vector2(960f, 360f), false);
+            RunTo(player, PropsLevel.GoalAt.x - 1f);
+            Engine.Step(10);
+        }
+
+        [Fact]
+        public void EveryEggAndFiftyCoinsOfARunPastEachPropEarnThreeStarsNoAddedTimeAndTheCompletionistAchievements()
+        {
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
+            PlayerController player = StartLevel(dataPath, "level_03");
+            Engine.Run(1.1f);
             var stars = new List<int>();
             var times = new List<float>();
             Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
-            for (int egg = 0; egg < 3; egg++)
-                for (int piece = 0; piece < GoldenEggUI.MAX_PIECES; piece++) Messenger.Dispatch(new NGoldenEggPiecePickup { eggIndex = egg });
-            for (int coin = 0; coin < 49; coin++) Messenger.Dispatch(new NCoinPiecePickup { isFirstPiece = true });
+            var props = new List<string>();
+            Messenger.AddListener<CTriggerTrampoline>(m => props.Add("trampoline"));
+            Messenger.AddListener<CTriggerPlayerPoolBounce>(m => props.Add("pool"));
+            Messenger.AddListener<CTriggerGrip>(m => props.Add("grip"));
+            Messenger.AddListener<AElevatorMovement>(m => props.Add(m.moving ? "elevator" : "stopped"));
+            Messenger.AddListener<ADimensionPlatformUpdate>(m => props.Add("dimension"));
+            Messenger.AddListener<CTriggerAbilityEggCrack>(m => props.Add("sticky egg"));
+            Messenger.AddListener<NLevelCompleted>(m => props.Add("goal"));
+            GameObject block = GameObject.Find("Sticky Block");
+            Vector3 blockAt = block.transform.position;
+            block.GetComponent<PlayerAttachedChecker>().OnStatusChangedEvent.AddListener(held => { if (held) props.Add("block"); });
 
-            PlayToTheGoal(player);
+            PlayLevel3(player);
+            Assert.Equal(new[] { "trampoline", "pool", "grip", "elevator", "stopped", "dimension", "sticky egg", "block", "goal" }, props.Distinct());
+            Assert.True(GameObject.Find("Oneshot Platform").GetComponent<Patroller>().oneshotstarted);
+            Assert.Null(GameObject.Find("Button Door"));
+            Assert.Empty(GameObject.Find("Disappearing Bridge").GetComponentsInChildren<BoxCollider2D>());
             float duration = UIController.instance.GetCurrentGameTime();
-            Engine.Run(4f);
+            Assert.True(duration < 60f);
+            Engine.Run(5f);
             Assert.Equal(new[] { 3 }, stars);
             Assert.Equal(new[] { duration }, times);
             Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
             Assert.Equal("50", Score.starCoin.counter.labelValue.text);
             Assert.Equal("3", Score.starEgg.counter.labelValue.text);
+            foreach (string id in new[] { "StarMaster", "LevelCompletionist", "HighScoreMaster" }) Assert.Contains(id, ProgressTests.SavedAchievements);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]

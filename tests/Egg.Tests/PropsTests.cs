@@ -50,14 +50,14 @@ namespace Egg.Tests
             Tap(true);
             RunTo(player, LevelScenes.PitFrom - 2f);
             Engine.Run(0.2f);
-            Assert.Equal("2", Game.coinCounterLabel.text);
+            Assert.Equal("1", Game.coinCounterLabel.text);
             Assert.Equal(new[] { true, true, false }, Game.goldenEggs.Select(e => e.isFull));
 
             Engine.Key(KeyCode.Escape, true);
             Engine.Step();
             Engine.Key(KeyCode.Escape, false);
             Engine.Run(1f);
-            Assert.Equal("2", Pause.txtCoins.text);
+            Assert.Equal("1", Pause.txtCoins.text);
             Assert.Equal(new[] { true, true, false }, Pause.eggs.Select(e => e.isFull));
             Engine.Click(Pause.btnContinue.gameObject);
             // On into the pit, and back at the checkpoint.
@@ -66,24 +66,6 @@ namespace Egg.Tests
             Assert.Equal("0", Game.coinCounterLabel.text);
             Assert.DoesNotContain(Game.goldenEggs, e => e.isFull);
             Assert.True(GameObject.Find("Golden Egg 0").activeSelf);
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void TheCoinsAndFullEggsOfARunReachTheScore()
-        {
-            PlayerController player = Ready();
-            var scores = Heard<NNewScoreData>();
-            var stars = new List<int>();
-            Messenger.AddListener<NPostScore>(m => stars.Add(m.numStars));
-
-            PlayToTheGoal(player);
-            Engine.Run(6f);
-            Assert.Equal(3, scores[0].numCoins);
-            Assert.Equal(3, scores[0].numGoldenEggs);
-            // One star for the level, one for every egg; fifty coins would give the third.
-            Assert.Equal(new[] { 2 }, stars);
-            Assert.Equal("3", UIController.instance.GetPanel<ScorePanel>().starEgg.counter.labelValue.text);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -102,24 +84,20 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TrampolinesAndStickyPoolsBounceTriggersLaunchThePlayer()
+        public void TheTrampolineLaunchesThePlayerIntoTheStickyPoolWhoseBounceTriggerBouncesHimOut()
         {
             PlayerController player = Ready();
+            var bounces = Heard<CTriggerPlayerPoolBounce>();
             Tap(true);
-            Put(player, new Vector2(30f, 0f), 2);
+            Put(player, new Vector2(43f, 0f), 2);
             Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
-            float top = 0f;
-            for (int i = 0; i < 60; i++) { Engine.Step(); top = Mathf.Max(top, player.transform.position.y); }
-            // Launched from its launch point (0.5 up) to the height it is set to (5).
+            float top = 0f, fall = 0f;
+            for (int i = 0; i < 120 && bounces.Count == 0; i++) { fall = player.velocity.y; Engine.Step(); top = Mathf.Max(top, player.transform.position.y); }
+            // Launched from its launch point (0.5 up) to the height it is set to (5), and down into the pool.
             Assert.InRange(top, 5f, 5.5f);
-            Assert.True(player.transform.position.x > 31f);
-
-            Put(player, new Vector2(35f, 3f), 1);
-            float fall = 0f;
-            for (int i = 0; i < 60 && player.velocity.y <= 0f; i++) { fall = player.velocity.y; Engine.Step(); }
+            Assert.Single(bounces);
             // Half full: the bounce keeps 0.95 of the fall's speed times the fill (less a frame's gravity).
             Assert.InRange(player.velocity.y, -fall * 0.95f * 0.5f - 1f, -fall * 0.95f * 0.5f);
-            Assert.True(player.transform.position.y > 0.5f);
             Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
             Assert.Empty(Engine.Exceptions);
         }
@@ -159,21 +137,21 @@ namespace Egg.Tests
             loop.GetComponent<Patroller>().Respawn();
             pingPong.GetComponent<Patroller>().Respawn();
             Engine.Run(1f);
-            AssertAt(new Vector2(54f, 3f), loop);
-            AssertAt(new Vector2(61f, 2f), pingPong);
+            AssertAt(new Vector2(64f, 3f), loop);
+            AssertAt(new Vector2(71f, 2.5f), pingPong);
             Engine.Run(1f);
             // The loop goes on from its last point to its first; the other turns back.
-            Assert.True(loop.position.x < 52f && loop.position.y > 3.5f, "loop at " + loop.position);
-            AssertAt(new Vector2(57f, 2f), pingPong);
+            Assert.True(loop.position.x < 62f && loop.position.y > 3.5f, "loop at " + loop.position);
+            AssertAt(new Vector2(67f, 2.5f), pingPong);
             Engine.Run(0.8f);
-            AssertAt(new Vector2(50f, 3f), loop);
-            AssertAt(new Vector2(65f, 2f), once);
+            AssertAt(new Vector2(60f, 3f), loop);
+            AssertAt(new Vector2(75f, 2.5f), once);
 
             int completed = 0;
             once.GetComponent<Patroller>().OnOneshotComplete.AddListener(() => completed++);
-            Put(player, new Vector2(65f, 0f));
+            Put(player, new Vector2(75f, 0f));
             Engine.Run(2f);
-            AssertAt(new Vector2(69f, 2f), once);
+            AssertAt(new Vector2(79f, 2.5f), once);
             Assert.Equal(1, completed);
             Assert.Empty(Engine.Exceptions);
         }
@@ -208,7 +186,7 @@ namespace Egg.Tests
             Assert.Equal(new[] { "Elevator moving" }, moving);
             Engine.Run(1f);
             Assert.Equal(new[] { "Elevator moving", "Elevator stopped" }, moving);
-            AssertAt(new Vector2(74f, 6f), elevator);
+            AssertAt(new Vector2(86f, 6f), elevator);
         }
 
         [Fact]
@@ -242,12 +220,12 @@ namespace Egg.Tests
             Transform groupPlatform = Find("Group Platform");
             Engine.Run(1f);
             Assert.Empty(updates);
-            AssertAt(new Vector2(98f, 4f), groupPlatform);
+            AssertAt(new Vector2(108f, 4.5f), groupPlatform);
 
-            Put(player, new Vector2(89f, 0f), 1);
+            Put(player, new Vector2(99f, 0f), 1);
             Engine.Run(0.5f);
             Assert.True(GameObject.Find("Dimension Platform 0").activeSelf);
-            Assert.True(groupPlatform.position.x > 99f);
+            Assert.True(groupPlatform.position.x > 109f);
 
             // Each shows for a second, and for half a second with the next; after the last a second with none.
             Engine.Run(3.9f);
@@ -276,35 +254,43 @@ namespace Egg.Tests
             PlayerController player = Ready();
             Transform lift = Find("Float Lift");
             GameObject gate = GameObject.Find("Float Gate");
-            Put(player, Find("Float Switch").position);
+            // On the switch, short of the gate.
+            Put(player, new Vector2(123.5f, 0f));
             Engine.Run(0.5f);
-            Assert.True(lift.position.y > 0.6f && lift.position.y < 4f);
+            Assert.True(lift.position.y > 2.6f && lift.position.y < 6f);
             Assert.True(gate.activeSelf);
             Engine.Run(1.5f);
-            AssertAt(new Vector2(116f, 4.5f), lift);
+            AssertAt(new Vector2(129.5f, 6.5f), lift);
             Assert.False(gate.activeSelf);
 
             Put(player, new Vector2(110f, 0f));
             Engine.Run(0.3f);
             Assert.True(gate.activeSelf);
             Engine.Run(3f);
-            AssertAt(new Vector2(116f, 0.5f), lift);
+            AssertAt(new Vector2(129.5f, 2.5f), lift);
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void ABlockMovesToItsEndWhileAStickyPlayerHoldsItAndBackWhenHeLetsGo()
+        public void TheTallBlockSinksWhileAStickyPlayerHoldsItSoHeComesOverItAndRisesWhenHeLetsGo()
         {
             PlayerController player = Ready();
             Transform block = Find("Sticky Block");
             Vector2 start = block.position;
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Sticky });
-            Put(player, new Vector2(122.5f, 0f));
+            // From past the gate up onto the sticky egg's perch, and on to the block.
+            Put(player, new Vector2(129f, 0f));
+            Tap(true);
+            RunTo(player, 132.3f);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentState != CharacterStates.GilbertWallIdle; i++) Engine.Step();
+            Assert.Equal(PukeType.Sticky, player.currentPukeType);
 
             Vector2 right = new Vector2(960f, 360f);
             Engine.Touch(0, right, true);
-            Engine.Run(1.5f);
-            AssertAt(start + Vector2.up, block);
+            float lowest = start.y;
+            for (int i = 0; i < 90; i++) { Engine.Step(); lowest = Mathf.Min(lowest, block.position.y); }
+            Assert.Equal(start.y - 3f, lowest, 2);
+            Assert.True(player.transform.position.x > start.x);
 
             Engine.Touch(0, right, false);
             Engine.Run(1.5f);
