@@ -369,6 +369,8 @@ namespace Egg.Tests
             Engine.Run(2.5f);
             Assert.True(AuntBoss.Instance.enabled);
             Assert.Equal((Vector3)AuntBossLevel.AuntAt, AuntBoss.Instance.transform.position);
+            // Started once, by her intro: a squish kills her once.
+            Assert.Single(AuntBoss.Instance.controller.OnSquish.GetInvocationList(), d => d.Target == (object)AuntBoss.Instance);
             Assert.Equal(2, Hearts.childCount);
             Assert.Empty(Engine.Exceptions);
         }
