@@ -67,11 +67,13 @@ namespace Start
         /// The player: feet at its position, a box for Controller2D's rays against the ground, a
         /// kinematic body so triggers see it, the body collider (tagged Player) that triggers and
         /// enemies react to, a grip collider at the hands, the puke, the death puke and the
-        /// animator with the states whose events the controller waits on.
+        /// animator with the states whose events the controller waits on. Its SuperPrefabLoader
+        /// starts it, as on the character prefab.
         /// </summary>
         private static PlayerController Player()
         {
             PlayerController player = Make.Add<PlayerController>("Player");
+            player.gameObject.AddComponent<SuperPrefabLoader>();
             player.gameObject.layer = PlayerLayer;
             player.disableOnKill = false;
             player.wallLeap = new Vector2(10f, 16f);
@@ -90,8 +92,9 @@ namespace Start
             State(animator, "Death", 1.5f, 0f, CharacterAnimatorEvent.DeathStart);
             animator.AddEvent("Death", 1f, "CharacterEvent", CharacterAnimatorEvent.DeathRespawn);
             animator.AddEvent("Death", 1.5f, "CharacterEvent", CharacterAnimatorEvent.DeathComplete);
-            State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
-            State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted);
+            // A landing or a turn runs on: its clip starts the run and goes on into the run clip.
+            State(animator, "Jump_end", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted, "Run");
+            State(animator, "Run_flip", 0.2f, 0.2f, CharacterAnimatorEvent.RunStarted, "Run");
             State(animator, "WallSlide_end", 0.2f, 0.2f, CharacterAnimatorEvent.WallIdleStart);
             animator.AddState("Run", 0.4f, true);
             animator.AddEvent("Run", 0.1f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
@@ -129,17 +132,17 @@ namespace Start
             collision.collidesWith = ~(1 << PlayerLayer);
         }
 
-        /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given.</summary>
-        internal static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent)
+        /// <summary>A state of the player's animator whose clip sends a CharacterAnimatorEvent at the time given, and goes on to the next state if one is given.</summary>
+        internal static void State(Animator animator, string name, float length, float time, CharacterAnimatorEvent animEvent, string next = null)
         {
-            animator.AddState(name, length);
+            animator.AddState(name, length, false, next);
             animator.AddEvent(name, time, "CharacterEvent", animEvent);
         }
 
         /// <summary>A coin: it spins until the player takes it, then its pickup clip counts it and it goes.</summary>
-        public static void Coin(Vector2 at)
+        public static void Coin(Vector2 at, Transform parent = null)
         {
-            Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true).gameObject.AddComponent<Pickup>();
+            Pickup coin = Box("Coin", at - new Vector2(0.3f, 0f), at + new Vector2(0.3f, 0.6f), 0, true, parent).gameObject.AddComponent<Pickup>();
             coin.killDisableTimer = 0.5f;
             Animation animation = coin.gameObject.AddComponent<Animation>();
             animation.clip = new AnimationClip { name = "Spin", length = 1f, isLooping = true };
@@ -150,9 +153,9 @@ namespace Start
         }
 
         /// <summary>A box from min to max; a trigger stands on its bottom centre, a solid sits on its centre.</summary>
-        public static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false)
+        public static BoxCollider2D Box(string name, Vector2 min, Vector2 max, int layer, bool trigger = false, Transform parent = null)
         {
-            BoxCollider2D box = Make.Add<BoxCollider2D>(name);
+            BoxCollider2D box = Make.Add<BoxCollider2D>(name, parent);
             box.gameObject.layer = layer;
             box.size = max - min;
             box.isTrigger = trigger;

@@ -71,8 +71,9 @@ namespace Egg.Tests
             Tap(true);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
+            RunTo(player, 5.3f);
             Tap(true, 0.3f);
-            Engine.Run(1.2f);
+            Engine.Run(0.6f);
             // The player lands on the puke of its own jump.
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/Normal", player.gameObject));
 
@@ -101,11 +102,11 @@ namespace Egg.Tests
         public void TheRocketsPukeLoopPlaysUntilItsCountdownEnds()
         {
             PlayerController player = InLevel();
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            PlayTests.ToTheRocket(player);
             Engine.Run(0.5f);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket", player.gameObject));
 
-            Engine.Run(2f);
+            Engine.Run(3f);
             Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket"));
             Assert.Empty(Engine.Exceptions);
         }
@@ -118,7 +119,7 @@ namespace Egg.Tests
             GameObject egg = GameObject.Find("Golden Egg 0");
             Engine.Run(1.1f);
             Tap(true);
-            RunTo(PlayerController.instance, Start.PropsLevel.CoinsAt[0].x + 0.5f);
+            RunTo(PlayerController.instance, Start.LevelScenes.CoinAt.x + 0.5f);
 
             Assert.True(Fabric.IsPlaying("SFX/World/Nugget/Pickup"));
             Assert.True(Fabric.IsPlaying("SFX/World/GoldenEgg/Pickup", egg));

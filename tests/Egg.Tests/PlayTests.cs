@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
@@ -10,6 +11,8 @@ using Egg.UI;
 using Egg.UI.Game;
 using Egg.UI.Panels;
 using Egg.Utils;
+using Egg.Puzzles;
+using Egg.World;
 using SimpleJSON;
 using SollaVik;
 using Start;
@@ -29,6 +32,14 @@ namespace Egg.Tests
         /// <summary>Starts the game with the tutorial played, and a level (level 1) from the map and its start panel.</summary>
         internal static PlayerController StartLevel(string dataPath, string level = "level_01")
         {
+            OpenLevel(dataPath, level);
+            Engine.Click(GameObject.Find("btnPlay"));
+            return LevelLoaded();
+        }
+
+        /// <summary>The game started with the tutorial played, and the level's start panel open on the map.</summary>
+        internal static void OpenLevel(string dataPath, string level)
+        {
             JSONNode tutorial = SaveManager.GetLevelData("tutorial");
             SaveManager.SetIsActivated(tutorial, true);
             tutorial["highscoreTime"].AsFloat = 40f;
@@ -41,8 +52,6 @@ namespace Egg.Tests
             Engine.Run(3f);
             Engine.Click(GameObject.Find(level));
             Engine.Run(1.5f);
-            Engine.Click(GameObject.Find("btnPlay"));
-            return LevelLoaded();
         }
 
         internal static PlayerController LevelLoaded()
@@ -83,6 +92,28 @@ namespace Egg.Tests
             Engine.Step(10);
         }
 
+        /// <summary>Level 1: a jump from the start onto the egg on the perch, until the player has its sticky puke.</summary>
+        internal static void ToTheStickyEgg(PlayerController player)
+        {
+            Tap(true);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
+        }
+
+        /// <summary>Level 1: over the pit, up onto the step, and from there onto the rocket egg on the ledge, until the player has the rocket.</summary>
+        internal static void ToTheRocket(PlayerController player)
+        {
+            Tap(true);
+            RunTo(player, 10.5f);
+            Tap(true, 0.3f);
+            RunTo(player, 18f);
+            Tap(true, 0.4f);
+            Engine.Run(0.3f);
+            Tap(false);
+            Tap(false, 0.4f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Rocket; i++) Engine.Step();
+        }
+
         internal static List<T> Heard<T>() where T : Message
         {
             var heard = new List<T>();
@@ -95,7 +126,7 @@ namespace Egg.Tests
         {
             PlayerController player = StartLevel();
             Assert.True(SceneManager.GetSceneByName("Level01").isLoaded);
-            Assert.Equal((Vector3)LevelScenes.Start, player.transform.position);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.Start, player.transform.position), 3);
             Assert.False(PlayerInputController.instance.isAcceptingInput);
 
             Engine.Run(1.1f);
@@ -134,12 +165,13 @@ namespace Egg.Tests
         {
             PlayerController player = Ready();
             Tap(true);
+            RunTo(player, 5.3f);
             Tap(true, 0.3f);
             Engine.Run(0.2f);
             Assert.True(player.transform.position.y > 2f);
             Assert.False(player.controller.collisions.below);
 
-            Engine.Run(1f);
+            Engine.Run(0.6f);
             Assert.Equal(0f, player.transform.position.y, 2);
             Assert.True(player.controller.collisions.below);
             Assert.Equal(CharacterStates.GilbertRun, player.currentState);
@@ -235,25 +267,73 @@ namespace Egg.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        [Fact]
-        public void EveryEggAndFiftyCoinsEarnThreeStarsAndNoAddedTime()
+        /// <summary>
+        /// Level 3 from the start: left to the super secret, back over the pit and along the row of
+        /// coins, and on past each prop to the goal.
+        /// </summary>
+        internal static void PlayLevel3(PlayerController player)
         {
-            PlayerController player = Ready();
+            Tap(false);
+            for (int i = 0; i < 120 && player.currentState != CharacterStates.GilbertWallIdle; i++) Engine.Step();
+            Tap(true);
+            RunTo(player, 10.2f);
+            Tap(true, 0.3f);
+            // Thrown by the trampoline into the sticky pool, and on up to the grip point.
+            RunTo(player, 52.5f);
+            Tap(true, 0.3f);
+            Engine.Run(0.5f);
+            Tap(true);
+            // Past the platforms, the elevator, the buttons and their door, the dimension platforms
+            // and the bridge, a wait at the float gate, and up onto the sticky egg.
+            RunTo(player, 100f);
+            RunTo(player, 132.3f);
+            Tap(true, 0.3f);
+            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
+            // Up the block from its foot, held until it sinks and the player is over it.
+            for (int i = 0; i < 300 && player.currentState != CharacterStates.GilbertWallIdle; i++) Engine.Step();
+            Engine.Touch(0, new Vector2(960f, 360f), true);
+            for (int i = 0; i < 300 && player.transform.position.x < PropsLevel.GoalAt.x - 4f; i++) Engine.Step();
+            Engine.Touch(0, new Vector2(960f, 360f), false);
+            RunTo(player, PropsLevel.GoalAt.x - 1f);
+            Engine.Step(10);
+        }
+
+        [Fact]
+        public void EveryEggAndFiftyCoinsOfARunPastEachPropEarnThreeStarsNoAddedTimeAndTheCompletionistAchievements()
+        {
+            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
+            PlayerController player = StartLevel(dataPath, "level_03");
+            Engine.Run(1.1f);
             var stars = new List<int>();
             var times = new List<float>();
             Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
-            for (int egg = 0; egg < 3; egg++)
-                for (int piece = 0; piece < GoldenEggUI.MAX_PIECES; piece++) Messenger.Dispatch(new NGoldenEggPiecePickup { eggIndex = egg });
-            for (int coin = 0; coin < 49; coin++) Messenger.Dispatch(new NCoinPiecePickup { isFirstPiece = true });
+            var props = new List<string>();
+            Messenger.AddListener<CTriggerTrampoline>(m => props.Add("trampoline"));
+            Messenger.AddListener<CTriggerPlayerPoolBounce>(m => props.Add("pool"));
+            Messenger.AddListener<CTriggerGrip>(m => props.Add("grip"));
+            Messenger.AddListener<AElevatorMovement>(m => props.Add(m.moving ? "elevator" : "stopped"));
+            Messenger.AddListener<ADimensionPlatformUpdate>(m => props.Add("dimension"));
+            Messenger.AddListener<CTriggerAbilityEggCrack>(m => props.Add("sticky egg"));
+            Messenger.AddListener<NLevelCompleted>(m => props.Add("goal"));
+            GameObject block = GameObject.Find("Sticky Block");
+            Vector3 blockAt = block.transform.position;
+            block.GetComponent<PlayerAttachedChecker>().OnStatusChangedEvent.AddListener(held => { if (held) props.Add("block"); });
 
-            PlayToTheGoal(player);
+            PlayLevel3(player);
+            Assert.Equal(new[] { "trampoline", "pool", "grip", "elevator", "stopped", "dimension", "sticky egg", "block", "goal" }, props.Distinct());
+            Assert.True(GameObject.Find("Oneshot Platform").GetComponent<Patroller>().oneshotstarted);
+            Assert.Null(GameObject.Find("Button Door"));
+            Assert.Empty(GameObject.Find("Disappearing Bridge").GetComponentsInChildren<BoxCollider2D>());
             float duration = UIController.instance.GetCurrentGameTime();
-            Engine.Run(4f);
+            Assert.True(duration < 60f);
+            Engine.Run(5f);
             Assert.Equal(new[] { 3 }, stars);
             Assert.Equal(new[] { duration }, times);
             Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
             Assert.Equal("50", Score.starCoin.counter.labelValue.text);
             Assert.Equal("3", Score.starEgg.counter.labelValue.text);
+            foreach (string id in new[] { "StarMaster", "LevelCompletionist", "HighScoreMaster" }) Assert.Contains(id, ProgressTests.SavedAchievements);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
@@ -266,7 +346,7 @@ namespace Egg.Tests
             Engine.Click(Score.btnRetry.gameObject);
             PlayerController replay = LevelLoaded();
             Assert.NotSame(player, replay);
-            Assert.Equal((Vector3)LevelScenes.Start, replay.transform.position);
+            Assert.Equal(0f, Vector3.Distance(LevelScenes.Start, replay.transform.position), 3);
             Engine.Run(1.1f);
             Assert.False(Score.gameObject.activeSelf);
             Assert.Equal(0f, UIController.instance.GetCurrentGameTime());
@@ -405,22 +485,29 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheRocketsCountdownEndsItAndGivesThePukeBack()
+        public void TheRocketsCountdownShowsItsSecondsThenEndsItAndGivesThePukeBack()
         {
-            PlayerController player = Ready();
-            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            OpenLevel(dataPath, "level_01");
             var complete = Heard<NCountdownTimerComplete>();
-            Messenger.Dispatch(new CChangePukeType { type = PukeType.Rocket, jetpackDuration = 2f });
+            Engine.Click(GameObject.Find("btnPlay"));
+            PlayerController player = LevelLoaded();
+            Engine.Run(1.1f);
+            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            ToTheRocket(player);
+            Assert.Empty(complete);
             Engine.Run(0.5f);
-            Assert.Equal(PukeType.Rocket, player.currentPukeType);
-            Assert.True(countdown.gameObject.activeSelf);
+            Assert.True(countdown.label.gameObject.activeInHierarchy);
+            Assert.Equal("2", countdown.label.text);
+            Engine.Run(1f);
             Assert.Equal("1", countdown.label.text);
 
             Engine.Run(1.6f);
             Assert.Single(complete);
+            Assert.Equal("0", countdown.label.text);
             Assert.Equal(PukeType.Normal, player.currentPukeType);
             Engine.Run(2f);
             Assert.False(countdown.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
         }
     }
 }
