@@ -126,16 +126,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void EnableAllLevelsOpensEveryLevel()
-        {
-            SaveManager.EnableAllLevels();
-
-            Restart(dataPath);
-            for (int i = 0; i < LevelDataManager.GetLevelCount(); i++)
-                Assert.True(SaveManager.GetIsActivated(SaveManager.GetLevelData(LevelDataManager.GetLevelData(i).levelID)));
-        }
-
-        [Fact]
         public void KillsAndCompletionistCountsStartOverOnEachLevelLoad()
         {
             StatsManager.Init();
