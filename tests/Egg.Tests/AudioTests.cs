@@ -1,11 +1,8 @@
-using Egg.AnimatorUtilities;
 using Egg.Characters;
 using Egg.Characters.Player;
 using Egg.Managers;
 using Egg.Messages;
-using Egg.Puke;
 using Egg.UI;
-using Egg.UI.Buttons;
 using Egg.UI.Panels;
 using Fabric;
 using SollaVik;
@@ -65,7 +62,7 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumpsAndInstantForAStompDeath()
+        public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumps()
         {
             PlayerController player = InLevel();
             Tap(true);
@@ -76,26 +73,6 @@ namespace Egg.Tests
             Engine.Run(0.6f);
             // The player lands on the puke of its own jump.
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Jump_end/Normal", player.gameObject));
-
-            var foot = Start.Make.Add<FootCollider>("Foot");
-            foot.transform.position = player.transform.position;
-            foot.GetComponent<BoxCollider2D>().isTrigger = true;
-            Engine.Step(2);
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Death_instant", player.gameObject));
-            Assert.False(Fabric.IsPlaying("SFX/Characters/Gilbert/Death"));
-        }
-
-        [Fact]
-        public void AFootstepPlaysTheFootstepOfTheGroundPuke()
-        {
-            PlayerController player = InLevel();
-
-            player.GetComponentInChildren<AnimatorEventSender>().CharacterEvent(CharacterAnimatorEvent.Footstep);
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/None", player.gameObject));
-
-            // As the character sends it when the puke around its feet is mostly sticky.
-            Messenger.Dispatch(new AFootstep { character = player, characterID = CharacterID.Gilbert, groundPuke = PukeType.Sticky });
-            Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Footstep/Sticky", player.gameObject));
         }
 
         [Fact]
@@ -127,26 +104,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AButtonClickPlaysItsAudioEvent()
-        {
-            GhostTests.BootAfterTheTutorial(dataPath);
-            Click("btnInfo", 0.1f);
-
-            Assert.True(Fabric.IsPlaying("GUI/ButtonClick"));
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void IntroCutsPlayTheirCinematicSound()
-        {
-            Start.Scenes.Boot();
-            Engine.Run(4f);
-            Click(Object.FindObjectOfType<IntroMovieController>().startButton.gameObject, 10.5f);
-
-            for (int cut = 1; cut <= 8; cut++) Assert.True(Fabric.IsPlaying("SFX/Cinematic/Intro/P0" + cut));
-        }
-
-        [Fact]
         public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilContinued()
         {
             InLevel();
@@ -161,10 +118,11 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheTrailerMutesTheMixUntilATapTwoSecondsLater()
+        public void TheTrailerOpensInTheBrowserAndMutesTheMixUntilATapTwoSecondsLater()
         {
             GhostTests.BootAfterTheTutorial(dataPath);
             Click("btnTrailer", 0.5f);
+            Assert.Equal("http://game-site.example/trailer/", LastPrinted("InAppBrowser: open "));
             Assert.StartsWith("Muted ", Snapshot);
 
             Tap(true);

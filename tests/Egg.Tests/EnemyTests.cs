@@ -14,6 +14,7 @@ using SollaVik;
 using Start;
 using UnityEngine;
 using Xunit;
+using static Egg.Tests.PlayTests;
 
 namespace Egg.Tests
 {
@@ -23,14 +24,10 @@ namespace Egg.Tests
         private PlayerController Play(string levelID)
         {
             SaveManager.SetIsActivated(SaveManager.GetLevelData(levelID), true);
-            PlayerController player = PlayTests.StartLevel(dataPath, levelID);
+            PlayerController player = StartLevel(dataPath, levelID);
             Engine.Run(1.1f);
             return player;
         }
-
-        private static void Tap(bool right, float seconds = 0.1f) { PlayTests.Tap(right, seconds); }
-
-        private static List<T> Heard<T>() where T : Message { return PlayTests.Heard<T>(); }
 
         private static T Find<T>(string name) where T : Component
         {
@@ -88,26 +85,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void JumpingOnAnEnemyBouncesThePlayerAndKillsIt()
-        {
-            PlayerController player = Play("level_02");
-            var enemy = Find<Enemy>("Enemy");
-            var killed = Heard<NEnemyKilled>();
-            StompTheEnemy(player, enemy);
-            for (int i = 0; i < 60 && killed.Count == 0; i++) Engine.Step();
-
-            Assert.Single(killed);
-            Assert.Same(enemy, killed[0].enemy);
-            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
-            Assert.True(player.velocity.y > 10f);
-            Assert.Equal(1, StatsManager.numEnemiesKilledOnCurrentLevel);
-            Assert.Contains("FirstKill", ProgressTests.SavedAchievements);
-            Engine.Run(1.2f);
-            Assert.False(enemy.gameObject.activeSelf);
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
         public void RunningIntoAnEnemyKillsThePlayer()
         {
             PlayerController player = Play("level_02");
@@ -123,14 +100,21 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void KilledEnemiesComeBackWhenThePlayerRespawns()
+        public void JumpingOnAnEnemyBouncesThePlayerAndKillsItAndItComesBackWhenThePlayerRespawns()
         {
             PlayerController player = Play("level_02");
             var enemy = Find<Enemy>("Enemy");
+            var killed = Heard<NEnemyKilled>();
             var respawned = new List<Enemy>();
             Messenger.AddListener<NEnemyRespawned>(m => respawned.Add(m.enemy));
             StompTheEnemy(player, enemy);
-            Engine.Run(1.5f);
+            for (int i = 0; i < 60 && killed.Count == 0; i++) Engine.Step();
+            Assert.Same(enemy, killed.Single().enemy);
+            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
+            Assert.True(player.velocity.y > 10f);
+            Assert.Equal(1, StatsManager.numEnemiesKilledOnCurrentLevel);
+            Assert.Contains("FirstKill", ProgressTests.SavedAchievements);
+            Engine.Run(1.2f);
             Assert.False(enemy.gameObject.activeSelf);
 
             // On into the pit, and back.
@@ -164,7 +148,7 @@ namespace Egg.Tests
         /// <summary>On over the pit with a short hop, whose fire falls into the pit, onto the rainbow egg.</summary>
         internal static void ToTheRainbowEgg(PlayerController player)
         {
-            PlayTests.RunTo(player, 10.8f);
+            RunTo(player, 10.8f);
             Tap(true);
             for (int i = 0; i < 300 && player.currentPukeType != PukeType.Rainbow; i++) Engine.Step();
         }
@@ -220,7 +204,7 @@ namespace Egg.Tests
             var deaths = Heard<CTriggerPlayerDeath>();
             player.transform.position = new Vector3(EnemyLevel.ShooterTriggerFrom - 4f, 0f);
             Tap(true);
-            PlayTests.RunTo(player, EnemyLevel.ShooterTriggerFrom + 0.5f);
+            RunTo(player, EnemyLevel.ShooterTriggerFrom + 0.5f);
             // The player turns back.
             Tap(false);
             Engine.Run(1.5f);
@@ -249,7 +233,7 @@ namespace Egg.Tests
             Engine.Run(1.5f);
             Assert.Equal(CharacterStates.PunkerGuyHeadbangStuck, punker.currentState);
             Tap(true);
-            PlayTests.RunTo(player, EnemyLevel.PunkerAt.x - 4f);
+            RunTo(player, EnemyLevel.PunkerAt.x - 4f);
             Tap(true, 0.3f);
             Engine.Run(0.6f);
 
@@ -290,7 +274,7 @@ namespace Egg.Tests
         // ---- Level02: the mega chicken's legs ----
 
         [Fact]
-        public void TheLegsStompTheLaneThePlayerStandsInAfterAWarningWhileTheCameraHoldsOnTheArena()
+        public void TheLegsStompTheLaneThePlayerStandsInAfterAWarningWithItsInstantDeathSoundWhileTheCameraHoldsOnTheArena()
         {
             PlayerController player = Play("level_02");
             var legs = Find<MegaChickenLegs>("MegaChickenLegs");
@@ -310,6 +294,8 @@ namespace Egg.Tests
             Engine.Run(1f);
             Assert.Single(deaths);
             Assert.Equal(KillType.Instant, deaths[0].killtype);
+            Assert.True(Fabric.EventManager.Instance.IsPlaying("SFX/Characters/Gilbert/Death_instant", player.gameObject));
+            Assert.False(Fabric.EventManager.Instance.IsPlaying("SFX/Characters/Gilbert/Death"));
             Assert.True(legs.leftLeg.isOnGround);
             Assert.True(legs.rightLeg.gameObject.activeSelf);
             Assert.NotEqual(lane, legs.rightLeg.transform.position.x);

@@ -36,7 +36,7 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AFirstStartWaitsOnTheStartButtonThenPlaysTheStoryCutByCut()
+        public void AFirstStartWaitsOnTheStartButtonThenPlaysTheStoryCutByCutWithItsSounds()
         {
             List<int> cuts = Cuts();
             var firstPart = PlayTests.Heard<AIntroFirstPart>();
@@ -54,6 +54,7 @@ namespace Egg.Tests
             Engine.Run(9.5f);
             // The in-level intro goes on with cut 9.
             Assert.Equal(Enumerable.Range(1, 8), cuts.Take(8));
+            Assert.All(cuts.Take(8), cut => Assert.True(Fabric.EventManager.Instance.IsPlaying("SFX/Cinematic/Intro/P0" + cut)));
             Assert.Single(complete);
             Assert.False(movie.bg.gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);

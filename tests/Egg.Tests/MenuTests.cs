@@ -147,11 +147,12 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheBackKeyClosesTheTopPanelAndQuitsFromTheMainMenu()
+        public void AButtonClickPlaysItsSoundAndTheBackKeyClosesTheTopPanelAndQuitsFromTheMainMenu()
         {
             Played("tutorial");
             Boot();
             Click("btnInfo");
+            Assert.True(Fabric.EventManager.Instance.IsPlaying("GUI/ButtonClick"));
             Assert.Contains("Info", Texts<InfoPanel>());
 
             Start.Program.Command(new[] { "key", "Escape" });
@@ -179,16 +180,6 @@ namespace Egg.Tests
             Click("btnAchievements");
             Assert.Equal("achievements", LastPrinted("UM_GameServiceManager: show "));
             Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void TheTrailerOpensInTheBrowser()
-        {
-            Played("tutorial");
-            Boot();
-            Click("btnTrailer");
-
-            Assert.Equal("http://game-site.example/trailer/", LastPrinted("InAppBrowser: open "));
         }
 
         [Fact]

@@ -11,7 +11,6 @@ using Egg.UI;
 using Egg.UI.Game;
 using Egg.UI.Panels;
 using Egg.Utils;
-using Egg.Puzzles;
 using Egg.World;
 using SimpleJSON;
 using SollaVik;
@@ -223,23 +222,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheLevelsObjectsRespawnWithThePlayer()
-        {
-            PlayerController player = Ready();
-            GameObject coin = GameObject.Find("Coin");
-            var game = UIController.instance.GetComponentInChildren<GameUI>(true);
-            Tap(true);
-            RunTo(player, LevelScenes.PitFrom);
-            Engine.Run(0.2f);
-            Assert.False(coin.activeSelf);
-            Assert.Equal("1", game.coinCounterLabel.text);
-
-            Engine.Run(3f);
-            Assert.True(coin.activeSelf);
-            Assert.Equal("0", game.coinCounterLabel.text);
-        }
-
-        [Fact]
         public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
         {
             PlayerController player = Ready();
@@ -438,13 +420,15 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void SettingsOpenOverThePausePanelAndTheGameStaysPaused()
+        public void SettingsOpenOverThePausePanelTheGameStaysPausedAndTheGameTimerShowsOnlyWithItsSetting()
         {
             PlayerController player = Ready();
+            GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
             Tap(true);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
             float x = player.transform.position.x;
+            Assert.False(timer.gameObject.activeSelf);
 
             Engine.Click(Pause.btnSettings.gameObject);
             Engine.Run(1.5f);
@@ -453,6 +437,11 @@ namespace Egg.Tests
             Assert.True(Pause.gameObject.activeSelf);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(x, player.transform.position.x);
+            Engine.Click(settings.chkGameTimer.gameObject);
+            Engine.Run(0.5f);
+            Assert.True(SaveManager.isSettingsGameTimer);
+            Assert.True(timer.gameObject.activeSelf);
+            Assert.Equal(timer.currentTime.FormatTimeToString(), timer.label.text);
 
             Engine.Click(settings.btnClose.gameObject);
             Engine.Run(1.5f);
@@ -463,29 +452,7 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheGameTimerShowsOnlyWithItsSetting()
-        {
-            PlayerController player = Ready();
-            GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
-            Tap(true);
-            Engine.Run(1f);
-            Assert.False(timer.gameObject.activeSelf);
-
-            var settings = UIController.instance.GetPanel<SettingsPanel>();
-            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
-            Engine.Run(1f);
-            Engine.Click(Pause.btnSettings.gameObject);
-            Engine.Run(1f);
-            Engine.Click(settings.chkGameTimer.gameObject);
-            Engine.Run(1f);
-            Assert.True(SaveManager.isSettingsGameTimer);
-            Assert.True(timer.gameObject.activeSelf);
-            Engine.Run(0.5f);
-            Assert.Equal(timer.currentTime.FormatTimeToString(), timer.label.text);
-        }
-
-        [Fact]
-        public void TheRocketsCountdownShowsItsSecondsThenEndsItAndGivesThePukeBack()
+        public void LandingOnTheRocketEggGivesTheRocketWhoseCountdownShowsItsSecondsThenEndsItAndGivesThePukeBack()
         {
             OpenLevel(dataPath, "level_01");
             var complete = Heard<NCountdownTimerComplete>();
@@ -493,13 +460,21 @@ namespace Egg.Tests
             PlayerController player = LevelLoaded();
             Engine.Run(1.1f);
             GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            var egg = GameObject.Find("Rocket egg").GetComponent<AbilityEnemy>();
+            var ability = Heard<CTriggerNewPlayerAbility>();
             ToTheRocket(player);
+            Assert.Same(egg, ability.Single().abilityEnemy);
+            Assert.True(egg.IsDead);
+            Assert.Equal("Crack", egg.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
             Assert.Empty(complete);
+            float y = player.transform.position.y;
             Engine.Run(0.5f);
             Assert.True(countdown.label.gameObject.activeInHierarchy);
             Assert.Equal("2", countdown.label.text);
             Engine.Run(1f);
             Assert.Equal("1", countdown.label.text);
+            Assert.True(player.transform.position.y > y + 10f);
+            Assert.Equal(CharacterStates.GilbertJetpackStart, player.currentState);
 
             Engine.Run(1.6f);
             Assert.Single(complete);

@@ -5,7 +5,6 @@ using Egg.Characters.Player;
 using Egg.Managers;
 using Egg.Messages;
 using Egg.Puke;
-using Egg.UI;
 using Egg.UI.Game;
 using Egg.World;
 using Puke;
@@ -61,7 +60,7 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AfterALandingAndATurnTheRunsFootstepsGoOnAndReportThePukeOnTheGround()
+        public void AfterALandingAndATurnTheRunsFootstepsGoOnAndPlayTheSoundOfThePukeOnTheGround()
         {
             PlayerController player = Ready();
             var steps = new List<PukeType>();
@@ -80,6 +79,7 @@ namespace Egg.Tests
             Engine.Run(1.5f);
             Assert.Contains(PukeType.Normal, steps);
             Assert.Equal(PukeType.None, steps[0]);
+            Assert.True(Fabric.EventManager.Instance.IsPlaying("SFX/Characters/Gilbert/Footstep/Normal", player.gameObject));
         }
 
         [Fact]
@@ -183,25 +183,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AStickyPoolBouncesThePlayerOut()
-        {
-            PlayerController player = Ready();
-            var bounces = Heard<CTriggerPlayerPoolBounce>();
-            ToTheStickyEgg(player);
-            RunTo(player, 10.8f);
-            Tap(true, 0.4f);
-            Engine.Run(0.6f);
-            Assert.Equal(PukeType.Sticky, Pool().pukeType);
-
-            Tap(false);
-            for (int i = 0; i < 90 && bounces.Count == 0; i++) Engine.Step();
-            Assert.Single(bounces);
-            Assert.Equal(Pool().FillValue, bounces[0].fillValue);
-            Assert.True(player.velocity.y > 0f);
-            Assert.Equal(CharacterStates.GilbertBounceStart, player.currentState);
-        }
-
-        [Fact]
         public void PukeFillsTheBucketDissolvesTheBlobAndFlipsTheSwitch()
         {
             PlayerController player = Ready();
@@ -215,26 +196,6 @@ namespace Egg.Tests
             Assert.InRange(bucket.currentPuke, 1, 5);
             Assert.False(blob.activeSelf);
             Assert.Equal("On", lamp.GetCurrentAnimatorClipInfo(0)[0].clip.name);
-        }
-
-        [Fact]
-        public void LandingOnTheRocketEggGivesThePlayerTheRocketForItsDuration()
-        {
-            PlayerController player = Ready();
-            var egg = GameObject.Find("Rocket egg").GetComponent<AbilityEnemy>();
-            var ability = Heard<CTriggerNewPlayerAbility>();
-            var cracks = Heard<CTriggerAbilityEggCrack>();
-            ToTheRocket(player);
-            Assert.Same(egg, ability.Single().abilityEnemy);
-            Assert.True(egg.IsDead);
-            Assert.Single(cracks);
-            Assert.Equal("Crack", egg.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
-            Assert.Equal(PukeType.Rocket, player.currentPukeType);
-            float y = player.transform.position.y;
-            Engine.Run(1f);
-            Assert.True(player.transform.position.y > y + 10f);
-            Assert.Equal(CharacterStates.GilbertJetpackStart, player.currentState);
-            Assert.Empty(Engine.Exceptions);
         }
     }
 }

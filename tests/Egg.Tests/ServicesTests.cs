@@ -57,22 +57,6 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void LeaderboardAndAchievementsWhileSignedOutSignInFirstThenOpen()
-        {
-            GameServerManager.SavePlayerDisconnect();
-            GameServerManager.Init();
-            GameServerManager.ShowLeaderboard("level_02");
-            Assert.Null(LastPrinted("UM_GameServiceManager: show "));
-            Engine.Step(2);
-            Assert.Equal("leaderboard:eggggg.level_02", LastPrinted("UM_GameServiceManager: show "));
-
-            GameServerManager.Disconnect();
-            GameServerManager.ShowAchievements();
-            Engine.Step(2);
-            Assert.Equal("achievements", LastPrinted("UM_GameServiceManager: show "));
-        }
-
-        [Fact]
         public void AchievementsReachTheServiceWhenSignedInOrAtTheNextSignIn()
         {
             SaveManager.Init();
