@@ -37,6 +37,9 @@ namespace Egg.Tests
 
         private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
+        /// <summary>The music track the game started last.</summary>
+        private string Music { get { return LastPrinted("Fabric: PostEvent Music/"); } }
+
         /// <summary>The mix snapshot the game moved to last, and the time it took.</summary>
         private string Snapshot { get { return LastPrinted("Fabric: TransitionToSnapshot "); } }
 
@@ -49,15 +52,15 @@ namespace Egg.Tests
         public void TheMenuPlaysMenuMusicEachLevelItsTrackAndMusicWithNoTrackTheDefault()
         {
             InLevel();
-            Assert.Equal("Music/Forest", Fabric.Music);
+            Assert.Equal("Forest", Music);
 
             Click(PauseButton, 1f);
             Click(Pause.btnMainMenu.gameObject, 3f);
-            Assert.Equal("Music/Menu", Fabric.Music);
+            Assert.Equal("Menu", Music);
 
             // As the tutorial sends it once the player is past x 240.
             Messenger.Dispatch(new ATriggerMusic());
-            Assert.Equal("Music/Laboratorium", Fabric.Music);
+            Assert.Equal("Laboratorium", Music);
             Assert.Empty(Engine.Exceptions);
         }
 

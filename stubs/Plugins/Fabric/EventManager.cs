@@ -7,22 +7,18 @@ namespace Fabric
     public enum EventAction { PlaySound, StopSound, PauseSound, UnpauseSound, SetSwitch, AdvanceSequence, ResetSequence }
 
     /// <summary>
-    /// State: events playing (name and object; a one-shot stays listed until stopped or its object is destroyed),
-    /// the music track (the playing event under "Music/") and sequence positions.
-    /// Everything is cleared by Engine.Reset.
+    /// State: events playing (name and object; a one-shot stays listed until stopped or its object is destroyed,
+    /// a new track under "Music/" stops the last). Cleared by Engine.Reset.
     /// </summary>
     public class EventManager
     {
         private static EventManager instance;
 
         private readonly List<KeyValuePair<string, GameObject>> playing = new List<KeyValuePair<string, GameObject>>();
-        private readonly Dictionary<string, int> sequences = new Dictionary<string, int>();
 
         static EventManager() { Engine.OnReset += () => instance = null; }
 
         public static EventManager Instance { get { return instance ?? (instance = new EventManager()); } }
-
-        public string Music { get; private set; }
 
         public bool PostEvent(string eventName) { return PostEvent(eventName, EventAction.PlaySound, null, null); }
         public bool PostEvent(string eventName, GameObject parentGameObject) { return PostEvent(eventName, EventAction.PlaySound, null, parentGameObject); }
@@ -35,19 +31,12 @@ namespace Fabric
             switch (action)
             {
                 case EventAction.PlaySound:
-                    if (eventName.StartsWith("Music/"))
-                    {
-                        playing.RemoveAll(p => p.Key.StartsWith("Music/"));
-                        Music = eventName;
-                    }
+                    if (eventName.StartsWith("Music/")) playing.RemoveAll(p => p.Key.StartsWith("Music/"));
                     if (!IsPlaying(eventName, parentGameObject)) playing.Add(new KeyValuePair<string, GameObject>(eventName, parentGameObject));
                     break;
                 case EventAction.StopSound:
                     playing.RemoveAll(p => p.Key == eventName && (parentGameObject == null || p.Value == parentGameObject));
-                    if (Music == eventName) Music = null;
                     break;
-                case EventAction.AdvanceSequence: sequences[eventName] = GetSequencePosition(eventName) + 1; break;
-                case EventAction.ResetSequence: sequences[eventName] = 0; break;
             }
             return true;
         }
@@ -75,6 +64,5 @@ namespace Fabric
             playing.RemoveAll(p => !ReferenceEquals(p.Value, null) && p.Value == null);
             return playing.Exists(p => p.Key == eventName && (parentGameObject == null || p.Value == parentGameObject));
         }
-        public int GetSequencePosition(string eventName) { int i; return sequences.TryGetValue(eventName, out i) ? i : 0; }
     }
 }
