@@ -67,8 +67,8 @@ namespace Start
         /// The player: feet at its position, a box for Controller2D's rays against the ground, a
         /// kinematic body so triggers see it, the body collider (tagged Player) that triggers and
         /// enemies react to, a grip collider at the hands, the puke, the death puke and the
-        /// animator with the states whose events the controller waits on. Its SuperPrefabLoader
-        /// starts it, as on the character prefab.
+        /// animator with the states whose events the controller waits on and the states of the
+        /// body off the ground. Its SuperPrefabLoader starts it, as on the character prefab.
         /// </summary>
         private static PlayerController Player()
         {
@@ -99,6 +99,14 @@ namespace Start
             animator.AddState("Run", 0.4f, true);
             animator.AddEvent("Run", 0.1f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
             animator.AddEvent("Run", 0.3f, "CharacterEvent", CharacterAnimatorEvent.Footstep);
+            // In the air and off the ground the body plays clips of its own, without footsteps.
+            foreach (CharacterStates state in new[] { CharacterStates.GilbertJumpStart, CharacterStates.GilbertJumpMid, CharacterStates.GilbertJumpRoofImpact,
+                CharacterStates.GilbertBounceStart, CharacterStates.GilbertBounceMid, CharacterStates.GilbertStunBounce, CharacterStates.GilbertStunBounceEnd,
+                CharacterStates.GilbertWallIdle, CharacterStates.GilbertWallSlide, CharacterStates.GilbertWallSlideJump, CharacterStates.GilbertStickyWallStart,
+                CharacterStates.GilbertStickyWallJump, CharacterStates.GilbertStickyRoofStart, CharacterStates.GilbertStickyRoofJump, CharacterStates.GilbertArmHangStart,
+                CharacterStates.GilbertArmHangJump, CharacterStates.GilbertEdgeHangStart, CharacterStates.GilbertSwimmingStart, CharacterStates.GilbertSwimmingEnd,
+                CharacterStates.GilbertJetpackStart })
+                animator.AddState(state.triggerName, 0.5f);
 
             player.bodyCollider = Trigger<BodyCollider>("Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.8f, 1.3f));
             player.bulletStormBodyCollider = Trigger<BodyCollider>("Bullet Storm Body", player.transform, new Vector2(0f, 0.75f), new Vector2(0.6f, 0.6f));

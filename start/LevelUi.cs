@@ -9,7 +9,8 @@ namespace Start
     /// <summary>
     /// What the UI scene's score panel holds for a finished level to be counted: each star's
     /// balloon with the clip events the star counts on, the paths the added seconds fly along,
-    /// and the panel's show list with the stars, the secret and the buttons.
+    /// the secret's letter on its balloon, and the panel's show list with the stars, the secret and
+    /// the buttons.
     /// </summary>
     public static class LevelUi
     {
@@ -17,6 +18,8 @@ namespace Start
         {
             foreach (Star star in new[] { panel.starLevelComplete, panel.starEgg, panel.starCoin }) Balloon(star);
             panel.secret.movementSpline.AddSplineNode();
+            // The letter is drawn on the secret's balloon, so it shows only with it.
+            panel.secret.lblBalloonLetter.transform.SetParent(panel.secret.balloon.transform, false);
             foreach (Component part in new Component[] { panel.starLevelComplete, panel.starEgg, panel.starCoin, panel.secret, panel.btnRetry, panel.btnMenu, panel.btnLeaderboards, panel.btnNext })
                 panel.elements.Add(new BasePanelAnimData { type = BasePanelAnimData.PanelAnimType.Custom, customTarget = (RectTransform)part.transform });
         }

@@ -70,8 +70,14 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void TheSuperSecretMarksTheLevelsSecretInTheSave()
+        public void TheSuperSecretMarksTheLevelsSecretInTheSaveAndItsLetterIsHiddenOnAScorePanelWithoutIt()
         {
+            PlayerController first = StartLevel(dataPath);
+            Engine.Run(1.1f);
+            PlayToTheGoal(first);
+            Engine.Run(6f);
+            Assert.False(UIController.instance.GetPanel<ScorePanel>().secret.lblBalloonLetter.gameObject.activeInHierarchy);
+
             Ready();
             GameObject secret = GameObject.Find("SuperSecret");
             Assert.False(ProgressTests.SavedLevel("level_03")["hasFoundSecret"].AsBool);

@@ -60,18 +60,19 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void AfterALandingAndATurnTheRunsFootstepsGoOnAndPlayTheSoundOfThePukeOnTheGround()
+        public void FootstepsStopInTheAirAndAfterALandingAndATurnGoOnWithTheSoundOfThePukeOnTheGround()
         {
             PlayerController player = Ready();
             var steps = new List<PukeType>();
             Messenger.AddListener<AFootstep>(m => steps.Add(m.groundPuke));
             Tap(true);
             RunTo(player, 5.3f);
-            Tap(true, 0.3f);
-            Engine.Run(0.8f);
             steps.Clear();
-            Engine.Run(0.4f);
-            Assert.Equal(new[] { PukeType.None, PukeType.None }, steps);
+            Tap(true);
+            for (int i = 0; i < 60 && player.currentState != CharacterStates.GilbertJumpEnd; i++) Engine.Step();
+            Assert.Empty(steps);
+            Engine.Run(0.3f);
+            Assert.Equal(new[] { PukeType.None }, steps);
 
             // Back over the stains of the jump's puke.
             Tap(false);
