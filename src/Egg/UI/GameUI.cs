@@ -170,7 +170,6 @@ namespace Egg.UI {
 			_scoreMsg.numGoldenEggs = n;
 
 			Messenger.Dispatch(_scoreMsg);
-			UIController.instance.Show<ScorePanel>();
 
 		}
 

@@ -6,6 +6,7 @@ using Egg.Messages;
 using Egg.Player;
 using Egg.Puke;
 using Egg.UI;
+using Egg.UI.Panels;
 using Egg.World;
 
 using SollaVik;
@@ -433,6 +434,7 @@ namespace Egg.Characters.Player {
             }
 
             Messenger.Dispatch ( new NLevelCompleted () );
+            MonoSingleton<UIController>.instance.Show<ScorePanel> ();
 
         }
 
