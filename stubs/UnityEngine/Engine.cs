@@ -175,7 +175,6 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
-            if (c is MonoBehaviour) InitSerialized(c, 0);
             components.Add(c);
             if (buildDepth > 0) pendingAwake.Add(c);
             else if (c.gameObject.activeInHierarchy) Wake(c);
@@ -426,7 +425,7 @@ namespace UnityEngine
         }
 
         /// <summary>As Unity's serializer does, serialized fields of a new script are never null: strings, lists, arrays and serializable classes are created.</summary>
-        private static void InitSerialized(object target, int depth)
+        internal static void InitSerialized(object target, int depth)
         {
             if (depth > 7) return;
             for (Type t = target.GetType(); t != null && !IsEngineType(t) && t != typeof(object); t = t.BaseType)

@@ -80,6 +80,8 @@ namespace UnityEngine
             c.gameObject = this;
             c.name = name;
             components.Add(c);
+            // A new script's fields are created here; a clone's are copied from its source.
+            if (c is MonoBehaviour) Engine.InitSerialized(c, 0);
             Engine.ComponentAdded(c);
             return c;
         }
