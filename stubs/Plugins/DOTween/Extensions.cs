@@ -32,7 +32,6 @@ namespace DG.Tweening
             t.DoKill();
         }
 
-        public static void Complete(this Tween t) { if (t != null) t.DoComplete(); }
         public static bool IsPlaying(this Tween t) { return t != null && t.active && t.playing; }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        public bool playAutomatically = true;
         private List<AnimationState> states = new List<AnimationState>();
         private bool autoPlayed;
 
@@ -52,7 +51,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            if (!autoPlayed) { autoPlayed = true; if (playAutomatically && clip != null && !isPlaying) Play(); }
+            if (!autoPlayed) { autoPlayed = true; if (clip != null && !isPlaying) Play(); }
             foreach (AnimationState s in states.ToArray())
             {
                 if (!s.playing) continue;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
-
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
@@ -16,7 +14,6 @@ namespace UnityEngine
         [Serializable] internal class State { public string name, next; public AnimationClip clip; }
         [Serializable] internal class Transition { public string trigger, to; }
 
-        public AnimatorUpdateMode updateMode;
         private RuntimeAnimatorController _controller;
         private List<State> states = new List<State>();
         private List<Transition> transitions = new List<Transition>();
@@ -114,7 +111,7 @@ namespace UnityEngine
             AnimationClip clip = ClipOf(s);
             float from = time;
             bool inclusive = fresh;
-            time += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            time += Time.deltaTime;
             fresh = false;
             int mark = epoch;
             clip.Fire(gameObject, from, time, inclusive, () => epoch == mark && !destroyed);

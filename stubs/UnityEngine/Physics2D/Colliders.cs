@@ -70,12 +70,11 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public float edgeRadius;
 
         internal override void Extent(out Vector2 lo, out Vector2 hi)
         {
-            Vector2 a = Place(-size * 0.5f), b = Place(size * 0.5f), r = new Vector2(edgeRadius, edgeRadius);
-            lo = Vector2.Min(a, b) - r; hi = Vector2.Max(a, b) + r;
+            Vector2 a = Place(-size * 0.5f), b = Place(size * 0.5f);
+            lo = Vector2.Min(a, b); hi = Vector2.Max(a, b);
         }
     }
 

@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers = true;
 
         private const float TouchEpsilon = 1e-4f;
         private class Contact { public Collider2D a, b; public Rigidbody2D ra, rb; public bool seen; }
@@ -38,7 +37,7 @@ namespace UnityEngine
         static Physics2D()
         {
             Engine.OnFixedStep += Step;
-            Engine.OnReset += () => { contacts.Clear(); gravity = new Vector2(0f, -9.81f); queriesHitTriggers = true; };
+            Engine.OnReset += () => { contacts.Clear(); gravity = new Vector2(0f, -9.81f); };
         }
 
         /// <summary>Runs the static constructor, which hooks the physics step into the engine loop.</summary>
@@ -75,19 +74,15 @@ namespace UnityEngine
         private static bool Matches(Collider2D c, int mask, float minDepth, float maxDepth)
         {
             float z = c.transform.position.z;
-            return (mask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger) && z >= minDepth && z <= maxDepth;
+            return (mask & (1 << c.gameObject.layer)) != 0 && z >= minDepth && z <= maxDepth;
         }
 
-        /// <summary>Enabled colliders on active objects, leaving out those of bodies that are not simulated.</summary>
+        /// <summary>Enabled colliders on active objects.</summary>
         private static List<Collider2D> Live()
         {
             var list = new List<Collider2D>();
             foreach (Component c in Engine.components)
-                if (c is Collider2D col && !c.destroyed && col.enabled && c.gameObject.activeInHierarchy)
-                {
-                    Rigidbody2D rb = col.attachedRigidbody;
-                    if (rb == null || rb.simulated) list.Add(col);
-                }
+                if (c is Collider2D col && !c.destroyed && col.enabled && c.gameObject.activeInHierarchy) list.Add(col);
             return list;
         }
 
@@ -116,7 +111,7 @@ namespace UnityEngine
         private static void Step()
         {
             foreach (Component c in Engine.components.ToArray())
-                if (c is Rigidbody2D body && !c.destroyed && body.simulated && c.gameObject.activeInHierarchy) Engine.Guard(() => body.Integrate(Time.fixedDeltaTime));
+                if (c is Rigidbody2D body && !c.destroyed && c.gameObject.activeInHierarchy) Engine.Guard(() => body.Integrate(Time.fixedDeltaTime));
             List<Collider2D> live = Live();
             List<Shape> shapes = live.ConvertAll(ShapeOf);
             List<Rigidbody2D> bodies = live.ConvertAll(c => c.attachedRigidbody);
