@@ -38,10 +38,8 @@ namespace Start
 
             Enemy enemy = Enemy<Enemy>("Enemy", EnemyAt);
             enemy.moveSpeed = 2f;
-            enemy.maxLeftPatrollPoint = Make.Object("PatrolLeft").transform;
-            enemy.maxLeftPatrollPoint.position = new Vector2(PatrolFrom, 0f);
-            enemy.maxRightPatrollPoint = Make.Object("PatrolRight").transform;
-            enemy.maxRightPatrollPoint.position = new Vector2(PatrolTo, 0f);
+            enemy.maxLeftPatrollPoint = PropsLevel.Point("PatrolLeft", null, new Vector2(PatrolFrom, 0f));
+            enemy.maxRightPatrollPoint = PropsLevel.Point("PatrolRight", null, new Vector2(PatrolTo, 0f));
 
             SpiderChick spider = Enemy<SpiderChick>("SpiderChick", SpiderAt);
             spider.isJumping = true;
@@ -86,14 +84,7 @@ namespace Start
         /// <summary>A flying chick going up and down a two-point path.</summary>
         private static void FlyingChick()
         {
-            PatrolPath path = Make.Add<PatrolPath>("ChickPath");
-            path.pathPoints = new List<Transform>();
-            foreach (float y in new[] { 1f, 5f })
-            {
-                Transform point = Make.Object("Point", path.transform).transform;
-                point.position = new Vector2(ChickAt.x, y);
-                path.pathPoints.Add(point);
-            }
+            PatrolPath path = PropsLevel.Path("ChickPath", false, new Vector2(ChickAt.x, 1f), new Vector2(ChickAt.x, 5f));
             FlyingChick chick = Enemy<FlyingChick>("FlyingChick", ChickAt);
             chick.GetComponent<Patroller>().path = path;
             chick.GetComponent<Patroller>().moveSpeed = 2f;
@@ -141,10 +132,8 @@ namespace Start
             punker.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 1.25f);
             punker.spriteMask = Make.Object("SpriteMask", punker.transform);
             punker.splinePrefab = Make.Prefab("JumpSpline").AddComponent<Spline>();
-            punker.maxLeftPatrollPoint = Make.Object("PunkerPatrolLeft").transform;
-            punker.maxLeftPatrollPoint.position = PunkerAt - new Vector2(6f, 0f);
-            punker.maxRightPatrollPoint = Make.Object("PunkerPatrolRight").transform;
-            punker.maxRightPatrollPoint.position = PunkerAt + new Vector2(6f, 0f);
+            punker.maxLeftPatrollPoint = PropsLevel.Point("PunkerPatrolLeft", null, PunkerAt - new Vector2(6f, 0f));
+            punker.maxRightPatrollPoint = PropsLevel.Point("PunkerPatrolRight", null, PunkerAt + new Vector2(6f, 0f));
             punker.gameObject.AddComponent<TriggerByPlayerDistance>().Distance = new Vector2(12f, 6f);
 
             Animator animator = punker.GetComponent<Animator>();
@@ -186,7 +175,6 @@ namespace Start
             legs.cameraZone = Make.Add<CameraZone>("CameraZone");
             legs.cameraZone.transform.position = LegsAt + new Vector2(0f, 5f);
             legs.cameraZone.size = new Vector2(36f, 18f);
-            legs.objectsToEnableOnComplete = new List<GameObject>();
             legs.objectsToDisableOnComplete = new List<GameObject> { LevelScenes.Box("ArenaExit", new Vector2(ArenaExitAt, 0f), new Vector2(ArenaExitAt + 1f, 12f), LevelScenes.GroundLayer).gameObject };
             legs.leftLeg = Leg("LeftLeg", legs);
             legs.rightLeg = Leg("RightLeg", legs);

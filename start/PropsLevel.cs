@@ -183,7 +183,7 @@ namespace Start
             mover.endPoint = Point("Block End", null, block.transform.position + new Vector3(0f, -3f)).gameObject;
         }
 
-        private static PatrolPath Path(string name, bool loop, params Vector2[] points)
+        internal static PatrolPath Path(string name, bool loop, params Vector2[] points)
         {
             PatrolPath path = Make.Add<PatrolPath>(name);
             path.loop = loop;
@@ -210,7 +210,7 @@ namespace Start
             return box;
         }
 
-        private static Transform Point(string name, Transform parent, Vector2 at)
+        internal static Transform Point(string name, Transform parent, Vector2 at)
         {
             Transform point = Make.Object(name, parent).transform;
             point.position = at;

@@ -25,9 +25,9 @@ namespace Start
         {
             Transform world = Make.Add<WorldPukeParent>("World").transform;
             foreach (string name in new[] { "Wall", "Ground", "Ground 2" }) GameObject.Find(name).transform.SetParent(world);
-            Platform("Ledge", LedgeFrom, LedgeTo, world);
-            Platform("Step", StepFrom, StepTo, world);
-            Platform("Perch", StickyAt + new Vector2(-0.7f, -0.5f), StickyAt + new Vector2(0.7f, 0f), world);
+            LevelScenes.Box("Ledge", LedgeFrom, LedgeTo, LevelScenes.GroundLayer, false, world);
+            LevelScenes.Box("Step", StepFrom, StepTo, LevelScenes.GroundLayer, false, world);
+            LevelScenes.Box("Perch", StickyAt + new Vector2(-0.7f, -0.5f), StickyAt + new Vector2(0.7f, 0f), LevelScenes.GroundLayer, false, world);
 
             Pool();
 
@@ -41,14 +41,6 @@ namespace Start
 
             AbilityEgg("Sticky egg", StickyAt, PukeType.Sticky);
             AbilityEgg("Rocket egg", AbilityAt, PukeType.Rocket).pukeDuration = 3f;
-        }
-
-        private static void Platform(string name, Vector2 from, Vector2 to, Transform world)
-        {
-            BoxCollider2D box = Make.Add<BoxCollider2D>(name, world);
-            box.gameObject.layer = LevelScenes.GroundLayer;
-            box.transform.position = (from + to) * 0.5f;
-            box.size = to - from;
         }
 
         /// <summary>
