@@ -25,17 +25,7 @@ namespace Egg.Tests
 
         private static void Click(string name, float wait = 1.5f) { Click(GameObject.Find(name), wait); }
 
-        /// <summary>Level 1 started from the map; the player has warped in and waits for a tap.</summary>
-        private PlayerController InLevel()
-        {
-            PlayerController player = StartLevel(dataPath);
-            Engine.Run(1.1f);
-            return player;
-        }
-
         private static GroupComponent Group(string name) { return FabricManager.Instance.transform.Find(name).GetComponent<GroupComponent>(); }
-
-        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
         /// <summary>The music track the game started last.</summary>
         private string Music { get { return LastPrinted("Fabric: PostEvent Music/"); } }
@@ -51,7 +41,7 @@ namespace Egg.Tests
         [Fact]
         public void TheMenuPlaysMenuMusicEachLevelItsTrackAndMusicWithNoTrackTheDefault()
         {
-            InLevel();
+            Ready(dataPath);
             Assert.Equal("Forest", Music);
 
             Click(PauseButton, 1f);
@@ -67,7 +57,7 @@ namespace Egg.Tests
         [Fact]
         public void StateChangesPlayTheStateSoundWithTheGroundPukeForJumps()
         {
-            PlayerController player = InLevel();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Run", player.gameObject));
 
@@ -81,7 +71,7 @@ namespace Egg.Tests
         [Fact]
         public void TheRocketsPukeLoopPlaysUntilItsCountdownEnds()
         {
-            PlayerController player = InLevel();
+            PlayerController player = Ready(dataPath);
             PlayTests.ToTheRocket(player);
             Engine.Run(0.5f);
             Assert.True(Fabric.IsPlaying("SFX/Characters/Gilbert/Puke/Rocket", player.gameObject));
@@ -94,10 +84,8 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerTouchingACoinOrAGoldenEggPlaysItsPickupSound()
         {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
-            StartLevel(dataPath, "level_03");
+            Ready(dataPath, "level_03");
             GameObject egg = GameObject.Find("Golden Egg 0");
-            Engine.Run(1.1f);
             Tap(true);
             RunTo(PlayerController.instance, Start.LevelScenes.CoinAt.x + 0.5f);
 
@@ -109,7 +97,7 @@ namespace Egg.Tests
         [Fact]
         public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilContinued()
         {
-            InLevel();
+            Ready(dataPath);
             Click(PauseButton, 1f);
             Assert.StartsWith("Paused ", Snapshot);
             Assert.Equal("PauseSound SFX", LastPause);
@@ -123,7 +111,7 @@ namespace Egg.Tests
         [Fact]
         public void TheTrailerOpensInTheBrowserAndMutesTheMixUntilATapTwoSecondsLater()
         {
-            GhostTests.BootAfterTheTutorial(dataPath);
+            BootAfterTheTutorial(dataPath);
             Click("btnTrailer", 0.5f);
             Assert.Equal("http://game-site.example/trailer/", LastPrinted("InAppBrowser: open "));
             Assert.StartsWith("Muted ", Snapshot);
@@ -138,7 +126,7 @@ namespace Egg.Tests
         [Fact]
         public void TurningSoundOffMutesEverySoundGroupAtOnceAndAfterARestart()
         {
-            GhostTests.BootAfterTheTutorial(dataPath);
+            BootAfterTheTutorial(dataPath);
             Click("btnSettings");
             Click("chkSound", 1f);
             Assert.True(Group("SFX").Mute && Group("GUI").Mute);

@@ -42,7 +42,7 @@ namespace Egg.Tests
         [Fact]
         public void TheLicenceIsRefusedAndTheNagShowsOnALevelLoad()
         {
-            GhostTests.BootAfterTheTutorial(dataPath);
+            PlayTests.BootAfterTheTutorial(dataPath);
             Assert.False(GameServerManager.IsLisenced);
             Assert.Null(GameObject.Find("SplashScreen"));
 

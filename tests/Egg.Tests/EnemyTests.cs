@@ -20,15 +20,6 @@ namespace Egg.Tests
 {
     public class EnemyTests : EngineTest
     {
-        /// <summary>The level played from the map, open, up to the player's first tap.</summary>
-        private PlayerController Play(string levelID)
-        {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData(levelID), true);
-            PlayerController player = StartLevel(dataPath, levelID);
-            Engine.Run(1.1f);
-            return player;
-        }
-
         private static T Find<T>(string name) where T : Component
         {
             return GameObject.Find(name).GetComponent<T>();
@@ -56,7 +47,7 @@ namespace Egg.Tests
         [Fact]
         public void EnemiesPatrolBetweenTheirPointsJumpInPlaceAndFlyTheirPath()
         {
-            Play("level_02");
+            Ready(dataPath, "level_02");
             var enemy = Find<Enemy>("Enemy");
             var spider = Find<Enemy>("SpiderChick");
             var chick = Find<Enemy>("FlyingChick");
@@ -87,7 +78,7 @@ namespace Egg.Tests
         [Fact]
         public void RunningIntoAnEnemyKillsThePlayer()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var enemy = Find<Enemy>("Enemy");
             var deaths = Heard<CTriggerPlayerDeath>();
             Tap(true);
@@ -102,7 +93,7 @@ namespace Egg.Tests
         [Fact]
         public void JumpingOnAnEnemyBouncesThePlayerAndKillsItAndItComesBackWhenThePlayerRespawns()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var enemy = Find<Enemy>("Enemy");
             var killed = Heard<NEnemyKilled>();
             var respawned = new List<Enemy>();
@@ -156,7 +147,7 @@ namespace Egg.Tests
         [Fact]
         public void FirePukeKillsTheEnemyItFallsOnAndRainbowPukeTheEnemyItTouches()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var killed = Heard<NEnemyKilled>();
             var bounces = Heard<CTriggerPlayerBounce>();
             var enemy = Find<Enemy>("Enemy");
@@ -179,13 +170,12 @@ namespace Egg.Tests
         [Fact]
         public void TheEggShootersEggFliesAtThePlayerAndKillsIt()
         {
-            PlayerController player = Play("level_02");
-            var egg = GameObject.Find("EggShooterBullet");
+            PlayerController player = Ready(dataPath, "level_02");
             var deaths = Heard<CTriggerPlayerDeath>();
             player.transform.position = new Vector3(EnemyLevel.ShooterTriggerFrom - 4f, 0f);
             Tap(true);
             Engine.Run(1f);
-            egg = GameObject.Find("EggShooterBullet");
+            var egg = GameObject.Find("EggShooterBullet");
             Assert.NotNull(egg);
             Assert.True(egg.transform.position.x < EnemyLevel.ShooterAt.x - 2f);
 
@@ -200,7 +190,7 @@ namespace Egg.Tests
         [Fact]
         public void AnEggThatMissesBreaksOnTheGround()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var deaths = Heard<CTriggerPlayerDeath>();
             player.transform.position = new Vector3(EnemyLevel.ShooterTriggerFrom - 4f, 0f);
             Tap(true);
@@ -221,7 +211,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePunkerGuyShowsHisLivesAndLosesOneWhenThePlayerLandsOnHimWhileHeIsStuck()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var punker = Find<PunkerGuy>("PunkerGuy");
             var lives = Heard<CBossLivesUpdateUI>();
             var bounces = Heard<CTriggerPlayerBounce>();
@@ -251,7 +241,7 @@ namespace Egg.Tests
         [Fact]
         public void RunningIntoThePunkerGuyWhileHeIsStuckBouncesThePlayerOffStunned()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var stuns = Heard<CTriggerPlayerStunBounce>();
             var lives = Heard<CBossLivesUpdateUI>();
             var deaths = Heard<CTriggerPlayerDeath>();
@@ -276,7 +266,7 @@ namespace Egg.Tests
         [Fact]
         public void TheLegsStompTheLaneThePlayerStandsInAfterAWarningWithItsInstantDeathSoundWhileTheCameraHoldsOnTheArena()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var legs = Find<MegaChickenLegs>("MegaChickenLegs");
             var deaths = Heard<CTriggerPlayerDeath>();
             float lane = EnemyLevel.LegsAt.x + EnemyLevel.Lanes[1];
@@ -304,7 +294,7 @@ namespace Egg.Tests
         [Fact]
         public void TheTrapButtonPressedWhileALegStandsInTheTrapsLaneCatchesTheLeg()
         {
-            PlayerController player = Play("level_02");
+            PlayerController player = Ready(dataPath, "level_02");
             var legs = Find<MegaChickenLegs>("MegaChickenLegs");
             player.transform.position = new Vector3(EnemyLevel.LegsAt.x + EnemyLevel.Lanes[1], 0f);
             for (int i = 0; i < 120 && !legs.leftLeg.gameObject.activeSelf; i++) Engine.Step();
@@ -329,7 +319,7 @@ namespace Egg.Tests
         /// <summary>Runs into the boss trigger and waits for the intro to bring the aunt in.</summary>
         private PlayerController ToTheFight()
         {
-            PlayerController player = Play("aunt_boss");
+            PlayerController player = Ready(dataPath, "aunt_boss");
             Tap(true);
             for (int i = 0; i < 1200 && !AuntBoss.Instance.enabled; i++) Engine.Step();
             return player;
@@ -338,7 +328,7 @@ namespace Egg.Tests
         [Fact]
         public void TheAuntsIntroEndsTheGhostRecordingStartsHerMusicAndTurnsThePukeToTheBossRocket()
         {
-            PlayerController player = Play("aunt_boss");
+            PlayerController player = Ready(dataPath, "aunt_boss");
             var music = Heard<ATriggerMusic>();
             Tap(true);
             Engine.Run(1f);
@@ -367,7 +357,7 @@ namespace Egg.Tests
         [Fact]
         public void SkippingTheIntroStartsTheFightAtOnce()
         {
-            PlayerController player = Play("aunt_boss");
+            PlayerController player = Ready(dataPath, "aunt_boss");
             var music = Heard<ATriggerMusic>();
             Tap(true);
             Engine.Run(1f);

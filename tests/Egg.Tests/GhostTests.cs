@@ -39,19 +39,6 @@ namespace Egg.Tests
 
         string GhostPath(string level, string ghost) { return Path.Combine(dataPath, "ghosts", level, ghost + ".ggg"); }
 
-        static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
-
-        /// <summary>The game started with the tutorial played and the ghost setting as given, showing the map.</summary>
-        internal static void BootAfterTheTutorial(string dataPath, bool showGhost = false)
-        {
-            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
-            SaveManager.isSettingsGhost = showGhost;
-            SaveManager.Save();
-            Restart(dataPath);
-            Scenes.Boot();
-            Engine.Run(3f);
-        }
-
         /// <summary>Level 1 loaded after the tutorial, the player warped in.</summary>
         PlayerController Ready(bool showGhost = false)
         {

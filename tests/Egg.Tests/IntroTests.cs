@@ -129,8 +129,7 @@ namespace Egg.Tests
         [Fact]
         public void OnLaterLevelsTheInputTutorialPointsTheWayAndHidesOnceBothSidesWereTappedEnough()
         {
-            PlayTests.StartLevel(dataPath);
-            Engine.Run(1.1f);
+            PlayTests.Ready(dataPath);
             InputTutorialPanel panel = UIController.instance.GetPanel<InputTutorialPanel>();
             Assert.True(panel.gameObject.activeSelf);
 
@@ -154,8 +153,7 @@ namespace Egg.Tests
         [Fact]
         public void TheStickyTutorialStopsTimeUntilItIsClosed()
         {
-            PlayerController player = PlayTests.StartLevel(dataPath);
-            Engine.Run(1.1f);
+            PlayerController player = PlayTests.Ready(dataPath);
             var pauses = new List<bool>();
             Messenger.AddListener<APauseUnpause>(m => pauses.Add(m.paused));
             PlayTests.Tap(true);

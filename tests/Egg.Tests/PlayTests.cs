@@ -12,7 +12,6 @@ using Egg.UI.Game;
 using Egg.UI.Panels;
 using Egg.Utils;
 using Egg.World;
-using SimpleJSON;
 using SollaVik;
 using Start;
 using UnityEngine;
@@ -23,8 +22,8 @@ namespace Egg.Tests
 {
     public class PlayTests : EngineTest
     {
-        private static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
-        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+        internal static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
+        internal static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
 
         private PlayerController StartLevel() { return StartLevel(dataPath); }
 
@@ -36,19 +35,22 @@ namespace Egg.Tests
             return LevelLoaded();
         }
 
-        /// <summary>The game started with the tutorial played, and the level's start panel open on the map.</summary>
-        internal static void OpenLevel(string dataPath, string level)
+        /// <summary>The game started with the tutorial played and the ghost setting as given, showing the map.</summary>
+        internal static void BootAfterTheTutorial(string dataPath, bool showGhost = false)
         {
-            JSONNode tutorial = SaveManager.GetLevelData("tutorial");
-            SaveManager.SetIsActivated(tutorial, true);
-            tutorial["highscoreTime"].AsFloat = 40f;
-            bool reveal = false;
-            SaveManager.CheckUnlockNewLevel(ref reveal);
+            SaveManager.GetLevelData("tutorial")["highscoreTime"].AsFloat = 40f;
+            SaveManager.isSettingsGhost = showGhost;
             SaveManager.Save();
             Restart(dataPath);
-
             Scenes.Boot();
             Engine.Run(3f);
+        }
+
+        /// <summary>The game started with the tutorial played and the level open, and the level's start panel open on the map.</summary>
+        internal static void OpenLevel(string dataPath, string level)
+        {
+            SaveManager.SetIsActivated(SaveManager.GetLevelData(level), true);
+            BootAfterTheTutorial(dataPath);
             Engine.Click(GameObject.Find(level));
             Engine.Run(1.5f);
         }
@@ -59,10 +61,10 @@ namespace Egg.Tests
             return PlayerController.instance;
         }
 
-        /// <summary>A level started and the player warped in, waiting for the first tap.</summary>
-        private PlayerController Ready()
+        /// <summary>A level (level 1) started from the map and the player warped in, waiting for the first tap.</summary>
+        internal static PlayerController Ready(string dataPath, string level = "level_01")
         {
-            PlayerController player = StartLevel();
+            PlayerController player = StartLevel(dataPath, level);
             Engine.Run(1.1f);
             return player;
         }
@@ -89,14 +91,6 @@ namespace Egg.Tests
             Tap(true, 0.3f);
             RunTo(player, LevelScenes.GoalAt.x - 1f);
             Engine.Step(10);
-        }
-
-        /// <summary>Level 1: a jump from the start onto the egg on the perch, until the player has its sticky puke.</summary>
-        internal static void ToTheStickyEgg(PlayerController player)
-        {
-            Tap(true);
-            Tap(true, 0.3f);
-            for (int i = 0; i < 300 && player.currentPukeType != PukeType.Sticky; i++) Engine.Step();
         }
 
         /// <summary>Level 1: over the pit, up onto the step, and from there onto the rocket egg on the ledge, until the player has the rocket.</summary>
@@ -145,7 +139,7 @@ namespace Egg.Tests
         [Fact]
         public void TapsOnTheRightAndLeftHalvesRunAndTurnThePlayer()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Run(0.5f);
             float x = player.transform.position.x;
@@ -162,7 +156,7 @@ namespace Egg.Tests
         [Fact]
         public void ATapOnTheFacingSideJumpsAndThePlayerLandsOnTheGround()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             RunTo(player, 5.3f);
             Tap(true, 0.3f);
@@ -179,7 +173,7 @@ namespace Egg.Tests
         [Fact]
         public void ThePlayerSlidesDownAWallAndJumpsOffIt()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(false);
             Engine.Run(0.8f);
             Assert.Equal(CharacterStates.GilbertWallIdle, player.currentState);
@@ -202,7 +196,7 @@ namespace Egg.Tests
         [Fact]
         public void FallingIntoThePitPlaysTheDeathAndRespawnsAtTheLastCheckpoint()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var kills = new List<KillType>();
             Messenger.AddListener<CTriggerPlayerDeath>(m => kills.Add(m.killtype));
             var events = new List<CharacterAnimatorEvent>();
@@ -224,7 +218,7 @@ namespace Egg.Tests
         [Fact]
         public void AtTheGoalTheScorePanelCountsThePenaltiesAndPostsTheScore()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var completed = Heard<NLevelCompleted>();
             var scores = Heard<NNewScoreData>();
             var posted = new List<float>();
@@ -283,9 +277,7 @@ namespace Egg.Tests
         [Fact]
         public void EveryEggAndFiftyCoinsOfARunPastEachPropEarnThreeStarsNoAddedTimeAndTheCompletionistAchievements()
         {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
-            PlayerController player = StartLevel(dataPath, "level_03");
-            Engine.Run(1.1f);
+            PlayerController player = Ready(dataPath, "level_03");
             var stars = new List<int>();
             var times = new List<float>();
             Messenger.AddListener<NPostScore>(m => { stars.Add(m.numStars); times.Add(m.timeScore); });
@@ -321,7 +313,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsRetryButtonReplaysTheLevel()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -338,7 +330,7 @@ namespace Egg.Tests
         [Fact]
         public void TheScorePanelsNextButtonGoesBackToTheMapWithTheNextLevelChosen()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             PlayToTheGoal(player);
             Engine.Run(3f);
 
@@ -354,7 +346,7 @@ namespace Egg.Tests
         [Fact]
         public void PauseStopsTimeShowsTheRunAndContinues()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Run(1.8f);
             Engine.Key(KeyCode.Escape, true);
@@ -380,7 +372,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesRestartButtonReplaysTheLevelAtFullSpeed()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             Tap(true);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
@@ -398,7 +390,7 @@ namespace Egg.Tests
         [Fact]
         public void PausesMenuButtonGoesBackToTheMap()
         {
-            Ready();
+            Ready(dataPath);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
             Engine.Run(1f);
 
@@ -422,7 +414,7 @@ namespace Egg.Tests
         [Fact]
         public void SettingsOpenOverThePausePanelTheGameStaysPausedAndTheGameTimerShowsOnlyWithItsSetting()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
             Tap(true);
             Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);

@@ -19,16 +19,12 @@ namespace Egg.Tests
     public class PropsTests : EngineTest
     {
         private static GameUI Game { get { return UIController.instance.GetComponentInChildren<GameUI>(true); } }
-        private static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
         private static Transform Find(string name) { return GameObject.Find(name).transform; }
 
         /// <summary>Level 3, opened in the save, started from the map; the player warped in.</summary>
         private PlayerController Ready()
         {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_03"), true);
-            PlayerController player = StartLevel(dataPath, "level_03");
-            Engine.Run(1.1f);
-            return player;
+            return PlayTests.Ready(dataPath, "level_03");
         }
 
         /// <summary>The player put at a place of the level, feet first.</summary>
@@ -72,9 +68,7 @@ namespace Egg.Tests
         [Fact]
         public void TheSuperSecretMarksTheLevelsSecretInTheSaveAndItsLetterIsHiddenOnAScorePanelWithoutIt()
         {
-            PlayerController first = StartLevel(dataPath);
-            Engine.Run(1.1f);
-            PlayToTheGoal(first);
+            PlayToTheGoal(PlayTests.Ready(dataPath));
             Engine.Run(6f);
             Assert.False(UIController.instance.GetPanel<ScorePanel>().secret.lblBalloonLetter.gameObject.activeInHierarchy);
 

@@ -22,13 +22,6 @@ namespace Egg.Tests
 
         private static WorldPuke[] Stains() { return Object.FindObjectOfType<WorldPukeParent>().GetComponentsInChildren<WorldPuke>(); }
         private static DynamicPukePool Pool() { return Object.FindObjectOfType<DynamicPukePool>(); }
-        /// <summary>Level 1 started and the player warped in, waiting for the first tap.</summary>
-        private PlayerController Ready()
-        {
-            PlayerController player = StartLevel(dataPath);
-            Engine.Run(1.1f);
-            return player;
-        }
 
         /// <summary>Runs left to the wall and jumps up along it, the finger held while the player rises.</summary>
         private static void JumpAtTheWall()
@@ -42,7 +35,7 @@ namespace Egg.Tests
         [Fact]
         public void JumpingPukesStainsTheWallAndGroundAndClearingTheWorldPukeTakesThemAway()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var puking = new List<bool>();
             Messenger.AddListener<NTogglePlayerPuke>(m => puking.Add(m.isStarting));
             JumpAtTheWall();
@@ -62,7 +55,7 @@ namespace Egg.Tests
         [Fact]
         public void FootstepsStopInTheAirAndAfterALandingAndATurnGoOnWithTheSoundOfThePukeOnTheGround()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var steps = new List<PukeType>();
             Messenger.AddListener<AFootstep>(m => steps.Add(m.groundPuke));
             Tap(true);
@@ -86,7 +79,7 @@ namespace Egg.Tests
         [Fact]
         public void TheStickyEggsPukeHoldsThePlayerOnTheWallAndUnderTheLedgeAndRestainsTheWall()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             JumpAtTheWall();
             Assert.All(Stains(), s => Assert.Equal(PukeType.Normal, s.pukeType));
             int normalOnTheWall = Stains().Count(s => s.transform.position.x == LevelScenes.WallAt);
@@ -136,9 +129,7 @@ namespace Egg.Tests
         [Fact]
         public void TheCheckpointGivesBackThePukeThePlayerHadThere()
         {
-            SaveManager.SetIsActivated(SaveManager.GetLevelData("level_02"), true);
-            PlayerController player = StartLevel(dataPath, "level_02");
-            Engine.Run(1.1f);
+            PlayerController player = Ready(dataPath, "level_02");
             // Fire from the egg behind the start, past the burnt enemy and the checkpoint, rainbow
             // from the egg past the pit, and back into the pit.
             EnemyTests.BurnTheEnemy(player);
@@ -156,7 +147,7 @@ namespace Egg.Tests
         [Fact]
         public void PukeFillsThePitsPoolThePlayerSwimsInItAndItEmptiesOnRespawn()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             DynamicPukePool pool = Pool();
             var full = Heard<NPoolFull>();
             var swimming = Heard<ASwimming>();
@@ -186,7 +177,7 @@ namespace Egg.Tests
         [Fact]
         public void PukeFillsTheBucketDissolvesTheBlobAndFlipsTheSwitch()
         {
-            PlayerController player = Ready();
+            PlayerController player = Ready(dataPath);
             var bucket = Object.FindObjectOfType<PukeToActivate>();
             GameObject blob = GameObject.Find("Puke blob");
             Animator lamp = GameObject.Find("Puke switch").GetComponent<Animator>();
