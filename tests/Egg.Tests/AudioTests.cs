@@ -36,15 +36,13 @@ namespace Egg.Tests
         /// <summary>The game's last pause or unpause of the sound effects.</summary>
         private string LastPause { get { return System.Array.FindLast(Printed, l => l == "Fabric: PauseSound SFX" || l == "Fabric: UnpauseSound SFX")?.Substring("Fabric: ".Length); } }
 
-        private static GameObject PauseButton { get { return UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject; } }
-
         [Fact]
         public void TheMenuPlaysMenuMusicEachLevelItsTrackAndMusicWithNoTrackTheDefault()
         {
             Ready(dataPath);
             Assert.Equal("Forest", Music);
 
-            Click(PauseButton, 1f);
+            Click(Game.btnPause.gameObject, 1f);
             Click(Pause.btnMainMenu.gameObject, 3f);
             Assert.Equal("Menu", Music);
 
@@ -98,7 +96,7 @@ namespace Egg.Tests
         public void PauseMovesToThePausedSnapshotAndPausesSoundsUntilContinued()
         {
             Ready(dataPath);
-            Click(PauseButton, 1f);
+            Click(Game.btnPause.gameObject, 1f);
             Assert.StartsWith("Paused ", Snapshot);
             Assert.Equal("PauseSound SFX", LastPause);
             Assert.DoesNotContain("Fabric: PauseSound Music", Printed);

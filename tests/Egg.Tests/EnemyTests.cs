@@ -40,8 +40,6 @@ namespace Egg.Tests
             Tap(true);
         }
 
-        private static Transform Hearts { get { return UIController.instance.GetComponentInChildren<GameUI>(true).bossHeartsHolder; } }
-
         // ---- Level02: enemies ----
 
         [Fact]
@@ -217,7 +215,7 @@ namespace Egg.Tests
             var bounces = Heard<CTriggerPlayerBounce>();
             player.transform.position = new Vector3(EnemyLevel.PunkerAt.x - 10f, 0f);
             Engine.Run(0.5f);
-            Assert.Equal(3, Hearts.childCount);
+            Assert.Equal(3, Game.bossHeartsHolder.childCount);
             Assert.Equal(CharacterStates.PunkerGuyHeadbang, punker.currentState);
 
             Engine.Run(1.5f);
@@ -231,7 +229,7 @@ namespace Egg.Tests
             Assert.Equal(2, lives[0].numLives);
             Assert.Equal(CharacterStates.PunkerGuyGetHit, punker.currentState);
             Engine.Run(0.5f);
-            var hearts = Hearts.GetComponentsInChildren<BossHeartUI>();
+            var hearts = Game.bossHeartsHolder.GetComponentsInChildren<BossHeartUI>();
             Assert.False(hearts[2].activeHeart.activeSelf);
             Assert.True(hearts[0].activeHeart.activeSelf && hearts[1].activeHeart.activeSelf);
             Assert.False(punker.IsDead);
@@ -350,7 +348,7 @@ namespace Egg.Tests
             Assert.Equal((Vector3)AuntBossLevel.AuntAt, AuntBoss.Instance.transform.position);
             // Started once, by her intro: a squish kills her once.
             Assert.Single(AuntBoss.Instance.controller.OnSquish.GetInvocationList(), d => d.Target == (object)AuntBoss.Instance);
-            Assert.Equal(2, Hearts.childCount);
+            Assert.Equal(2, Game.bossHeartsHolder.childCount);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -161,16 +161,7 @@ namespace Egg.Tests
 
             UIController.instance.Show<StickyTutorialPanel>();
             Engine.Run(1f);
-            Assert.Equal(0f, Time.timeScale);
-            float x = player.transform.position.x;
-            Engine.Run(1f);
-            Assert.Equal(x, player.transform.position.x);
-
-            Engine.Click(sticky.btnClose.gameObject);
-            Engine.Run(1.5f);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.False(sticky.gameObject.activeSelf);
-            Assert.True(player.transform.position.x > x);
+            PlayTests.PausedUntilClosed(player, sticky.gameObject, sticky.btnClose.gameObject);
             Assert.Equal(new[] { true, false }, pauses);
         }
 

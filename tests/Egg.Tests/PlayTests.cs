@@ -24,6 +24,22 @@ namespace Egg.Tests
     {
         internal static ScorePanel Score { get { return UIController.instance.GetPanel<ScorePanel>(); } }
         internal static PauseGamePanel Pause { get { return UIController.instance.GetPanel<PauseGamePanel>(); } }
+        internal static GameUI Game { get { return UIController.instance.GetComponentInChildren<GameUI>(true); } }
+
+        /// <summary>The game stays paused and the player still until the panel's close button; then the panel goes and he runs on.</summary>
+        internal static void PausedUntilClosed(PlayerController player, GameObject panel, GameObject close)
+        {
+            Assert.Equal(0f, Time.timeScale);
+            float x = player.transform.position.x;
+            Engine.Run(1f);
+            Assert.Equal(x, player.transform.position.x);
+
+            Engine.Click(close);
+            Engine.Run(1.5f);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(panel.activeSelf);
+            Assert.True(player.transform.position.x > x);
+        }
 
         private PlayerController StartLevel() { return StartLevel(dataPath); }
 
@@ -353,20 +369,11 @@ namespace Egg.Tests
             Engine.Step();
             Engine.Key(KeyCode.Escape, false);
             Engine.Run(1f);
-            Assert.Equal(0f, Time.timeScale);
             Assert.True(Pause.gameObject.activeSelf);
             Assert.Equal(UIController.instance.GetCurrentGameTime().FormatTimeToString(), Pause.txtCurrentTime.text);
             Assert.Equal("--:--", Pause.txtBestTime.text);
             Assert.Equal("1", Pause.txtCoins.text);
-            float x = player.transform.position.x;
-            Engine.Run(1f);
-            Assert.Equal(x, player.transform.position.x);
-
-            Engine.Click(Pause.btnContinue.gameObject);
-            Engine.Run(1.5f);
-            Assert.Equal(1f, Time.timeScale);
-            Assert.False(Pause.gameObject.activeSelf);
-            Assert.True(player.transform.position.x > x);
+            PausedUntilClosed(player, Pause.gameObject, Pause.btnContinue.gameObject);
         }
 
         [Fact]
@@ -374,7 +381,7 @@ namespace Egg.Tests
         {
             PlayerController player = Ready(dataPath);
             Tap(true);
-            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Click(Game.btnPause.gameObject);
             Engine.Run(1f);
             Assert.Equal(0f, Time.timeScale);
 
@@ -391,7 +398,7 @@ namespace Egg.Tests
         public void PausesMenuButtonGoesBackToTheMap()
         {
             Ready(dataPath);
-            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Click(Game.btnPause.gameObject);
             Engine.Run(1f);
 
             Engine.Click(Pause.btnMainMenu.gameObject);
@@ -415,9 +422,9 @@ namespace Egg.Tests
         public void SettingsOpenOverThePausePanelTheGameStaysPausedAndTheGameTimerShowsOnlyWithItsSetting()
         {
             PlayerController player = Ready(dataPath);
-            GameTimer timer = UIController.instance.GetComponentInChildren<GameUI>(true).gameTimer;
+            GameTimer timer = Game.gameTimer;
             Tap(true);
-            Engine.Click(UIController.instance.GetComponentInChildren<GameUI>(true).btnPause.gameObject);
+            Engine.Click(Game.btnPause.gameObject);
             Engine.Run(1f);
             float x = player.transform.position.x;
             Assert.False(timer.gameObject.activeSelf);
@@ -451,7 +458,7 @@ namespace Egg.Tests
             Engine.Click(GameObject.Find("btnPlay"));
             PlayerController player = LevelLoaded();
             Engine.Run(1.1f);
-            GameCountdownTimer countdown = UIController.instance.GetComponentInChildren<GameUI>(true).gameCountdownTimer;
+            GameCountdownTimer countdown = Game.gameCountdownTimer;
             var egg = GameObject.Find("Rocket egg").GetComponent<AbilityEnemy>();
             var ability = Heard<CTriggerNewPlayerAbility>();
             ToTheRocket(player);

@@ -18,7 +18,6 @@ namespace Egg.Tests
     /// <summary>Level03's pickups, props and puzzles.</summary>
     public class PropsTests : EngineTest
     {
-        private static GameUI Game { get { return UIController.instance.GetComponentInChildren<GameUI>(true); } }
         private static Transform Find(string name) { return GameObject.Find(name).transform; }
 
         /// <summary>Level 3, opened in the save, started from the map; the player warped in.</summary>
