@@ -59,6 +59,7 @@ public class OutroChicken : ExposedBehaviour
         else if(Bottoms.Length == 1)
         {
             Bottom = Bottoms [0];
+            Bottom.gameObject.SetActive(true);
         }
 
         // top
@@ -77,6 +78,7 @@ public class OutroChicken : ExposedBehaviour
         else if(Tops.Length == 1)
         {
             Top = Tops [0];
+            Top.gameObject.SetActive(true);
         }
 
         UpdatePositions();
@@ -88,11 +90,11 @@ public class OutroChicken : ExposedBehaviour
     /// </summary>
     void UpdatePositions()
     {
-        head.transform.position = Top.connectPoint.transform.position;
-        head.transform.rotation = Top.connectPoint.transform.rotation;
-
         Top.transform.position = Bottom.connectPoint.transform.position;
         Top.transform.rotation = Bottom.connectPoint.transform.rotation;
+
+        head.transform.position = Top.connectPoint.transform.position;
+        head.transform.rotation = Top.connectPoint.transform.rotation;
 
     }
 

@@ -177,18 +177,27 @@ namespace Egg.Tests
             outroStarts.Invoke();
             var bottoms = new HashSet<OutroChickenPart>();
             var tops = new HashSet<OutroChickenPart>();
+            bool headOnTop = true;
             for (int i = 0; i < 180; i++)
             {
                 Engine.Step();
                 bottoms.Add(chicken.Bottom);
                 tops.Add(chicken.Top);
+                headOnTop &= chicken.head.position == chicken.Top.connectPoint.position;
             }
             Assert.Equal(2, bottoms.Count);
             Assert.Equal(2, tops.Count);
             Assert.Equal(new[] { chicken.Bottom }, chicken.Bottoms.Where(b => b.gameObject.activeSelf));
             Assert.Equal(new[] { chicken.Top }, chicken.Tops.Where(t => t.gameObject.activeSelf));
             Assert.Equal(chicken.Bottom.connectPoint.position, chicken.Top.transform.position);
-            Assert.Equal(chicken.Top.connectPoint.position, chicken.head.position);
+            Assert.True(headOnTop);
+
+            // With one part of each, that part stays shown.
+            chicken.Bottoms = new[] { chicken.Bottom };
+            chicken.Tops = new[] { chicken.Top };
+            Engine.Run(3f);
+            Assert.True(chicken.Bottom.gameObject.activeSelf);
+            Assert.True(chicken.Top.gameObject.activeSelf);
         }
     }
 }
