@@ -176,6 +176,9 @@ namespace Egg
         void OnSkipIntro(CSkipIntro msg) 
         {
             Messenger.RemoveListener<CSkipIntro>(OnSkipIntro);
+            Messenger.RemoveListener<NSimpleAnimatorEvent>(OnAnimationEvent);
+            player.transform.DOKill();
+            CameraSystem.CameraController.Instance.transform.DOKill();
             Animator[] animators = cutsceneParent.GetComponentsInChildren<Animator>();
             foreach (Animator anim in animators)
             {

@@ -370,6 +370,23 @@ namespace Egg.Tests
         }
 
         [Fact]
+        public void ASkipDuringThePlayersFlightInStopsItAndTheAuntStillFliesAllTheWayIn()
+        {
+            PlayerController player = Ready(dataPath, "aunt_boss");
+            Tap(true);
+            for (int i = 0; i < 600 && player.gameObject.activeSelf; i++) Engine.Step();
+            for (int i = 0; i < 600 && !player.gameObject.activeSelf; i++) Engine.Step();
+            // The button's press takes 0.4 s of the 0.5 s flight.
+            Engine.Click(UIController.instance.GetPanel<FramePanel>().btnSkip.gameObject);
+            Engine.Run(1f);
+            Assert.False(AuntBoss.Instance.enabled);
+            Engine.Run(2f);
+            Assert.True(AuntBoss.Instance.enabled);
+            Assert.Equal((Vector3)AuntBossLevel.AuntAt, AuntBoss.Instance.transform.position);
+            Assert.Equal((Vector3)AuntBossLevel.PlayerAt, player.transform.position);
+        }
+
+        [Fact]
         public void ACaughtRainbowEggShieldsThePlayerAndKnocksHerEggsBackAtHer()
         {
             PlayerController player = ToTheFight();
