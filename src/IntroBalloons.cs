@@ -19,7 +19,7 @@ public class IntroBalloons : MonoBehaviour
 		component.eulerAngles = new Vector3(0f, 0f, Random.value * 360f);
 		// Falls 4000 units over 10 to 14 s with the default values.
 		component.DOMoveY(component.transform.position.y - 4000f, duration + Random.value * randomAdd).SetEase(Ease.Linear);
-		component.DORotate(new Vector3(0f, 0f, component.eulerAngles.y + rotation * Random.value - rotation / 2f), duration + Random.value * randomAdd);
+		component.DORotate(new Vector3(0f, 0f, component.eulerAngles.z + rotation * Random.value - rotation / 2f), duration + Random.value * randomAdd);
 	}
 
 	private void OnDisable()

@@ -115,10 +115,12 @@ public class IntroMovieController : MonoBehaviour
 
 
         // The intro coroutine starts when the level-loaded message arrives, not in Start.
-        Messenger.AddListener<NLevelLoaded>((m) =>
-        {
-            StartCoroutine(IntroCoroutine());
-        });
+        Messenger.AddListener<NLevelLoaded>(OnLevelLoaded);
+    }
+
+    private void OnLevelLoaded(NLevelLoaded m)
+    {
+        StartCoroutine(IntroCoroutine());
     }
 
     private void OnClickStartHandler(BasicButton btn)
@@ -354,7 +356,7 @@ public class IntroMovieController : MonoBehaviour
     {
         // Stops tweens on this transform from running once the component is destroyed.
         transform.DOKill();
-
+        Messenger.RemoveListener<NLevelLoaded>(OnLevelLoaded);
     }
 
     public void StartIntro()

@@ -57,7 +57,6 @@ namespace Egg.Controllers {
 		}
 
 		private void OnGameManagerLoaded(NGameManagerLoaded msg) {
-			_tutorialPanel = UIController.instance.GetPanel<InputTutorialPanel>();
 			PlayerInputController.instance.isAcceptingInput = false;
 			StartCoroutine("StartIntro");
 		}
@@ -75,6 +74,7 @@ namespace Egg.Controllers {
 				yield return null;
 			while(UIController.instance == null)
 				yield return null;
+			_tutorialPanel = UIController.instance.GetPanel<InputTutorialPanel>();
 
 			yield return new WaitForSeconds(0.5f);
 			skipPuke.SetActive(false);
