@@ -416,27 +416,27 @@ public class Controller2D : RaycastController
             case Direction.Up:
                 GetHitData(distance, Vector2.up,
                                      raycastOrigins.topLeft + Vector2.right * offsett.x,
-                                     verticalRayCount, Vector2.right * verticalRaySpacing, out data, filter);
+                                     verticalRayCount, Vector2.right * verticalRaySpacing, out data, mask, filter);
                 break;
             case Direction.Down:
                 GetHitData(distance, Vector2.down,
                                      raycastOrigins.bottomLeft + Vector2.right * offsett.x,
-                                     verticalRayCount, Vector2.right * verticalRaySpacing, out data, filter);
+                                     verticalRayCount, Vector2.right * verticalRaySpacing, out data, mask, filter);
                 break;
             case Direction.Left:
                 GetHitData(distance, Vector2.left,
                                      raycastOrigins.bottomLeft + Vector2.up * offsett.y,
-                                     horizontalRayCount, Vector2.up * horizontalRaySpacing, out data, filter);
+                                     horizontalRayCount, Vector2.up * horizontalRaySpacing, out data, mask, filter);
                 break;
             case Direction.Right:
                 GetHitData(distance, Vector2.right,
                                      raycastOrigins.bottomRight + Vector2.up * offsett.y,
-                                     horizontalRayCount, Vector2.up * horizontalRaySpacing, out data, filter);
+                                     horizontalRayCount, Vector2.up * horizontalRaySpacing, out data, mask, filter);
                 break;
         }
     }
 
-    private void GetHitData(float dist, Vector2 dir, Vector2 orig, int count, Vector2 raySpace, out HitData data, Collider2D filter = null)
+    private void GetHitData(float dist, Vector2 dir, Vector2 orig, int count, Vector2 raySpace, out HitData data, LayerMask mask, Collider2D filter = null)
     {
         if (dir.sqrMagnitude != 1)
         {
@@ -454,7 +454,7 @@ public class Controller2D : RaycastController
 
         for (int i = 0; i < count; i++)
         {
-            RaycastHit2D hit = Physics2D.Raycast(orig, dir, dist, collisionMask);
+            RaycastHit2D hit = Physics2D.Raycast(orig, dir, dist, mask);
             Debug.DrawRay(orig, dir * dist, Color.red);
 
             // A ray starting inside a collider reports distance 0; such hits are skipped, as are

@@ -84,6 +84,9 @@ namespace UnityEngine
         /// <summary>Host input: a finger goes down (or moves) at a screen position, or lifts; seen from the next frame.</summary>
         public static void Touch(int fingerId, Vector2 position, bool pressed) { Input.QueueTouch(fingerId, position, pressed); }
 
+        /// <summary>Host input: the system cancels a finger's touch; seen from the next frame.</summary>
+        public static void CancelTouch(int fingerId) { Input.QueueCancel(fingerId); }
+
         /// <summary>Host input: a key goes down or up; seen from the next frame.</summary>
         public static void Key(KeyCode key, bool pressed) { Input.QueueKey(key, pressed); }
 

@@ -23,11 +23,13 @@ namespace UnityEngine
         private static readonly Dictionary<int, KeyValuePair<Vector2, bool>> queued = new Dictionary<int, KeyValuePair<Vector2, bool>>();
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         private static readonly Dictionary<KeyCode, bool> queuedKeys = new Dictionary<KeyCode, bool>();
+        private static readonly HashSet<int> canceled = new HashSet<int>();
 
-        internal static void Reset() { current.Clear(); queued.Clear(); held.Clear(); down.Clear(); queuedKeys.Clear(); }
+        internal static void Reset() { current.Clear(); queued.Clear(); held.Clear(); down.Clear(); queuedKeys.Clear(); canceled.Clear(); }
 
         internal static void QueueTouch(int fingerId, Vector2 position, bool pressed) { queued[fingerId] = new KeyValuePair<Vector2, bool>(position, pressed); }
         internal static void QueueKey(KeyCode key, bool pressed) { queuedKeys[key] = pressed; }
+        internal static void QueueCancel(int fingerId) { canceled.Add(fingerId); }
 
         internal static void NextFrame()
         {
@@ -47,6 +49,9 @@ namespace UnityEngine
                 current[index] = touch;
             }
             queued.Clear();
+            for (int i = 0; i < current.Count; i++)
+                if (canceled.Contains(current[i].fingerId)) { Touch t = current[i]; t.phase = TouchPhase.Canceled; current[i] = t; }
+            canceled.Clear();
             down.Clear();
             foreach (var k in queuedKeys)
             {

@@ -167,6 +167,17 @@ namespace Egg.Tests
             Assert.Equal(-1, player.WalkDirection);
             Assert.True(player.transform.position.x < x - 1f);
             Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+
+            // A touch the system cancels releases its side; one on the pause button does not steer.
+            var presses = new List<bool>();
+            Messenger.AddListener<CTriggerRightInput>(m => presses.Add(m.isKeyDown));
+            Engine.Touch(1, new Vector2(960f, 360f), true);
+            Engine.Step();
+            Engine.CancelTouch(1);
+            Engine.Step();
+            Engine.Touch(2, Game.btnPause.transform.position, true);
+            Engine.Step();
+            Assert.Equal(new[] { true, false }, presses);
         }
 
         [Fact]
@@ -184,6 +195,11 @@ namespace Egg.Tests
             Assert.Equal(0f, player.transform.position.y, 2);
             Assert.True(player.controller.collisions.below);
             Assert.Equal(CharacterStates.GilbertRun, player.currentState);
+            // A ground query finds the ground only through a mask holding its layer.
+            player.controller.GetHitDirection(Controller2D.Direction.Down, 0.1f, out Controller2D.HitData ground, 1 << LevelScenes.GroundLayer);
+            player.controller.GetHitDirection(Controller2D.Direction.Down, 0.1f, out Controller2D.HitData ui, LayerMaskUtils.uiMask);
+            Assert.True(ground.hit);
+            Assert.False(ui.hit);
         }
 
         [Fact]

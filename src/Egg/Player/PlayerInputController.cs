@@ -103,8 +103,8 @@ namespace Egg.Player
         #region Event Handlers
         void HandleTouch(int fingerID, Vector2 position, TouchPhase phase)
         {
-            // Only Began and Ended are handled; Moved, Stationary and Canceled phases send
-            // nothing.
+            // Only Began, Ended and Canceled are handled; a canceled touch is released like an
+            // ended one. Moved and Stationary phases send nothing.
             if (phase == TouchPhase.Began)
             {
                 // A press that starts on an interface element is dropped and both tracked fingers
@@ -112,7 +112,7 @@ namespace Egg.Player
                 if (HasHitUI(position)) return;
                 OnPressDown(fingerID, position);
             }
-            else if (phase == TouchPhase.Ended)
+            else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
             {
                 OnPressUp(fingerID, position);
             }
@@ -228,7 +228,7 @@ namespace Egg.Player
 
                 // Only hits on the ui layer count, and objects tagged to ignore clicks let the
                 // touch through to steering.
-                if (result.gameObject.layer == LayerMaskUtils.uiMask)
+                if (LayerMaskUtils.Contains(LayerMaskUtils.uiMask, result.gameObject.layer))
                 {
                     if (!result.gameObject.CompareTag("UI/Ignore Clicks"))
                     {

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Egg.Utils {
   public class LayerMaskUtils {
 
-    public static LayerMask defaultMask = LayerMask.NameToLayer("Default");
-    public static LayerMask uiMask = LayerMask.NameToLayer("UI");
+    public static LayerMask defaultMask = 1 << LayerMask.NameToLayer("Default");
+    public static LayerMask uiMask = 1 << LayerMask.NameToLayer("UI");
 
     public static int CreateOnlyIncluding(params int[] layers) {
       return CreateMask(layers);
