@@ -61,10 +61,6 @@ namespace Egg
 			awakePosition = transform.position;
 			awakeRotation = transform.rotation;
 			awakeScale = transform.localScale;
-			// These messages are static and shared, so the entity field holds whichever entity
-			// last set it.
-			enabledMessage.entity = this;
-			disabledMessage.entity = this;
 			_isDead = false;
 		}
 
@@ -76,8 +72,6 @@ namespace Egg
 			awakePosition = transform.position;
 			awakeRotation = transform.rotation;
 			awakeScale = transform.localScale;
-			enabledMessage.entity = this;
-			disabledMessage.entity = this;
 		}
 		#endregion
 
@@ -170,12 +164,15 @@ namespace Egg
 			transform.localScale = awakeScale;
 
 			gameObject.SetActive(true);
+			// The messages are static and shared, so each dispatch names its entity.
+			enabledMessage.entity = this;
 			Messenger.Dispatch(enabledMessage);
 		}
 
 		protected virtual void Disable()
 		{
 			// The message goes out while the object is still active.
+			disabledMessage.entity = this;
 			Messenger.Dispatch(disabledMessage);
 			gameObject.SetActive(false);
 		}
@@ -223,7 +220,8 @@ namespace Egg
 			// Components outside the old root are kept as they are.
 			if (!oldComponent.transform.IsChildOf(oldTarget)) return oldComponent;
 
-			return GetNewTransform(newTarget, oldTarget, oldComponent.transform).GetComponent<T>();
+			Transform newTransform = GetNewTransform(newTarget, oldTarget, oldComponent.transform);
+			return newTransform == null ? null : newTransform.GetComponent<T>();
 		}
 
 		protected static Transform GetNewTransform(Transform newTarget, Transform oldTarget, Transform oldTransform)
@@ -231,6 +229,7 @@ namespace Egg
 			if (oldTransform == null) return null;
 
 			if (!oldTransform.IsChildOf(oldTarget)) return oldTransform;
+			if (oldTransform == oldTarget) return newTarget;
 
 			path = string.Empty;
 			parent = oldTransform.parent;

@@ -1,4 +1,5 @@
 using System;
+using Egg.Characters;
 using Egg.Helpers;
 using SollaVik;
 using UnityEngine;
@@ -69,6 +70,22 @@ namespace Egg.Tests
             Assert.Equal(3, ghost.GetComponent<SpriteRenderer>().sortingOrder);
             Assert.Null(ghost.GetComponent<BoxCollider2D>());
             Assert.NotNull(prefab.GetComponent<BoxCollider2D>());
+        }
+
+        [Fact]
+        public void SuperPrefabLoaderPutsItsPrefabInPlaceOfAPlaceholderTheKillListsNameAsWell()
+        {
+            Load(() =>
+            {
+                var enemy = new GameObject("Enemy").AddComponent<Enemy>();
+                enemy.gameObject.AddComponent<Animator>();
+                var placeholder = new GameObject("Graphics");
+                placeholder.transform.SetParent(enemy.transform);
+                enemy.deactivateOnKillObjects = new[] { placeholder.transform };
+                enemy.gameObject.AddComponent<SuperPrefabLoader>().data.Add(new SuperPrefabLoader.SuperPrefabData { sceneObject = placeholder, prefab = Engine.Prefab(new GameObject("Graphics")) });
+            });
+            var loaded = GameObject.Find("Enemy").GetComponent<Enemy>();
+            Assert.Same(loaded.transform.GetChild(0), loaded.deactivateOnKillObjects[0]);
         }
     }
 }

@@ -96,6 +96,10 @@ namespace Egg.Tests
             var killed = Heard<NEnemyKilled>();
             var respawned = new List<Enemy>();
             Messenger.AddListener<NEnemyRespawned>(m => respawned.Add(m.enemy));
+            var enabled = new List<Entity>();
+            var disabled = new List<Entity>();
+            Messenger.AddListener<NEntityEnabled>(m => enabled.Add(m.entity));
+            Messenger.AddListener<NEntityDisabled>(m => disabled.Add(m.entity));
             StompTheEnemy(player, enemy);
             for (int i = 0; i < 60 && killed.Count == 0; i++) Engine.Step();
             Assert.Same(enemy, killed.Single().enemy);
@@ -105,6 +109,7 @@ namespace Egg.Tests
             Assert.Contains("FirstKill", ProgressTests.SavedAchievements);
             Engine.Run(1.2f);
             Assert.False(enemy.gameObject.activeSelf);
+            Assert.Equal(new Entity[] { enemy }, disabled);
 
             // On into the pit, and back.
             var deaths = Heard<CTriggerPlayerDeath>();
@@ -114,6 +119,8 @@ namespace Egg.Tests
             Assert.True(enemy.gameObject.activeSelf);
             Assert.False(enemy.IsDead);
             Assert.Contains(enemy, respawned);
+            Assert.Contains(enemy, enabled);
+            Assert.Contains(player, enabled);
             Assert.Equal(0, StatsManager.numEnemiesKilledOnCurrentLevel);
             Assert.Empty(Engine.Exceptions);
         }
@@ -257,6 +264,23 @@ namespace Egg.Tests
             Assert.True(player.controller.collisions.below);
             Assert.Empty(lives);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ThePunkerGuyRespawnedWhileStuckCanNoLongerBeHarmed()
+        {
+            PlayerController player = Ready(dataPath, "level_02");
+            var punker = Find<PunkerGuy>("PunkerGuy");
+            var stuns = Heard<CTriggerPlayerStunBounce>();
+            player.transform.position = new Vector3(EnemyLevel.PunkerAt.x - 10f, 0f);
+            Engine.Run(2f);
+            Assert.Equal(CharacterStates.PunkerGuyHeadbangStuck, punker.currentState);
+
+            // As the checkpoint does when the player dies.
+            punker.Respawn();
+            Tap(true);
+            for (int i = 0; i < 120 && stuns.Count == 0; i++) Engine.Step();
+            Assert.Empty(stuns);
         }
 
         // ---- Level02: the mega chicken's legs ----

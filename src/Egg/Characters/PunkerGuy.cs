@@ -127,6 +127,8 @@ namespace Egg.Characters
             _isMovingHorisontally = isPatrollingActive;
             _isMovingVertically = true;
             _isDead = false;
+            _isVulnerable = false;
+            _isHit = false;
             _velocity = Vector3.zero;
             StopUnstuckRoutine();
             _animator.Rebind();

@@ -852,6 +852,7 @@ namespace Egg.Characters.Player {
         protected override void Enable () {
             gameObject.SetActive ( true );
 
+            enabledMessage.entity = this;
             Messenger.Dispatch ( enabledMessage );
         }
 
