@@ -13,6 +13,7 @@ public class MoveWhenAttached : MonoBehaviour
 
     bool _wasAttached = true;
     Tween _tween;
+    Vector3 _fromPosition;
 
     // Use this for initialization
     void Start()
@@ -24,9 +25,9 @@ public class MoveWhenAttached : MonoBehaviour
     {
         var afterPos = point.transform.position;
 
-        var diff = afterPos - transform.position;
+        var diff = afterPos - _fromPosition;
 
-        transform.position = transform.position + diff * percent;
+        transform.position = _fromPosition + diff * percent;
     }
 
     void MoveComplete()
@@ -54,6 +55,7 @@ public class MoveWhenAttached : MonoBehaviour
 					D.Log("Jumped");
                 }
                 _tween.Kill();
+                _fromPosition = transform.position;
                 _tween = DOTween.To(() => 0, (x) =>
                 {
                     MoveUpdate(x, endPoint);
@@ -72,6 +74,7 @@ public class MoveWhenAttached : MonoBehaviour
 					D.Log("Jumped");
                 }
                 _tween.Kill();
+                _fromPosition = transform.position;
                 _tween = DOTween.To(() => 0, (x) =>
                 {
                     MoveUpdate(x, startPoint);

@@ -233,6 +233,7 @@ public class Patroller : MovingGameObject, IRespawnable, ITriggerable
             if (oneshotDone)
             {
                 OnOneshotComplete.Invoke();
+                if (triggerOnComplete != null) triggerOnComplete.ActivateTrigger();
             }
         }
         else if (active)
