@@ -126,6 +126,32 @@ namespace Egg.Tests
         }
 
         [Fact]
+        public void AResetLevelIsWipedAndProgressAfterAResetOrAnOverwriteIsSaved()
+        {
+            SaveManager.Init();
+            Enter("level_01");
+            Post(40f, stars: 2, coins: 5, eggs: 1);
+            SaveManager.ResetLevel(1);
+            JSONNode level = SavedLevel("level_01");
+            Assert.Equal(-1f, level["highscoreTime"].AsFloat);
+            Assert.Equal(0, level["numStars"].AsInt + level["numCoins"].AsInt + level["numEggs"].AsInt + level["numPlayThroughs"].AsInt);
+
+            SaveManager.ResetSaveData();
+            Post(50f, coins: 3);
+            Restart(dataPath);
+            Assert.Equal(50f, SaveManager.GetHighscoreTime(SaveManager.GetLevelData("level_01")));
+            Assert.Equal(3, SaveManager.GetStatNumCoins());
+
+            Enter("level_01");
+            SaveManager.OverwriteSaveData(Saved);
+            Post(45f, coins: 4);
+            Restart(dataPath);
+            Assert.Equal(45f, SaveManager.GetHighscoreTime(SaveManager.GetLevelData("level_01")));
+            Assert.Equal(7, SaveManager.GetStatNumCoins());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void KillsAndCompletionistCountsStartOverOnEachLevelLoad()
         {
             StatsManager.Init();

@@ -221,6 +221,12 @@ namespace Egg.Managers {
             // DeleteAll removes every PlayerPrefs key, not only the save data key.
             PlayerPrefs.DeleteAll();
             _saveData = SimpleJSON.JSON.Parse ( Resources.Load<TextAsset>( SETTINGS_FILENAME ).text );
+			// The cached nodes and lookups are built again from the new data, which Init saves
+			// with the first level open.
+			_hasInited = false;
+			_levelStatPerID.Clear();
+			_achievementStatPerID.Clear();
+			Init();
 		}
 
 		/// <summary>
@@ -265,12 +271,12 @@ namespace Egg.Managers {
 			// SetLowerFloat with -1 replaces any positive time, which returns the level to the
 			// never-finished state.
 			SetLowerFloat( 	node, NODE_HIGHSCORE, 			-1 );
-			SetHigherInt( 	node, NODE_STARS,				0 );
+			SetLowerInt( 	node, NODE_STARS,				0 );
 			SetBool( 		node, NODE_FOUND_SECRET,		false );
-			SetHigherInt( 	node, NODE_COINS,				0 );
-			SetHigherInt( 	node, NODE_EGGS,				0 );
+			SetLowerInt( 	node, NODE_COINS,				0 );
+			SetLowerInt( 	node, NODE_EGGS,				0 );
 			SetBool(		node, NODE_COMPLETIONIST,		false );
-			SetHigherInt( 	node, NODE_PLAY_THROUGHS,		0 );
+			SetLowerInt( 	node, NODE_PLAY_THROUGHS,		0 );
 			SetBool( 		node, NODE_REQUIRED_LEVEL,		false );
 			SetBool( 		node, NODE_REQUIRED_STARS,		false );
 			if (isSaving) { Save(); }
@@ -591,9 +597,14 @@ namespace Egg.Managers {
 		/// </summary>
 		/// <param name="overwriteData">Overwrite data.</param>
 		public static void   OverwriteSaveData( JSONNode overwriteData ) {
-			// The whole tree is replaced and saved at once with logging.
+			// The whole tree is replaced and saved at once with logging, then the cached nodes and
+			// lookups are built again from it.
 			_saveData = overwriteData;
 			Save(true);
+			_hasInited = false;
+			_levelStatPerID.Clear();
+			_achievementStatPerID.Clear();
+			Init();
 		}
 
 		// PlayerPrefs Manipulations
