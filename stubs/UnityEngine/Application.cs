@@ -49,5 +49,6 @@ namespace UnityEngine
         public static IntPtr FindClass(string name) { return IntPtr.Zero; }
         public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) { return IntPtr.Zero; }
         public static int GetStaticIntField(IntPtr clazz, IntPtr fieldID) { return 0; }
+        public static void DeleteLocalRef(IntPtr obj) { }
     }
 }

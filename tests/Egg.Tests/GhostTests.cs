@@ -178,7 +178,8 @@ namespace Egg.Tests
                 Engine.Step(10);
                 Assert.Single(server.Files);
 
-                // A restarted server knows no session: the game's next call gets code 401.
+                // Over half an hour on, a restarted server knows no session: the game's next call gets code 401.
+                Engine.Run(2200f);
                 server = new Servers.GameServer();
                 Backend.Proxy.Serve(Servers.GameServer.Host, server.Answer);
                 GhostFileManager.SubmitReplay("submit2", 20f);
@@ -194,20 +195,28 @@ namespace Egg.Tests
         }
 
         [Fact]
-        public void ADownloadedGhostIsStoredAndRecordedInTheGhostFilesMap()
+        public void ADownloadedGhostIsStoredAndRecordedInTheGhostFilesMapAndARefreshFetchesItAgain()
         {
-            string id = Backend.Game.Keep("download1", "friend", Bytes(Run(3, 5, 7)));
+            string id = Backend.Game.Keep("level_04", "friend", Bytes(Run(3, 5, 7)));
             GhostFileManager.Init();
             GameServerManager.Init();
-            GhostFileManager.DownloadReplay(id, "download1");
+            GhostFileManager.DownloadReplay(id, "level_04");
 
             Engine.Step(10);
             Assert.True(PlayerPrefs.HasKey("GhostFiles"));
-            Assert.Equal(id, JSON.Parse(PlayerPrefs.GetString("GhostFiles"))["download1"]["friend"].Value);
-            SerializerData.Timeline ghost = GhostFileManager.GetReplay("download1", id);
+            Assert.Equal(id, JSON.Parse(PlayerPrefs.GetString("GhostFiles"))["level_04"]["friend"].Value);
+            SerializerData.Timeline ghost = GhostFileManager.GetReplay("level_04", id);
             Assert.Equal(new Vector3(6, 1, 0), ghost.GetPositionAt(1.5f).position);
             Assert.Equal(1, ghost.GetPositionAt(1.5f).animationState);
             Assert.True(ghost.GetPositionAt(1.5f).flipped);
+
+            File.Delete(GhostPath("level_04", id));
+            Restart(dataPath);
+            GhostFileManager.Init();
+            GameServerManager.Init();
+            typeof(GhostFileManager).GetMethod("RefreshLocalFiles", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Engine.Step(10);
+            Assert.True(File.Exists(GhostPath("level_04", id)));
             Assert.Empty(Engine.Exceptions);
         }
 

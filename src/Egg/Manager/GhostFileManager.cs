@@ -83,7 +83,7 @@ namespace Egg.Manager
                 int numLevelNodes = levelNode.Count;
                 for (int n = 0; n < numLevelNodes; n++)
                 {
-                    var tupleNode = levelNode.AsArray[n];
+                    var tupleNode = levelNode[n];
                     D.Log("Update ghost: " + (string)tupleNode + " = " + tupleNode.Value);
                     DownloadReplay((string)tupleNode, levelData.levelID);
                 }

@@ -440,7 +440,8 @@ namespace Egg.Managers
                 D.LogError("auth ::: " + request.error + " " + request.text);
             }
 
-            JSONNode response = JSON.Parse(request.text);
+            // A failed request may leave an empty body, which parses to null.
+            JSONNode response = JSON.Parse(request.text) ?? new JSONClass();
 
             if (response["code"].AsInt != 200)
             {
@@ -459,8 +460,7 @@ namespace Egg.Managers
             System.DateTime epochStart = new System.DateTime(1970, 1, 1, 8, 0, 0, System.DateTimeKind.Utc);
             double timestamp = (System.DateTime.UtcNow - epochStart).TotalSeconds;
             System.Random r = new System.Random();
-            // Convert.ToInt32 overflows once Time.time goes past about 2147 seconds.
-            string id = string.Format("{0:X}", Convert.ToInt32(timestamp)) + "-" + string.Format("{0:X}", Convert.ToInt32(Time.time * 1000000)) + "-" + string.Format("{0:X}", r.Next(1000000000));
+            string id = string.Format("{0:X}", Convert.ToInt32(timestamp)) + "-" + string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000)) + "-" + string.Format("{0:X}", r.Next(1000000000));
             return id;
         }
 
@@ -551,7 +551,9 @@ namespace Egg.Managers
                     D.Log(request.text);
                 }
 
-                JSONNode node = JSON.Parse(request.text);
+                // A failed request may leave an empty body, which parses to null; the callback then
+                // gets an empty node.
+                JSONNode node = JSON.Parse(request.text) ?? new JSONClass();
 
                 // A 401 clears the session, so the next call waits for a new session id.
                 if (node["code"].AsInt == 401)

@@ -54,6 +54,7 @@ namespace Egg.Managers
             IntPtr clazz = AndroidJNI.FindClass("android.os.Build$VERSION");
             IntPtr fieldID = AndroidJNI.GetStaticFieldID(clazz, "SDK_INT", "I");
             int sdkVersion = AndroidJNI.GetStaticIntField(clazz, fieldID);
+            AndroidJNI.DeleteLocalRef(clazz);
             return sdkVersion;
         }
 
