@@ -246,8 +246,13 @@ namespace Egg.Tests
             Assert.Equal(1, scores[0].numCoins);
             Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);
             Assert.Equal("--:--", Score.txtBestScoreTime.text);
+            Transform eggSeconds = Score.starEgg.lblAddedTime.transform;
+            Assert.Equal(Score.starEgg.transform.position, eggSeconds.position);
 
-            Engine.Run(6f);
+            // The missed egg star's added seconds glide up their path to the total, through its middle.
+            var heights = new List<float>();
+            for (int i = 0; i < 360; i++) { Engine.Step(); heights.Add(eggSeconds.position.y); }
+            Assert.Contains(heights.Skip(heights.IndexOf(heights.Min())), y => y > 300f && y < 380f);
             // Three missing eggs cost 90 s, 49 missing coins 49 + 10 s.
             float total = duration + 90 + 59;
             Assert.Equal(total.FormatTimeToString(), Score.txtScoreTime.text);
@@ -309,6 +314,8 @@ namespace Egg.Tests
             Vector3 blockAt = block.transform.position;
             block.GetComponent<PlayerAttachedChecker>().OnStatusChangedEvent.AddListener(held => { if (held) props.Add("block"); });
 
+            // The secret balloon's path goes 300 up from where it starts.
+            Score.secret.movementSpline.AddSplineNode().transform.localPosition = new Vector3(0f, 300f, 0f);
             PlayLevel3(player);
             Assert.Equal(new[] { "trampoline", "pool", "grip", "elevator", "stopped", "dimension", "sticky egg", "block", "goal" }, props.Distinct());
             Assert.True(GameObject.Find("Oneshot Platform").GetComponent<Patroller>().oneshotstarted);
@@ -316,7 +323,10 @@ namespace Egg.Tests
             Assert.Empty(GameObject.Find("Disappearing Bridge").GetComponentsInChildren<BoxCollider2D>());
             float duration = UIController.instance.GetCurrentGameTime();
             Assert.True(duration < 60f);
-            Engine.Run(5f);
+            // Halfway through its 3.5 s the found secret's balloon is halfway up its path.
+            Engine.Run(1.75f);
+            Assert.InRange(Score.secret.balloon.transform.position.y, 400f, 620f);
+            Engine.Run(3.25f);
             Assert.Equal(new[] { 3 }, stars);
             Assert.Equal(new[] { duration }, times);
             Assert.Equal(duration.FormatTimeToString(), Score.txtScoreTime.text);

@@ -52,7 +52,7 @@ namespace Egg.UI.Panels.Score
 			balloon.transform.position = movementSpline.GetPositionOnSpline(0);
 
 			// Drives the balloon along the spline from 0 to 1 over 3.5 s, then hides it.
-			DOTween.To(() => 0, x => ShowUpdate(x), 1, 3.5f).SetDelay(delay).SetEase(Ease.InOutQuad).OnStart(delegate
+			DOTween.To(() => 0f, x => ShowUpdate(x), 1f, 3.5f).SetDelay(delay).SetEase(Ease.InOutQuad).OnStart(delegate
 			{
 				balloon.gameObject.SetActive(true);
 			}).OnComplete(ShowComplete);

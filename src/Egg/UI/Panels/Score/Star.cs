@@ -89,7 +89,7 @@ namespace Egg.UI.Panels.Score
 			{
 				lblAddedTime.gameObject.SetActive(false);
 				lblAddedTime.transform.localScale = Vector3.zero;
-				lblAddedTime.transform.position = _lblAddedTimeOrgPos;
+				lblAddedTime.transform.localPosition = _lblAddedTimeOrgPos;
 
 				counter.rectTransform.anchoredPosition = _counterOrgPos;
 				counter.rectTransform.localScale = Vector2.one;
@@ -166,7 +166,7 @@ namespace Egg.UI.Panels.Score
 
 			// Fades the glow in once, then PlayBgGlowComplete swaps to an endless yoyo pulse held
 			// in the same handle so Reset paths can kill it.
-			_bgTween = DOTween.To(() => 0, x => PlayBgGlowUpdate(x, bgGlowGradient), 1, 0.8f).SetEase(Ease.InQuad).OnStart(delegate
+			_bgTween = DOTween.To(() => 0f, x => PlayBgGlowUpdate(x, bgGlowGradient), 1f, 0.8f).SetEase(Ease.InQuad).OnStart(delegate
 			{
 				bgGlow.gameObject.SetActive(true);
 			}).OnComplete(PlayBgGlowComplete);
@@ -185,13 +185,13 @@ namespace Egg.UI.Panels.Score
 				_bgTween = null;
 			}
 
-			_bgTween = DOTween.To(() => 0, x => PlayBgGlowUpdate(x, bgGlowPulseGradient), 1, 2.6f).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo);
+			_bgTween = DOTween.To(() => 0f, x => PlayBgGlowUpdate(x, bgGlowPulseGradient), 1f, 2.6f).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo);
 		}
 
 		/// <summary>
 		/// Called for steps 1, 2 and 3: the label climbs while the egg count reaches the step,
-		/// otherwise the star flies away. With 1 egg, step 2 flies away and step 3 flies away
-		/// again.
+		/// and the star flies away at the first step it misses. With 1 egg, step 2 flies away and
+		/// step 3 does nothing.
 		/// </summary>
 		private void EggStepCounter(int value)
 		{
@@ -199,7 +199,7 @@ namespace Egg.UI.Panels.Score
 			{
 				counter.UpdateLabel(value);
 			}
-			else
+			else if (counter.resultValue == value - 1)
 			{
 				FlyAway();
 			}
@@ -276,8 +276,7 @@ namespace Egg.UI.Panels.Score
 			Vector3 point = splineAddedTime.SegmentNodes[0].Position;
 			point.y = lblAddedTime.transform.position.y;
 
-			// Reuses _bgTween as its handle, replacing any glow tween stored there.
-			_bgTween = DOTween.To(() => 0, x => MoveAddedTimeToTotalTimeUpdate(x), 1, 1.2f).SetEase(Ease.InOutExpo).OnComplete(MoveAddedTimeToTotalTimeComplete);
+			DOTween.To(() => 0f, x => MoveAddedTimeToTotalTimeUpdate(x), 1f, 1.2f).SetEase(Ease.InOutExpo).OnComplete(MoveAddedTimeToTotalTimeComplete);
 		}
 
 		private void MoveAddedTimeToTotalTimeUpdate(float percent)
