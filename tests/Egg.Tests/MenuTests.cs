@@ -195,8 +195,13 @@ namespace Egg.Tests
             Assert.Equal(LevelDataManager.GetLevelCount(), saved.Count);
             for (int i = 0; i < saved.Count; i++) Assert.True(saved[i]["isActivated"].AsBool);
 
+            int jumps = 0;
+            Messenger.AddListener<AMiniGilbertJump>(msg => jumps++);
             Click("supersecret_rocket");
             Assert.Equal("16: ROCKET", Shown<StartLevelPanel>().lblTitle.text);
+            // The walk from the tutorial lands once on each of the 15 buttons to it, with no jump in place.
+            Engine.Run(10f);
+            Assert.Equal(15, jumps);
             Assert.Empty(Engine.Exceptions);
         }
     }

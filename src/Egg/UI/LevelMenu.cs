@@ -39,6 +39,7 @@ namespace Egg.UI {
         private List<LevelButton> _unlockedLevels = new List<LevelButton>();
         private LevelButton _animatingBtnTarget;
         private LevelButton _currentLvlBtn;
+        private LevelButton _previousLvlBtn;
         public Animator hardcoreTextUnlock;
         public Transform secretUnlockCameraPos;
 
@@ -53,8 +54,8 @@ namespace Egg.UI {
 
         /// <summary>
         /// Rebuilds every button from level data. isForced is passed through to each button and
-        /// skips building the splines. Init subscribes the click handlers again on each call, so a
-        /// second call (as UnlockAllLevels makes) adds them a second time.
+        /// skips building the splines. Init takes off the click handlers of an earlier call (as
+        /// UnlockAllLevels makes) before it subscribes them, so each runs once per click.
         /// </summary>
         public void Init(bool isForced = false) {
             _miniGilbertSprite = miniGilbert.GetComponentInChildren<SpriteRenderer>(true);
@@ -87,7 +88,9 @@ namespace Egg.UI {
                 } // END btn == null
 
                 btn.Init(data, _isFirstLoad, _isTriggeringSecretLevels, isForced);
+                btn.OnClickDirect -= OnClickDirectLevel;
                 btn.OnClickDirect += OnClickDirectLevel;
+                btn.OnClickDelayed -= OnClickLevel;
                 btn.OnClickDelayed += OnClickLevel;
 
                 // Set active level button
@@ -577,6 +580,7 @@ namespace Egg.UI {
             // Stops every tween targeted at this transform, so none of them touch the character
             // after it is destroyed.
             this.transform.DOKill(false);
+            Messenger.RemoveListener<NPreloadingComplete>(OnPreloadingComplete);
         }
 
         /// <summary>
@@ -586,6 +590,7 @@ namespace Egg.UI {
         private void OnClickDirectLevel(Buttons.BasicButton btn) {
             LevelButton lvlBtn = btn.GetComponent<LevelButton>();
             SaveManager.SetCurrentActiveLevel(lvlBtn.levelID);
+            _previousLvlBtn = _currentLvlBtn;
 
             // Disable all hover animations and disable current level.
             int count = levelButtons.Count;
@@ -608,7 +613,7 @@ namespace Egg.UI {
             } else {
                 // A different level waits 0.8s before showing the panel, which leaves time for the
                 // walk to begin.
-                float delay = _currentLvlBtn != lvlBtn ? 0.8f : 0f;
+                float delay = _previousLvlBtn != lvlBtn ? 0.8f : 0f;
                 StartLevelPanel panel = UIController.instance.GetPanel<StartLevelPanel>();
                 panel.SetData(lvlBtn.levelData);
                 // This adds a handler on each click; panel hide is the only path that enables the
