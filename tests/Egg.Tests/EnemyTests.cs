@@ -237,6 +237,25 @@ namespace Egg.Tests
         }
 
         [Fact]
+        public void ThePunkerGuyShowsTheSameHeartsAgainWhenThePlayerComesBackAfterDying()
+        {
+            PlayerController player = Ready(dataPath, "level_02");
+            var deaths = Heard<CTriggerPlayerDeath>();
+            player.transform.position = new Vector3(EnemyLevel.PunkerAt.x - 10f, 0f);
+            Engine.Run(0.5f);
+            var hearts = Game.bossHeartsHolder.GetComponentsInChildren<BossHeartUI>();
+            // Stomped by the legs, and back at the start.
+            player.transform.position = new Vector3(EnemyLevel.LegsAt.x + EnemyLevel.Lanes[1], 0f);
+            Engine.Run(3.5f);
+            Assert.Single(deaths);
+
+            player.transform.position = new Vector3(EnemyLevel.PunkerAt.x - 10f, 0f);
+            Engine.Run(0.5f);
+            Assert.Equal(3, hearts.Length);
+            Assert.Equal(hearts, Game.bossHeartsHolder.GetComponentsInChildren<BossHeartUI>());
+        }
+
+        [Fact]
         public void RunningIntoThePunkerGuyWhileHeIsStuckBouncesThePlayerOffStunned()
         {
             PlayerController player = Ready(dataPath, "level_02");

@@ -212,6 +212,8 @@ namespace Egg.UI {
 		/// new ones at 0.3 and 0.4.
 		/// </summary>
 		private void OnShowBossLives(CBossLivesShowUI msg) {
+			PoolActiveHearts();
+			_currentHearts.Clear();
 			float d = 0f;
 			float w = 0.1f;
 			int n = msg.totalNumLives;

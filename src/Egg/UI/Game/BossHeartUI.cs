@@ -62,6 +62,7 @@ namespace Egg.UI.Game
 			_isActive = true;
 			activeHeart.SetActive(true);
 
+			activeHeart.transform.DOKill();
 			activeHeart.transform.localScale = Vector3.one * 0.8f;
 			activeHeart.transform.DOScale(1.0f, 0.4f).SetEase(Ease.OutElastic).OnComplete(ReturnComplete);
 		}
