@@ -52,17 +52,7 @@ namespace Egg.UI {
         return;
       }
 
-      EventTrigger.Entry foundEntry = null;
-      foreach(EventTrigger.Entry entry in eventTrigger.triggers) {
-        if(entry.eventID == triggerType) {
-          foundEntry = entry;
-          break;
-        }
-      }
-
-      if(foundEntry == null) return;
-
-      eventTrigger.triggers.Remove(foundEntry);
+      eventTrigger.triggers.RemoveAll(entry => entry.eventID == triggerType);
     }
   }
 }

@@ -194,6 +194,7 @@ namespace Egg.UI.Buttons
 		{
 			//Kill regardless of what we check
 			transform.DOKill();
+			_groupButtons.Remove(this);
 		}
 
 		//Event Handlers

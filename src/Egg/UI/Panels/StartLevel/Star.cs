@@ -89,6 +89,7 @@ namespace Egg.UI.Panels.StartLevel
 					_glowTween = null;
 				}
 				
+				transform.DOKill();
 				transform.transform.DOScale(0, 0.6f).SetDelay(delay).SetEase(Ease.OutQuad);
 			}
 			else
@@ -108,7 +109,7 @@ namespace Egg.UI.Panels.StartLevel
 		{
 			// Loops forever back and forth over the gradient until Hide kills it; the delay
 			// argument is not applied.
-			_glowTween = DOTween.To(()=> 0, x=> PlayBgGlowUpdate(x, glowGradient), 1, 2.6f)
+			_glowTween = DOTween.To(()=> 0f, x=> PlayBgGlowUpdate(x, glowGradient), 1f, 2.6f)
 				.SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo);
 		}
 		

@@ -188,6 +188,7 @@ namespace Egg.UI.Panels.Tutorial {
 
 
       // Reset size of bottom mask
+      _btmMaskSize.y = _btmMaskOrgHeight - (_topOrgY - newYPos);
       _btmMaskRect.sizeDelta = _btmMaskSize;
 
       if (newZRot != -1)
