@@ -8,9 +8,9 @@ namespace Start
 {
     /// <summary>
     /// What the UI scene's score panel holds for a finished level to be counted: each star's
-    /// balloon with the clip events the star counts on, the paths the added seconds fly along,
-    /// the secret's letter on its balloon, and the panel's show list with the stars, the secret and
-    /// the buttons.
+    /// balloon with the clip events the star counts on, the paths the added seconds and the
+    /// secret's balloon fly along, the secret's letter on its balloon, and the panel's show list
+    /// with the stars, the secret and the buttons.
     /// </summary>
     public static class LevelUi
     {
@@ -18,6 +18,7 @@ namespace Start
         {
             foreach (Star star in new[] { panel.starLevelComplete, panel.starEgg, panel.starCoin }) Balloon(star);
             panel.secret.movementSpline.AddSplineNode();
+            panel.secret.movementSpline.AddSplineNode().transform.localPosition = new Vector3(0f, 300f, 0f);
             // The letter is drawn on the secret's balloon, so it shows only with it.
             panel.secret.lblBalloonLetter.transform.SetParent(panel.secret.balloon.transform, false);
             foreach (Component part in new Component[] { panel.starLevelComplete, panel.starEgg, panel.starCoin, panel.secret, panel.btnRetry, panel.btnMenu, panel.btnLeaderboards, panel.btnNext })

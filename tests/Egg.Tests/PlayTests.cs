@@ -330,8 +330,6 @@ namespace Egg.Tests
             Vector3 blockAt = block.transform.position;
             block.GetComponent<PlayerAttachedChecker>().OnStatusChangedEvent.AddListener(held => { if (held) props.Add("block"); });
 
-            // The secret balloon's path goes 300 up from where it starts.
-            Score.secret.movementSpline.AddSplineNode().transform.localPosition = new Vector3(0f, 300f, 0f);
             PlayLevel3(player);
             Assert.Equal(new[] { "trampoline", "pool", "grip", "elevator", "stopped", "dimension", "sticky egg", "block", "goal" }, props.Distinct());
             Assert.True(GameObject.Find("Oneshot Platform").GetComponent<Patroller>().oneshotstarted);

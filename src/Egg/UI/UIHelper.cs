@@ -52,7 +52,19 @@ namespace Egg.UI {
         return;
       }
 
-      eventTrigger.triggers.RemoveAll(entry => entry.eventID == triggerType);
+      EventTrigger.Entry foundEntry = null;
+      foreach(EventTrigger.Entry entry in eventTrigger.triggers) {
+        if(entry.eventID == triggerType) {
+          foundEntry = entry;
+          break;
+        }
+      }
+
+      if(foundEntry == null) return;
+
+      eventTrigger.triggers.Remove(foundEntry);
+      // Every entry of the type goes, one per call.
+      RemoveListeners(behaviour, triggerType);
     }
   }
 }
