@@ -56,10 +56,10 @@ public class MoveWhenAttached : MonoBehaviour
                 }
                 _tween.Kill();
                 _fromPosition = transform.position;
-                _tween = DOTween.To(() => 0, (x) =>
+                _tween = DOTween.To(() => 0f, (x) =>
                 {
                     MoveUpdate(x, endPoint);
-                }, 1, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
+                }, 1f, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
             }
             _wasAttached = true;
         }
@@ -75,10 +75,10 @@ public class MoveWhenAttached : MonoBehaviour
                 }
                 _tween.Kill();
                 _fromPosition = transform.position;
-                _tween = DOTween.To(() => 0, (x) =>
+                _tween = DOTween.To(() => 0f, (x) =>
                 {
                     MoveUpdate(x, startPoint);
-                }, 1, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
+                }, 1f, duration).SetEase(Ease.Linear).OnComplete(MoveComplete);
             }
             _wasAttached = false;
         }

@@ -16,7 +16,7 @@ namespace Start
     /// throws the player into a sticky pool, a grip point, patrolling platforms, an elevator,
     /// numbered buttons and their door, dimension platforms, a disappearing bridge, a float
     /// puzzle with its gate, an ability egg on a perch that gives sticky puke, and a tall block
-    /// that sinks while a sticky player holds it, so he can climb over it.
+    /// that sinks while a sticky player holds it, so he can run over it.
     /// </summary>
     public static class PropsLevel
     {
@@ -170,17 +170,19 @@ namespace Start
         }
 
         /// <summary>
-        /// A block taller than a jump across the way: while a sticky player holds its side, it sinks
-        /// to its end point, so he comes over its top, and it rises back when he lets go.
+        /// A block taller than a jump across the way, moving its riders as the game's moving objects
+        /// do: while a sticky player holds its side, it sinks into the ground with him, on past his
+        /// feet, so he runs onto its top, and it rises back with him when he no longer holds it.
         /// </summary>
         private static void AttachedBlock()
         {
             BoxCollider2D block = LevelScenes.Box("Sticky Block", new Vector2(140f, 0f), new Vector2(141f, 6f), Ground);
+            block.gameObject.AddComponent<MovingGameObject>();
             MoveWhenAttached mover = block.gameObject.AddComponent<MoveWhenAttached>();
             mover.playerAttached = block.gameObject.AddComponent<PlayerAttachedChecker>();
             mover.duration = 1f;
             mover.startPoint = Point("Block Start", null, block.transform.position).gameObject;
-            mover.endPoint = Point("Block End", null, block.transform.position + new Vector3(0f, -3f)).gameObject;
+            mover.endPoint = Point("Block End", null, block.transform.position + new Vector3(0f, -6f)).gameObject;
         }
 
         internal static PatrolPath Path(string name, bool loop, params Vector2[] points)

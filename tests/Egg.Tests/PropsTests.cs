@@ -286,14 +286,15 @@ namespace Egg.Tests
 
             Vector2 right = new Vector2(960f, 360f);
             Engine.Touch(0, right, true);
-            float lowest = start.y;
-            for (int i = 0; i < 90; i++) { Engine.Step(); lowest = Mathf.Min(lowest, block.position.y); }
-            Assert.Equal(start.y - 3f, lowest, 2);
-            Assert.True(player.transform.position.x > start.x);
-
-            Engine.Touch(0, right, false);
+            var heights = new List<float>();
+            for (int i = 0; i < 90; i++) { Engine.Step(); heights.Add(block.position.y); }
+            // It sinks at an even pace, a second for its height, past his feet on the ground.
+            Assert.InRange(heights[heights.FindIndex(y => y < start.y) + 29], start.y - 3.2f, start.y - 2.8f);
+            Assert.True(heights.Min() < start.y - 5.8f);
+            // It rises back once he no longer holds it, and he runs on past it.
             Engine.Run(1.5f);
             AssertAt(start, block);
+            Assert.True(player.transform.position.x > start.x + 1f);
             Assert.Empty(Engine.Exceptions);
         }
     }
