@@ -189,6 +189,16 @@ namespace Egg.Managers {
 			InitListeners();
 		}
 
+		/// <summary>
+		/// Drops the cached nodes and lookups and builds them again from the stored data.
+		/// </summary>
+		private static void Reinit() {
+			_hasInited = false;
+			_levelStatPerID.Clear();
+			_achievementStatPerID.Clear();
+			Init();
+		}
+
 		public static void InitListeners() {
 			Messenger.AddListener<Egg.Messages.NPostScore>( OnPostScore );
 			Messenger.AddListener<Egg.Messages.NSuperSecretPickup>( OnSuperSecretPickup );
@@ -223,10 +233,7 @@ namespace Egg.Managers {
             _saveData = SimpleJSON.JSON.Parse ( Resources.Load<TextAsset>( SETTINGS_FILENAME ).text );
 			// The cached nodes and lookups are built again from the new data, which Init saves
 			// with the first level open.
-			_hasInited = false;
-			_levelStatPerID.Clear();
-			_achievementStatPerID.Clear();
-			Init();
+			Reinit();
 		}
 
 		/// <summary>
@@ -601,10 +608,7 @@ namespace Egg.Managers {
 			// lookups are built again from it.
 			_saveData = overwriteData;
 			Save(true);
-			_hasInited = false;
-			_levelStatPerID.Clear();
-			_achievementStatPerID.Clear();
-			Init();
+			Reinit();
 		}
 
 		// PlayerPrefs Manipulations
