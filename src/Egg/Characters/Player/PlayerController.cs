@@ -234,8 +234,8 @@ namespace Egg.Characters.Player {
             // Wraps the squish handler so that being crushed always marks the death as Instant
             // before the original handler runs. The death animation reads this through the
             // isInstant flag.
-            var origKillType = _controller.OnSquish;
-            _controller.OnSquish = () => { killType = KillType.Instant; origKillType (); };
+            var origOnSquish = _controller.OnSquish;
+            _controller.OnSquish = () => { killType = KillType.Instant; origOnSquish (); };
 
             _controller.isCheckingForGround = true;
 
