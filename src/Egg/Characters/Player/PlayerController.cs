@@ -882,9 +882,9 @@ namespace Egg.Characters.Player {
                     if (isButtonMovingSameDir) {
                         // The y scale is kept across the flip, because the ability tween shrinks
                         // the player.
-                        float temp = transform.localScale.y;
+                        float scaleY = transform.localScale.y;
                         SetMoveDirection ( _walkDirection != -1 );
-                        transform.localScale = _scale * temp;
+                        transform.localScale = _scale * scaleY;
                     }
                 }
 
