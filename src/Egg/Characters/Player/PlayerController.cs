@@ -1342,11 +1342,11 @@ namespace Egg.Characters.Player {
             if (collider != null) {
                 // Only the first path of the polygon is searched. The vertex nearest the player is
                 // taken as the corner.
-                Vector2[] v2list = collider.GetPath ( 0 );
+                Vector2[] path = collider.GetPath ( 0 );
 
-                for (int i = 0, count = v2list.Length; i < count; i++) {
+                for (int i = 0, count = path.Length; i < count; i++) {
                     cornerParent = collider.transform;
-                    Vector3 ptInWorld = collider.transform.TransformPoint ( v2list[i] );
+                    Vector3 ptInWorld = collider.transform.TransformPoint ( path[i] );
                     float distFromCheckPoint = (ptInWorld - transform.position).sqrMagnitude;
 
                     if (distFromCheckPoint < distFromCorner) {
