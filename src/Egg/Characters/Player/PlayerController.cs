@@ -1666,9 +1666,7 @@ namespace Egg.Characters.Player {
         protected override void OnAnimationEvent ( NAnimatorEvent msg ) {
             base.OnAnimationEvent ( msg );
 
-            CharacterAnimatorEvent e = msg.animEvent;
-
-            switch (e) {
+            switch (msg.animEvent) {
                 case CharacterAnimatorEvent.DeathStart:
                     _deathPuke.SetPukeType ( _currentPukeType );
                     _deathPuke.animator.gameObject.SetActive ( true );
