@@ -73,7 +73,7 @@ namespace Egg.Characters
 
             // The jump spline is a sibling of the boss, so it does not move with the boss while
             // the boss follows it.
-            _spline = Instantiate(splinePrefab) as Spline;
+            _spline = Instantiate(splinePrefab);
 
             _spline.transform.SetParent(transform.parent);
             _spline.transform.localScale = Vector3.one;
