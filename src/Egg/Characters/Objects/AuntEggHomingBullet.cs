@@ -49,7 +49,7 @@ namespace Egg.Characters.Objects
             {
                 var target = ret ? (Vector2)AuntBoss.Instance.transform.position : playerPos;
 
-                Vector2 diff = (Vector2) target - (Vector2) transform.position;
+                Vector2 diff = target - (Vector2) transform.position;
                 
                 if (!ret)
                 {
