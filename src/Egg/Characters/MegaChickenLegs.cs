@@ -79,13 +79,13 @@ namespace Egg.Characters {
             int len = lanes.Count;
             
             // the extra decimal removal is for even length lanes, since there's no center, the center piece will be randomized between other legs
-            int divisor = (lanes.Count - 1) / 2;
+            int centerLaneIndex = (lanes.Count - 1) / 2;
 
             for (int i = 0; i < len; i++) {
-                if(i <= divisor) {
+                if(i <= centerLaneIndex) {
                     leftLeg.lanePossibleIndexes.Add(i);
                 }
-                if (i >= divisor) {
+                if (i >= centerLaneIndex) {
                     rightLeg.lanePossibleIndexes.Add(i);
                 }
             }
