@@ -147,15 +147,15 @@ namespace Egg.Characters {
 			    // Clearing _firstLeg makes the next Attack pick the leg nearest the player, and
 			    // the one after uses the opposite leg.
 			    _firstLeg = null;
-                int tempValidLeg = 0;
-                if (!leftLeg.isTrapped) { tempValidLeg++; }
-                if (!rightLeg.isTrapped) { tempValidLeg++; }
-                if (tempValidLeg == 2) {
+                int numFreeLegs = 0;
+                if (!leftLeg.isTrapped) { numFreeLegs++; }
+                if (!rightLeg.isTrapped) { numFreeLegs++; }
+                if (numFreeLegs == 2) {
                     StartCoroutine(Attack(false, delay));
                     // The second coroutine starts 1 second later, after the first has set
                     // _firstLeg, so it takes the opposite leg.
                     StartCoroutine(Attack(false, delay + 1));
-                } else if (tempValidLeg == 1) {
+                } else if (numFreeLegs == 1) {
 			        StartCoroutine(Attack(true, delay));
                 } else {
                     // to stop the camera zone since all the legs are trapped
