@@ -184,13 +184,13 @@ namespace Egg.Characters.MegaChicken {
                 _laneRandomIndexes = new List<int>();
             }
 			// Draws from a copy so that lanePossibleIndexes itself stays in order.
-			var arr = new List<int>(_lanePossibleIndexes);
+			var remainingLanes = new List<int>(_lanePossibleIndexes);
             int length = _lanePossibleIndexes.Count;
 			for (int i = 0; i < length; i++)
 			{
-				int randIndex = UnityEngine.Random.Range(0, arr.Count);
-				_laneRandomIndexes.Add(arr[randIndex]);
-				arr.RemoveAt(randIndex);
+				int randIndex = UnityEngine.Random.Range(0, remainingLanes.Count);
+				_laneRandomIndexes.Add(remainingLanes[randIndex]);
+				remainingLanes.RemoveAt(randIndex);
 			}
         }
 
