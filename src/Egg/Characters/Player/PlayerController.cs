@@ -234,8 +234,8 @@ namespace Egg.Characters.Player {
             // Wraps the squish handler so that being crushed always marks the death as Instant
             // before the original handler runs. The death animation reads this through the
             // isInstant flag.
-            var origKillType = _controller.OnSquish;
-            _controller.OnSquish = () => { killType = KillType.Instant; origKillType (); };
+            var origOnSquish = _controller.OnSquish;
+            _controller.OnSquish = () => { killType = KillType.Instant; origOnSquish (); };
 
             _controller.isCheckingForGround = true;
 
@@ -882,9 +882,9 @@ namespace Egg.Characters.Player {
                     if (isButtonMovingSameDir) {
                         // The y scale is kept across the flip, because the ability tween shrinks
                         // the player.
-                        float temp = transform.localScale.y;
+                        float scaleY = transform.localScale.y;
                         SetMoveDirection ( _walkDirection != -1 );
-                        transform.localScale = _scale * temp;
+                        transform.localScale = _scale * scaleY;
                     }
                 }
 
@@ -1342,11 +1342,11 @@ namespace Egg.Characters.Player {
             if (collider != null) {
                 // Only the first path of the polygon is searched. The vertex nearest the player is
                 // taken as the corner.
-                Vector2[] v2list = collider.GetPath ( 0 );
+                Vector2[] path = collider.GetPath ( 0 );
 
-                for (int i = 0, count = v2list.Length; i < count; i++) {
+                for (int i = 0, count = path.Length; i < count; i++) {
                     cornerParent = collider.transform;
-                    Vector3 ptInWorld = collider.transform.TransformPoint ( v2list[i] );
+                    Vector3 ptInWorld = collider.transform.TransformPoint ( path[i] );
                     float distFromCheckPoint = (ptInWorld - transform.position).sqrMagnitude;
 
                     if (distFromCheckPoint < distFromCorner) {
@@ -1666,9 +1666,7 @@ namespace Egg.Characters.Player {
         protected override void OnAnimationEvent ( NAnimatorEvent msg ) {
             base.OnAnimationEvent ( msg );
 
-            CharacterAnimatorEvent e = msg.animEvent;
-
-            switch (e) {
+            switch (msg.animEvent) {
                 case CharacterAnimatorEvent.DeathStart:
                     _deathPuke.SetPukeType ( _currentPukeType );
                     _deathPuke.animator.gameObject.SetActive ( true );
