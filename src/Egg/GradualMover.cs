@@ -10,10 +10,10 @@ namespace Egg
         {
             if (oneshotDone) return;
 
-            Vector3 translation;
-            oneshotDone = path.GetNextPositionOneshot(ref pathPosition, moveSpeed * pukeBucket.currentPuke / 100f, out translation);
-            pukeBucket.currentPuke = new int();
-            transform.position = translation;
+            Vector3 position;
+            oneshotDone = path.GetNextPositionOneshot(ref pathPosition, moveSpeed * pukeBucket.currentPuke / 100f, out position);
+            pukeBucket.currentPuke = 0;
+            transform.position = position;
 
         }
     }
