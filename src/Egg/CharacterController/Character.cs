@@ -177,15 +177,15 @@ namespace Egg.CharacterController {
 			int max = 0;
 			// Stays -1 when every count is zero. Ties go to the lowest index, because the
 			// comparison is strict.
-			int maxCount = -1;
+			int maxIndex = -1;
 			for(int i = 0; i < 5; i++) {
 				if(_groundPukeQuery.count[i] > max) {
 					max = _groundPukeQuery.count[i];
-					maxCount = i;
+					maxIndex = i;
 				}
 			}
 
-			lastCheckType = (PukeType)maxCount;
+			lastCheckType = (PukeType)maxIndex;
 			return lastCheckType;
 		}
 
