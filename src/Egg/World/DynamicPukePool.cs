@@ -300,8 +300,7 @@ public class DynamicPukePool : MovingGameObject, IRespawnable
     {
         for (int i = 0; i < passengers.Count; i++)
         {
-            Vector2 v = velocity;
-            passengers[i].MoveByPlatform(v, physsicsCollider, false);
+            passengers[i].MoveByPlatform(velocity, physsicsCollider, false);
         }
     }
 
