@@ -23,7 +23,7 @@ namespace Egg.Utils {
     {
       int mask = 0;
       foreach (int layer in layers) {
-        mask |= 1 << (layer & 31);
+        mask |= 1 << layer;
       }
 
       return mask;
