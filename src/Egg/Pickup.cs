@@ -67,7 +67,7 @@ public class Pickup : Entity
             transform.localScale = new Vector3(transform.localScale.x * -1f,transform.localScale.y,transform.localScale.z);
         }
 
-        transform.rotation = Quaternion.Euler(0f,0f,(float)UnityEngine.Random.Range(-30,30));
+        transform.rotation = Quaternion.Euler(0f,0f,UnityEngine.Random.Range(-30,30));
         
         // SuperSecretPickup skips the random animation offset.
         if(this is SuperSecretPickup == false)
