@@ -85,7 +85,7 @@ namespace Egg
         {
             Gizmos.color = Color.white;
             // Distance is a half-extent, so the cube is drawn at twice its size.
-            Gizmos.DrawWireCube((Vector3)((Vector2)transform.position + Offsett), (Vector3)Distance * 2f);
+            Gizmos.DrawWireCube((Vector2)transform.position + Offsett, (Vector3)Distance * 2f);
         }
 
         public void Respawn()
