@@ -788,11 +788,11 @@ public class Controller2D : RaycastController
             // From just past the front bottom corner (shifted by this move and ledgeDetectionX),
             // cast down and back toward the body along ledgeDirection. Hitting a face steeper than
             // maxDescendAngle means an edge; ground continuing flat means no ledge.
-            float directionY_0 = collisions.faceDir;
-            ledgeDirection.x = Mathf.Abs(ledgeDirection.x) * -directionY_0;
-            int i = (directionY_0 == -1 ? 0 : verticalRayCount - 1);
+            float faceDirection = collisions.faceDir;
+            ledgeDirection.x = Mathf.Abs(ledgeDirection.x) * -faceDirection;
+            int i = (faceDirection == -1 ? 0 : verticalRayCount - 1);
             Vector2 rayOrigin = raycastOrigins.bottomLeft;
-            rayOrigin += Vector2.right * (verticalRaySpacing * i + velocity.x + directionY_0 * ledgeDetectionX);
+            rayOrigin += Vector2.right * (verticalRaySpacing * i + velocity.x + faceDirection * ledgeDetectionX);
             RaycastHit2D hit = Physics2D.Raycast(rayOrigin, ledgeDirection, Mathf.Infinity, collisionMask);
             Debug.DrawRay(rayOrigin, ledgeDirection * 20, Color.cyan);
 
