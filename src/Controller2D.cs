@@ -499,7 +499,7 @@ public class Controller2D : RaycastController
         float rayLength = Mathf.Max(Mathf.Abs(velocity.x) + skinWidth, 2 * skinWidth);
 
         // The grabbed collider on the side being moved toward, else null.
-        Collider2D ray = directionX == -1 ? (grabingDirection == Direction.Left ? collisions.leftCollider : null) :
+        Collider2D grabbedCollider = directionX == -1 ? (grabingDirection == Direction.Left ? collisions.leftCollider : null) :
                                             (grabingDirection == Direction.Right ? collisions.rightCollider : null);
 
         for (int i = 0; i < horizontalRayCount; i++)
@@ -539,7 +539,7 @@ public class Controller2D : RaycastController
 
                 // Moving toward the grabbed collider but falling short of it, the move is
                 // stretched to touch it, keeping the grab in contact.
-                if (hit.collider == ray && velocity.x * directionX < hit.distance - skinWidth)
+                if (hit.collider == grabbedCollider && velocity.x * directionX < hit.distance - skinWidth)
                 {
                     velocity.x = (hit.distance - skinWidth) * directionX;
                 }
@@ -649,7 +649,7 @@ public class Controller2D : RaycastController
                 break;
             }
 
-            Collider2D ray = y == -1 ? (grabingDirection == Direction.Down ? collisions.belowCollider : null) :
+            Collider2D grabbedCollider = y == -1 ? (grabingDirection == Direction.Down ? collisions.belowCollider : null) :
                                                 (grabingDirection == Direction.Up ? collisions.aboveCollider : null);
 
             for (int j = 0; j < verticalRayCount; j++)
@@ -706,7 +706,7 @@ public class Controller2D : RaycastController
                         }
                     }
 
-                    if (hit.collider == ray && velocity.y * y < hit.distance - skinWidth)
+                    if (hit.collider == grabbedCollider && velocity.y * y < hit.distance - skinWidth)
                     {
                         velocity.y = (hit.distance - skinWidth) * y;
                     }
