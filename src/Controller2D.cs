@@ -307,11 +307,11 @@ public class Controller2D : RaycastController
         br = new Vector2(b.max.x, b.min.y);
         tl = new Vector2(b.min.x, b.max.y);
         tr = new Vector2(b.max.x, b.max.y);
-        Color x = new Color(.5f, .5f, 1);
-        Debug.DrawLine(bl, br, x);
-        Debug.DrawLine(bl, tl, x);
-        Debug.DrawLine(tr, br, x);
-        Debug.DrawLine(tr, tl, x);
+        Color lightBlue = new Color(.5f, .5f, 1);
+        Debug.DrawLine(bl, br, lightBlue);
+        Debug.DrawLine(bl, tl, lightBlue);
+        Debug.DrawLine(tr, br, lightBlue);
+        Debug.DrawLine(tr, tl, lightBlue);
         // End Debug
     }
 
