@@ -10,7 +10,7 @@ public class PatrolPath : ExposedBehaviour
     /// Folds an index on the doubled back-and-forth range back onto the point list. With 4 points
     /// (loopConstant 3): 0,1,2,3,4,5 map to 0,1,2,3,2,1.
     /// </summary>
-    int f(int x)
+    int FoldIndex(int x)
     {
         return loopConstant - Mathf.Abs(x - loopConstant);
     }
@@ -54,10 +54,10 @@ public class PatrolPath : ExposedBehaviour
         float t = pathPosition % 1;
         
         // Whole positions return the point itself. This is needed because position 6 on a 4-point
-        // back-and-forth path folds to index 0 through f.
+        // back-and-forth path folds to index 0 through FoldIndex.
         if (t == 0)
         {
-            return pathPoints[loop ? (int)pathPosition : f((int)pathPosition)].position;
+            return pathPoints[loop ? (int)pathPosition : FoldIndex((int)pathPosition)].position;
         }
         
         Vector3 prevPos, nextPos;
@@ -150,7 +150,7 @@ public class PatrolPath : ExposedBehaviour
             }
             else
             {
-                length += (pathPoints[f(i)].position - pathPoints[f(i-1)].position).magnitude;
+                length += (pathPoints[FoldIndex(i)].position - pathPoints[FoldIndex(i-1)].position).magnitude;
             }
         }
         
@@ -184,8 +184,8 @@ public class PatrolPath : ExposedBehaviour
         }
         else
         {
-            prevPos = pathPoints[f(p)].position;
-            nextPos = pathPoints[f((int)(Mathf.Repeat(p + 1, loopConstant*2)))].position;
+            prevPos = pathPoints[FoldIndex(p)].position;
+            nextPos = pathPoints[FoldIndex((int)(Mathf.Repeat(p + 1, loopConstant*2)))].position;
         }
     }
 
