@@ -114,18 +114,18 @@ public class PatrolPath : ExposedBehaviour
                 pathPointPosition += 1;
             }
 
-            float prev = Vector3.Distance(pointA, pointB);
+            float segmentLength = Vector3.Distance(pointA, pointB);
             // The distance becomes a fraction of the current segment. A segment of zero length
             // gives an infinite or NaN fraction.
-            float percent = distance / prev;
+            float percent = distance / segmentLength;
             if (pathPointPosition + percent > 1)
             {
-                distance = prev * (pathPointPosition + percent - 1);
+                distance = segmentLength * (pathPointPosition + percent - 1);
                 pathPosition += 1 - pathPointPosition;
             }
             else if (pathPointPosition + percent < 0)
             {
-                distance = prev * (pathPointPosition + percent);
+                distance = segmentLength * (pathPointPosition + percent);
                 pathPosition -= pathPointPosition;
             }
             else
