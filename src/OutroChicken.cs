@@ -36,9 +36,9 @@ public class OutroChicken : ExposedBehaviour
             bottom.gameObject.SetActive(false);
         }
 
-        foreach (var bottom in Tops)
+        foreach (var top in Tops)
         {
-            bottom.gameObject.SetActive(false);
+            top.gameObject.SetActive(false);
         }
 
         // enable one
