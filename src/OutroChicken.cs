@@ -45,10 +45,10 @@ public class OutroChicken : ExposedBehaviour
         if (Bottoms.Length > 1)
         {
             OutroChickenPart newBottom = null;
-            int ll = Bottoms.Length;
+            int partCount = Bottoms.Length;
             // Tries up to twice the array length (e.g. 6 draws for 3 parts) to get a part other
             // than the current one. It can still end up with the same part.
-            for (int l = 0; l < ll*2 && (newBottom == null || newBottom == Bottom); l++)
+            for (int l = 0; l < partCount*2 && (newBottom == null || newBottom == Bottom); l++)
             {
                 newBottom = Bottoms[Random.Range(0, Bottoms.Length)];
             }
@@ -66,8 +66,8 @@ public class OutroChicken : ExposedBehaviour
         if (Tops.Length > 1)
         {
             OutroChickenPart newTop = null;
-            int ll = Tops.Length;
-            for (int l = 0; l < ll*2 && (newTop == null || newTop == Top); l++)
+            int partCount = Tops.Length;
+            for (int l = 0; l < partCount*2 && (newTop == null || newTop == Top); l++)
             {
                 newTop = Tops[Random.Range(0, Tops.Length)];
             }
