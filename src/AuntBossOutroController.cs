@@ -32,7 +32,7 @@ public class AuntBossOutroController : MonoBehaviour
         player.enabled = false;
 
         // The spiral's centre drifts from the player to the camera over 4 s.
-        Vector2 pos = (Vector2)player.transform.position;
+        Vector2 pos = player.transform.position;
         DOTween.To(delegate { return pos; }, delegate (Vector2 x) {
             pos = x;
         }, (Vector2)CameraController.Instance.transform.position, 4f);
