@@ -151,7 +151,7 @@ namespace Puke
             Quaternion rot = Quaternion.Euler(0, 0, angle + graphic.angleOffsett - 90f);
 
             WorldPuke pukeObj =
-                Instantiate(graphic.graphics, msg.position, rot) as WorldPuke;
+                Instantiate(graphic.graphics, msg.position, rot);
 
             pukeObj.transform.SetParent(transform);
             pukeObj.pukeType = msg.pukeType;
