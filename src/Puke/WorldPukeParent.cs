@@ -108,7 +108,7 @@ namespace Puke
                 Destroy(d.go);
                 loockup.Remove(pos);
             }
-            float distance = float.PositiveInfinity;
+            float squareDistance = float.PositiveInfinity;
             float edgeAngle = 0;
 
             Vector2[] colliderPath = null;
@@ -128,10 +128,10 @@ namespace Puke
                 int closestPoint = -1;
                 for (int i = 0; i < len; i++)
                 {
-                    float d2 = (((Vector2) (msg.collider.transform.TransformPoint(colliderPath[i])) - msg.position).sqrMagnitude);
-                    if (d2 >= distance)
+                    float pointSquareDistance = (((Vector2) (msg.collider.transform.TransformPoint(colliderPath[i])) - msg.position).sqrMagnitude);
+                    if (pointSquareDistance >= squareDistance)
                         continue;
-                    distance = d2;
+                    squareDistance = pointSquareDistance;
                     closestPoint = i;
                 }
 
@@ -143,7 +143,7 @@ namespace Puke
             float angle = Mathf.Atan2(msg.normal.y, msg.normal.x) * Mathf.Rad2Deg;
 
             PukeDatabase.PukeData p = GameManager.instance.pukeDatabase[msg.pukeType];
-            WorldPukeData.WorldPukeGraphics graphic = p.worldPukeData.GetGraphics(angle, distance, edgeAngle);
+            WorldPukeData.WorldPukeGraphics graphic = p.worldPukeData.GetGraphics(angle, squareDistance, edgeAngle);
 
             if (graphic == null)
                 return;
