@@ -307,11 +307,11 @@ public class Controller2D : RaycastController
         br = new Vector2(b.max.x, b.min.y);
         tl = new Vector2(b.min.x, b.max.y);
         tr = new Vector2(b.max.x, b.max.y);
-        Color x = new Color(.5f, .5f, 1);
-        Debug.DrawLine(bl, br, x);
-        Debug.DrawLine(bl, tl, x);
-        Debug.DrawLine(tr, br, x);
-        Debug.DrawLine(tr, tl, x);
+        Color lightBlue = new Color(.5f, .5f, 1);
+        Debug.DrawLine(bl, br, lightBlue);
+        Debug.DrawLine(bl, tl, lightBlue);
+        Debug.DrawLine(tr, br, lightBlue);
+        Debug.DrawLine(tr, tl, lightBlue);
         // End Debug
     }
 
@@ -499,7 +499,7 @@ public class Controller2D : RaycastController
         float rayLength = Mathf.Max(Mathf.Abs(velocity.x) + skinWidth, 2 * skinWidth);
 
         // The grabbed collider on the side being moved toward, else null.
-        Collider2D ray = directionX == -1 ? (grabingDirection == Direction.Left ? collisions.leftCollider : null) :
+        Collider2D grabbedCollider = directionX == -1 ? (grabingDirection == Direction.Left ? collisions.leftCollider : null) :
                                             (grabingDirection == Direction.Right ? collisions.rightCollider : null);
 
         for (int i = 0; i < horizontalRayCount; i++)
@@ -539,7 +539,7 @@ public class Controller2D : RaycastController
 
                 // Moving toward the grabbed collider but falling short of it, the move is
                 // stretched to touch it, keeping the grab in contact.
-                if (hit.collider == ray && velocity.x * directionX < hit.distance - skinWidth)
+                if (hit.collider == grabbedCollider && velocity.x * directionX < hit.distance - skinWidth)
                 {
                     velocity.x = (hit.distance - skinWidth) * directionX;
                 }
@@ -649,7 +649,7 @@ public class Controller2D : RaycastController
                 break;
             }
 
-            Collider2D ray = y == -1 ? (grabingDirection == Direction.Down ? collisions.belowCollider : null) :
+            Collider2D grabbedCollider = y == -1 ? (grabingDirection == Direction.Down ? collisions.belowCollider : null) :
                                                 (grabingDirection == Direction.Up ? collisions.aboveCollider : null);
 
             for (int j = 0; j < verticalRayCount; j++)
@@ -706,7 +706,7 @@ public class Controller2D : RaycastController
                         }
                     }
 
-                    if (hit.collider == ray && velocity.y * y < hit.distance - skinWidth)
+                    if (hit.collider == grabbedCollider && velocity.y * y < hit.distance - skinWidth)
                     {
                         velocity.y = (hit.distance - skinWidth) * y;
                     }
@@ -788,11 +788,11 @@ public class Controller2D : RaycastController
             // From just past the front bottom corner (shifted by this move and ledgeDetectionX),
             // cast down and back toward the body along ledgeDirection. Hitting a face steeper than
             // maxDescendAngle means an edge; ground continuing flat means no ledge.
-            float directionY_0 = collisions.faceDir;
-            ledgeDirection.x = Mathf.Abs(ledgeDirection.x) * -directionY_0;
-            int i = (directionY_0 == -1 ? 0 : verticalRayCount - 1);
+            float faceDirection = collisions.faceDir;
+            ledgeDirection.x = Mathf.Abs(ledgeDirection.x) * -faceDirection;
+            int i = (faceDirection == -1 ? 0 : verticalRayCount - 1);
             Vector2 rayOrigin = raycastOrigins.bottomLeft;
-            rayOrigin += Vector2.right * (verticalRaySpacing * i + velocity.x + directionY_0 * ledgeDetectionX);
+            rayOrigin += Vector2.right * (verticalRaySpacing * i + velocity.x + faceDirection * ledgeDetectionX);
             RaycastHit2D hit = Physics2D.Raycast(rayOrigin, ledgeDirection, Mathf.Infinity, collisionMask);
             Debug.DrawRay(rayOrigin, ledgeDirection * 20, Color.cyan);
 
