@@ -140,7 +140,7 @@ namespace Egg.Managers
         #region Character
         private void OnCharacterAnimationStarted(ACharacterAnimationStarted msg)
         {
-            string eggType = string.Empty;
+            string pathSuffix = string.Empty;
 
             // Gilbert Animation
             if (msg.state == CharacterStates.GilbertRunFlip
@@ -152,7 +152,7 @@ namespace Egg.Managers
                 // Only these jump and wall states get a puke-type suffix, e.g.
                 // ".../GilbertJumpEnd" + "/" + pukeType. Every other state plays the bare trigger
                 // path.
-                eggType = "/" + msg.pukeType;
+                pathSuffix = "/" + msg.pukeType;
             }
 
             if (msg.id == CharacterID.Gilbert && msg.state == CharacterStates.GilbertJumpEnd)
@@ -169,12 +169,12 @@ namespace Egg.Managers
             // nothing is overwritten.
             if (msg.id == CharacterID.Gilbert && msg.state == CharacterStates.GilbertDeath && ((PlayerController)msg.character).killType == KillType.Instant)
             {
-                eggType = "_instant";
+                pathSuffix = "_instant";
             }
 
             // The path is built from the character id, the state's trigger name and the optional
             // suffix. Each combination must exist as an event path.
-            string path = "SFX/Characters/" + msg.id + "/" + msg.state.triggerName + eggType;
+            string path = "SFX/Characters/" + msg.id + "/" + msg.state.triggerName + pathSuffix;
             AudioManager.PlaySound(path, msg.character.gameObject);
         }
 
@@ -415,8 +415,8 @@ namespace Egg.Managers
         {
             // The boss's current face damage picks the voice variant, e.g. damage 2 gives
             // ".../GetHit_voice/2". The generic hit sound plays on top.
-            int currentGetDamage = AuntBoss.Instance.GetFaceDamage;
-            string voicePath = "SFX/Characters/AuntBoss/GetHit_voice/" + currentGetDamage;
+            int currentFaceDamage = AuntBoss.Instance.GetFaceDamage;
+            string voicePath = "SFX/Characters/AuntBoss/GetHit_voice/" + currentFaceDamage;
             AudioManager.PlaySound(voicePath, msg.aunt);
             AudioManager.PlaySound("SFX/Characters/AuntBoss/GetHit", msg.aunt);
         }
@@ -440,15 +440,15 @@ namespace Egg.Managers
         {
             // Uses the same face-damage-numbered path as state changes, so both events share one
             // set of attack-start sounds.
-            int currentGetDamage = AuntBoss.Instance.GetFaceDamage;
-            string path = "SFX/Characters/AuntBoss/InitiateNewAttack/" + currentGetDamage;
+            int currentFaceDamage = AuntBoss.Instance.GetFaceDamage;
+            string path = "SFX/Characters/AuntBoss/InitiateNewAttack/" + currentFaceDamage;
             AudioManager.PlaySound(path, msg.aunt);
         }
 
         private void OnAuntStateChanged(AAuntStateChanged msg)
         {
-            int currentGetDamage = AuntBoss.Instance.GetFaceDamage;
-            string path = "SFX/Characters/AuntBoss/InitiateNewAttack/" + currentGetDamage;
+            int currentFaceDamage = AuntBoss.Instance.GetFaceDamage;
+            string path = "SFX/Characters/AuntBoss/InitiateNewAttack/" + currentFaceDamage;
             AudioManager.PlaySound(path, msg.aunt);
         }
         void SkipCutscene(CSkipIntro msg)
