@@ -44,7 +44,7 @@ namespace Egg.Ghost
         /// Regular sampling keeps one LateUpdate in three: the 1st, 4th, 7th and so on.
         /// </summary>
         private int recordFrameInterval = 3;
-        private float lastRecordFrame = -1;
+        private float lastRecordTime = -1;
         public List<Replay> replays = new List<Replay>();
         public SerializerData.Timeline recording;
 
@@ -288,7 +288,7 @@ namespace Egg.Ghost
             Playback(currentTime);
 
             // Skips a second sample at the same game time, such as when the clock is paused.
-            if (!isRecording || lastRecordFrame == currentTime)
+            if (!isRecording || lastRecordTime == currentTime)
                 return;
 
             if (currentTime > maxRecordTime)
@@ -322,20 +322,20 @@ namespace Egg.Ghost
             }
         }
 
-        private int n = 0;
+        private int recordFrameCount = 0;
         private void Record(float time)
         {
             if (!isRecording)
                 return;
 
-            n++;
+            recordFrameCount++;
 
-            if ((n % recordFrameInterval) != 1)
+            if ((recordFrameCount % recordFrameInterval) != 1)
                 return;
 
             AddFrame(time);
 
-            lastRecordFrame = time;
+            lastRecordTime = time;
         }
 
         private void SetTrackerState(Replay replay, float time)
