@@ -83,9 +83,9 @@ namespace Egg.Manager
                 int numLevelNodes = levelNode.Count;
                 for (int n = 0; n < numLevelNodes; n++)
                 {
-                    var tupleNode = levelNode[n];
-                    D.Log("Update ghost: " + (string)tupleNode + " = " + tupleNode.Value);
-                    DownloadReplay((string)tupleNode, levelData.levelID);
+                    var ghostNode = levelNode[n];
+                    D.Log("Update ghost: " + (string)ghostNode + " = " + ghostNode.Value);
+                    DownloadReplay((string)ghostNode, levelData.levelID);
                 }
             }
         }
@@ -144,18 +144,18 @@ namespace Egg.Manager
         }
 
         /// <summary>
-        /// Downloads raw ghost bytes from the ghostData URL, writes them to disk, then records
+        /// Downloads raw ghost bytes from ghostUrl, writes them to disk, then records
         /// friendID to ghostID for the level and persists the map. On a download error nothing is
         /// written.
         /// </summary>
-        private static IEnumerator GetGhostDataRoutine(string levelID, string friendID, string ghostID, string ghostData)
+        private static IEnumerator GetGhostDataRoutine(string levelID, string friendID, string ghostID, string ghostUrl)
         {
-            WWW request = new WWW(ghostData);
+            WWW request = new WWW(ghostUrl);
             yield return request;
 
             if (!string.IsNullOrEmpty(request.error))
             {
-                D.LogError("Error downloading ghost data from path '" + ghostData + "': " + request.error);
+                D.LogError("Error downloading ghost data from path '" + ghostUrl + "': " + request.error);
                 yield break;
             }
 
