@@ -85,7 +85,7 @@ namespace Egg.Manager
                 {
                     var ghostNode = levelNode[n];
                     D.Log("Update ghost: " + (string)ghostNode + " = " + ghostNode.Value);
-                    DownloadReplay((string)ghostNode, levelData.levelID);
+                    DownloadReplay(ghostNode, levelData.levelID);
                 }
             }
         }

@@ -70,7 +70,7 @@ namespace Egg.Managers {
 
 		// public Methods - Settings preferences
 
-		public static string settingsLanguage { get { Init(); return (string)_settingsData["language"]; } }
+		public static string settingsLanguage { get { Init(); return _settingsData["language"]; } }
 
 		/// <summary>
 		/// The getters do not call Init and fall back to defaults until settings are loaded. The
