@@ -319,8 +319,8 @@ namespace Egg.Managers {
 				// writes it. It is not saved here.
 				_levelStatPerID.Add( levelID, levelStats );
 
-				JSONArray postedScores = _levelStats ["saveDataPerLevel"].AsArray;
-				postedScores.Add( levelStats );
+				JSONArray saveDataPerLevel = _levelStats ["saveDataPerLevel"].AsArray;
+				saveDataPerLevel.Add( levelStats );
 			}
 
 			return levelStats;
