@@ -460,8 +460,7 @@ namespace Egg.Managers
             System.DateTime epochStart = new System.DateTime(1970, 1, 1, 8, 0, 0, System.DateTimeKind.Utc);
             double timestamp = (System.DateTime.UtcNow - epochStart).TotalSeconds;
             System.Random r = new System.Random();
-            string id = string.Format("{0:X}", Convert.ToInt32(timestamp)) + "-" + string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000)) + "-" + string.Format("{0:X}", r.Next(1000000000));
-            return id;
+            return string.Format("{0:X}", Convert.ToInt32(timestamp)) + "-" + string.Format("{0:X}", Convert.ToInt64(Time.time * 1000000)) + "-" + string.Format("{0:X}", r.Next(1000000000));
         }
 
         public static void BackendCall(string page, WWWForm form, Action<JSONNode> response = null)
