@@ -24,10 +24,8 @@ namespace SollaVik
                 var angCB = Mathf.Atan2(dirCB.y, dirCB.x);
                 var angAve = angBA - angCB;
 
-                var normal = dirBA;
-
                 // On a straight run angAve is 0, so only the offset along the edge normal applies.
-                b += (normal * Mathf.Tan(angAve * 0.5f) + new Vector2(-dirBA.y, dirBA.x)) * extrusion;
+                b += (dirBA * Mathf.Tan(angAve * 0.5f) + new Vector2(-dirBA.y, dirBA.x)) * extrusion;
 
                 if (transformation != null)
                 {
