@@ -311,8 +311,8 @@ namespace Egg.Controllers {
 		}
 
 		private void DoCameraShake(float duration, float strength, int vibrato = 10, float randomness = 90) {
-			(cameraController.camera).transform.localPosition = CameraController.Instance.cameraOrgLocalPos;
-			(cameraController.camera).transform.DOShakePosition(duration, strength, vibrato, randomness).SetTarget(this.transform)
+			cameraController.camera.transform.localPosition = CameraController.Instance.cameraOrgLocalPos;
+			cameraController.camera.transform.DOShakePosition(duration, strength, vibrato, randomness).SetTarget(this.transform)
 				.OnUpdate(()=>Messenger.Dispatch(cameraMoved));
 		}
 		#endregion
