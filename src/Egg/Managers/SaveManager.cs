@@ -70,7 +70,7 @@ namespace Egg.Managers {
 
 		// public Methods - Settings preferences
 
-		public static string settingsLanguage { get { Init(); return (string)_settingsData["language"]; } }
+		public static string settingsLanguage { get { Init(); return _settingsData["language"]; } }
 
 		/// <summary>
 		/// The getters do not call Init and fall back to defaults until settings are loaded. The
@@ -319,8 +319,8 @@ namespace Egg.Managers {
 				// writes it. It is not saved here.
 				_levelStatPerID.Add( levelID, levelStats );
 
-				JSONArray postedScores = _levelStats ["saveDataPerLevel"].AsArray;
-				postedScores.Add( levelStats );
+				JSONArray saveDataPerLevel = _levelStats ["saveDataPerLevel"].AsArray;
+				saveDataPerLevel.Add( levelStats );
 			}
 
 			return levelStats;
