@@ -28,15 +28,15 @@ namespace Egg.UI
 		protected bool _isTimescaleIndependent = true;
 		protected Action _callback;
 
-		public Action<BasePanel> OnShowingPanel = _nullAction2;
-		public Action<BasePanel> OnHidingPanel = _nullAction2;
+		public Action<BasePanel> OnShowingPanel = _nullPanelAction;
+		public Action<BasePanel> OnHidingPanel = _nullPanelAction;
  
 		/// <summary>
 		/// Shared no-ops keep _callback and the panel events non-null, so they are invoked without
 		/// checks.
 		/// </summary>
 		protected static Action _nullAction = () => {};
-		protected static Action<BasePanel> _nullAction2 = (BasePanel panel)  => {};
+		protected static Action<BasePanel> _nullPanelAction = (BasePanel panel)  => {};
 
 		/// <summary>
 		/// Must run before Show, Hide or ForceShow, since _btns is only built here.
