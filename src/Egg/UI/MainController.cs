@@ -101,10 +101,10 @@ namespace Egg.UI {
             Handheld.StopActivityIndicator();
 
             // Delay a few frames so at least half a second passes since the loading started
-            float durationAsLeft = Time.time - _loadStartTime;
+            float loadDuration = Time.time - _loadStartTime;
             // Keeps the logo up for logoShowDuration in total and waits at least 0.2s. For
             // example, a load of 0.1s gives a delay of 0.4s, and a load of 1s gives 0.2s.
-            float delay = Mathf.Max(0.2f, logoShowDuration - durationAsLeft);
+            float delay = Mathf.Max(0.2f, logoShowDuration - loadDuration);
 
             // Force Play First Level at the start of the game!
             if (SaveManager.hasPlayedFirstLevel) {
