@@ -97,16 +97,16 @@ namespace Egg.UI {
 			gameObject.SetActive(true);
 
 			int n = elements.Count;
-			float d = 0;
+			float delayDelta = 0;
 
 			for (int i = 0; i < n; i++) {
 				elements[i].Initialise(true);
 
 				elements[i].Show(delay);
 
-				d = elements[i].delay;
-				d = d < 0f ? 0f : d;
-				delay += d;
+				delayDelta = elements[i].delay;
+				delayDelta = delayDelta < 0f ? 0f : delayDelta;
+				delay += delayDelta;
 			}
 
 		}
@@ -163,11 +163,11 @@ namespace Egg.UI {
 			gameTimer.Pause();
 			_scoreMsg.duration = gameTimer.currentTime;
 			_scoreMsg.numCoins = _currentCoinCounter;
-			int n = 0;
+			int numGoldenEggs = 0;
 			for (int i = 0, m = goldenEggs.Count; i < m; i++) {
-				n += goldenEggs[i].isFull ? 1 : 0;
+				numGoldenEggs += goldenEggs[i].isFull ? 1 : 0;
 			}
-			_scoreMsg.numGoldenEggs = n;
+			_scoreMsg.numGoldenEggs = numGoldenEggs;
 
 			Messenger.Dispatch(_scoreMsg);
 
@@ -214,26 +214,26 @@ namespace Egg.UI {
 		private void OnShowBossLives(CBossLivesShowUI msg) {
 			PoolActiveHearts();
 			_currentHearts.Clear();
-			float d = 0f;
-			float w = 0.1f;
-			int n = msg.totalNumLives;
-			int m = _bossHeartPoolHolder.transform.childCount;
-			for (int i = m - 1; i >= 0; i--) {
-				if (n == 0) break;
+			float delay = 0f;
+			float delayStep = 0.1f;
+			int numHeartsLeft = msg.totalNumLives;
+			int numPooled = _bossHeartPoolHolder.transform.childCount;
+			for (int i = numPooled - 1; i >= 0; i--) {
+				if (numHeartsLeft == 0) break;
 				Transform child = _bossHeartPoolHolder.transform.GetChild(i);
 				child.SetParent(bossHeartsHolder);
 				var ui = child.GetComponent<BossHeartUI>();
-				ui.Show(d);
+				ui.Show(delay);
 				_currentHearts.Add(ui);
-				n--;
-				d += w;
+				numHeartsLeft--;
+				delay += delayStep;
 			}
-			for (int i = 0; i < n; i++) {
+			for (int i = 0; i < numHeartsLeft; i++) {
 				var ui = Instantiate(bossHeartPrefab);
 				ui.transform.SetParent(bossHeartsHolder);
 				_currentHearts.Add(ui);
-				ui.Show(d);
-				d += w;
+				ui.Show(delay);
+				delay += delayStep;
 			}
 		}
 
