@@ -26,8 +26,6 @@ namespace Egg.UI {
 
 		private NNewScoreData _scoreMsg = new NNewScoreData();
 
-		public GameUI() {}
-
 		public void Init() {
 			
 			gameObject.SetActive(false);

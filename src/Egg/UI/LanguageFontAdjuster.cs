@@ -15,8 +15,6 @@ namespace Egg.UI {
         public int defaultFontSize;
         public System.Collections.Generic.List<LanguageToFontSizeData> overrideData;
 
-        public LanguageFontAdjuster() {}
-
 		private void Awake () {
 			_textfield = GetComponent<Text>();
             _textfieldPro = GetComponent<TextMeshProUGUI>();
