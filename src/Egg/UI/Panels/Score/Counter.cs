@@ -137,20 +137,20 @@ namespace Egg.UI.Panels.Score
 			posIcon.x += Random.Range(-300f, 300f);
 			icon.rectTransform.DOAnchorPos(posIcon, duration).SetDelay(Random.Range(0, explodeDelay)).SetEase(Ease.OutQuad);
 
-			int zDelta = 1400;
+			int yDelta = 1400;
 
 			Vector3 posLblValue = _lblValueOrgPos;
-			posLblValue.y -= zDelta;
+			posLblValue.y -= yDelta;
 			posLblValue.x += Random.Range(-500f, -50f);
 			labelValue.rectTransform.DOAnchorPos(posLblValue, duration).SetDelay(Random.Range(0, explodeDelay)).SetEase(Ease.OutQuad);
 
 			Vector3 posLblDelim = _lblDelimOrgPos;		
-			posLblDelim.y -= zDelta;			
+			posLblDelim.y -= yDelta;			
 			posLblDelim.x += Random.Range(-300f, 300f);
 			labelDelimiter.rectTransform.DOAnchorPos(posLblDelim, duration).SetDelay(Random.Range(0, explodeDelay)).SetEase(Ease.OutQuad);
 
 			Vector3 posLblTarget = _lblTargetOrgPos;
-			posLblTarget.y -= zDelta;
+			posLblTarget.y -= yDelta;
 			// Random.Range swaps reversed float bounds, so this yields 50 to 500, mirroring the
 			// value label's -500 to -50.
 			posLblTarget.x += Random.Range(500f, 50f);			
