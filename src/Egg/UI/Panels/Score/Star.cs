@@ -260,14 +260,14 @@ namespace Egg.UI.Panels.Score
 			if (type == StarType.Egg || type == StarType.Coin)
 			{
 				const float duration = 0.2f;
-				const float bgGlowDelay = 0.6f;
+				const float addedTimeDelay = 0.6f;
 
-				lblAddedTime.transform.DOMove(splineAddedTime.GetPositionOnSpline(0), duration).SetDelay(bgGlowDelay).SetEase(Ease.OutQuad).OnStart(delegate
+				lblAddedTime.transform.DOMove(splineAddedTime.GetPositionOnSpline(0), duration).SetDelay(addedTimeDelay).SetEase(Ease.OutQuad).OnStart(delegate
 				{
 					lblAddedTime.gameObject.SetActive(true);
 				}).OnComplete(MoveAddedTimeComplete);
 
-				lblAddedTime.transform.DOScale(1, 0.6f).SetDelay(bgGlowDelay).SetEase(Ease.OutElastic);
+				lblAddedTime.transform.DOScale(1, 0.6f).SetDelay(addedTimeDelay).SetEase(Ease.OutElastic);
 			}
 		}
 
