@@ -278,10 +278,10 @@ namespace Egg.UI.Panels.Level
 				}
 				
 				int numBalloons = _balloons.Count;
-				Animator _balloon;
+				Animator balloon;
 				for( int i = 0; i < numBalloons; i++ )
 				{
-					_balloon = _balloons[i];
+					balloon = _balloons[i];
 					// Star i+1 counts as earned when numStars >= i+1; with numStars 2, balloons 0
 					// and 1 are full and balloon 2 is empty.
 					bool isTempStar = i+1 <= tempSaveData.numStars;
@@ -289,13 +289,13 @@ namespace Egg.UI.Panels.Level
 					bool isNewlyUnlocked = !isTempStar && isCurrentStar;
 					if( isNewlyUnlocked )
 						_hasNewBalloons = true;
-					_balloon.SetBool( BOOL_BALLOON_IS_FULL_STAR, isCurrentStar );
+					balloon.SetBool( BOOL_BALLOON_IS_FULL_STAR, isCurrentStar );
 					// New balloons stay hidden for PlayAnimations to reveal; old ones only show
 					// once the level has a best time.
 					if( !isNewlyUnlocked && tempSaveData.highscoreTime > 0 )
 					{
-						_balloon.SetTrigger( TRIGGER_BALLOON_START_VISIBLE );
-						StartCoroutine( SetRandomAnimationOffset( _balloon ));
+						balloon.SetTrigger( TRIGGER_BALLOON_START_VISIBLE );
+						StartCoroutine( SetRandomAnimationOffset( balloon ));
 					}
 				}
 
@@ -359,10 +359,10 @@ namespace Egg.UI.Panels.Level
 				}
 				
 				int numBalloons = _balloons.Count;
-				Animator _balloon;
+				Animator balloon;
 				for( int i = 0; i < numBalloons; i++ )
 				{
-					_balloon = _balloons[i];
+					balloon = _balloons[i];
 					bool isTempStar = i+1 <= tempSaveData.numStars;
 					bool isCurrentStar = i+1 <= _currentSaveData.numStars;
 					bool isNewBalloon = !isTempStar && isCurrentStar;
@@ -371,8 +371,8 @@ namespace Egg.UI.Panels.Level
 					if( isNewBalloon || tempSaveData.highscoreTime <= 0 && _currentSaveData.highscoreTime > 0 )
 					{
 						_hasNewBalloons = true;
-						_balloon.SetTrigger( TRIGGER_BALLOON_ACTIVATE );
-						StartCoroutine( SetRandomAnimationOffset( _balloon ));
+						balloon.SetTrigger( TRIGGER_BALLOON_ACTIVATE );
+						StartCoroutine( SetRandomAnimationOffset( balloon ));
 					}
 				}
 				
