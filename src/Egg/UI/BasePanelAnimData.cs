@@ -50,7 +50,7 @@ namespace Egg.UI
         public RectTransform customTarget;
         private ICustomBaseAnim _customTarget;
 
-        public float delay = 0.05f;
+        public float delay = BasePanel.SHOW_DELAY_BETWEEN_ELEMS;
         [ShowIf("isOverridingTweenValues")]
         public float tweenShowDuration = 0.6f;
         [ShowIf("isOverridingTweenValues")]
@@ -122,7 +122,7 @@ namespace Egg.UI
         {
             if (delay == 0)
             {
-                delay = 0.05f;
+                delay = BasePanel.SHOW_DELAY_BETWEEN_ELEMS;
             }
 
             if (tweenShowDuration == 0)
